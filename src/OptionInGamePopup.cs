@@ -1,5 +1,4 @@
 using UnityEngine;
-using HedgehogTeam.EasyTouch;
 using System.Collections.Generic;
 using System;
 using UnityEngine.Events;

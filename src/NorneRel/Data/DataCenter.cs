@@ -4,7 +4,6 @@ using System.Text;
 using NorneRel.Utilities;
 using NorneRel.Utilities.Mono;
 using UnityEngine;
-using StatusCodes;
 
 namespace NorneRel.Data {
 

@@ -5,7 +5,6 @@ using System.Linq;
 using GameScenes.Utils.FirebaseWrapper;
 using GameScenes.Utils.GameObject;
 using GameScenes.Utils.PlayerProfiles;
-using MoreMountains.NiceVibrations;
 using PathologicalGames;
 using Debug = UnityEngine.Debug;
 using GameScenes.Data.Board;

@@ -1,0 +1,8 @@
+namespace NorneRel.Account
+{
+	public interface IAccountManager
+	{
+		string AccountId { get; }
+		LoginType LogStatus { get; }
+	}
+}

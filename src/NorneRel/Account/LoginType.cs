@@ -1,0 +1,8 @@
+namespace NorneRel.Account
+{
+	public enum LoginType
+	{
+		Offline,
+		OnlineSocial
+	}
+}

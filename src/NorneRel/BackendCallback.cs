@@ -1,0 +1,4 @@
+namespace NorneRel
+{
+	public delegate void BackendCallback(BackendResult result);
+}

@@ -1,0 +1,9 @@
+namespace NorneRel.Data
+{
+	public interface IOperationRequest
+	{
+		string GetKey();
+		string GetValue();
+		JSONObject ToJSONObject();
+	}
+}

@@ -1,0 +1,10 @@
+namespace NorneRel.Data
+{
+	public interface ISyncRequest
+	{
+		bool Successful { get; }
+		string Result { get; }
+
+		void Sync();
+	}
+}

@@ -1,0 +1,7 @@
+namespace NorneRel.Data
+{
+	public interface IUserData
+	{
+		void GenerateDefaultData();
+	}
+}

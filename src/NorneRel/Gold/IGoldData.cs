@@ -1,0 +1,7 @@
+namespace NorneRel.Gold
+{
+    public interface IGoldData
+    {
+        int Gold { get; set; }
+    }
+}

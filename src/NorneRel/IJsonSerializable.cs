@@ -1,0 +1,7 @@
+namespace NorneRel
+{
+	public interface IJsonSerializable
+	{
+		string ToJson();
+	}
+}

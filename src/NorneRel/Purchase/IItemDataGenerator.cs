@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace NorneRel.Purchase
+{
+    public interface IItemDataGenerator
+    {
+        List<IItemData> GenerateItemList();
+    }
+}

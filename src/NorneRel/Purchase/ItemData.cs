@@ -1,0 +1,13 @@
+namespace NorneRel.Purchase
+{
+    /// <summary>
+    /// One entry of Resources/ItemDataList, read by name from its JSON.
+    /// </summary>
+    public class ItemData : IItemData
+    {
+        public ItemData() { }
+
+        public string IAPKey { get; set; }
+        public int Quantity { get; set; }
+    }
+}

@@ -1,0 +1,86 @@
+// Stand-in for ChartboostSDK.Chartboost: a cached ad is ready at once; a shown ad is shown at once, watched to the end and closed.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace ChartboostSDK
+{
+	public class Chartboost : MonoBehaviour
+	{
+		static List<CBLocation> cachedRewardedVideos = new List<CBLocation>();
+		// True only while a shown video reports its end.
+		static bool showingImpression = false;
+
+		public static event Action<CBLocation> didCloseInterstitial;
+		public static event Action<CBLocation> didCacheRewardedVideo;
+		public static event Action<CBLocation, int> didCompleteRewardedVideo;
+		public static event Action<CBLocation> didCloseRewardedVideo;
+		public static event Action<CBLocation> didCacheMoreApps;
+		public static event Action<CBLocation> didCloseMoreApps;
+
+		public static Chartboost CreateWithAppId(string appId, string appSignature)
+		{
+			Debug.Log("Chartboost: started for app " + appId);
+			GameObject owner = new GameObject("Chartboost");
+			DontDestroyOnLoad(owner);
+			return owner.AddComponent<Chartboost>();
+		}
+
+		public static bool isImpressionVisible()
+		{
+			return showingImpression;
+		}
+
+		public static void cacheInterstitial(CBLocation location)
+		{
+			Debug.Log("Chartboost: cache interstitial " + location);
+		}
+
+		public static void showInterstitial(CBLocation location)
+		{
+			Debug.Log("Chartboost: show interstitial " + location);
+			if (didCloseInterstitial != null)
+				didCloseInterstitial(location);
+		}
+
+		public static void cacheRewardedVideo(CBLocation location)
+		{
+			Debug.Log("Chartboost: cache rewarded video " + location);
+			if (!cachedRewardedVideos.Contains(location))
+				cachedRewardedVideos.Add(location);
+			if (didCacheRewardedVideo != null)
+				didCacheRewardedVideo(location);
+		}
+
+		public static bool hasRewardedVideo(CBLocation location)
+		{
+			return cachedRewardedVideos.Contains(location);
+		}
+
+		public static void showRewardedVideo(CBLocation location)
+		{
+			Debug.Log("Chartboost: show rewarded video " + location);
+			showingImpression = true;
+			// The reward is set on the ad network's dashboard; one here.
+			if (didCompleteRewardedVideo != null)
+				didCompleteRewardedVideo(location, 1);
+			showingImpression = false;
+			if (didCloseRewardedVideo != null)
+				didCloseRewardedVideo(location);
+		}
+
+		public static void cacheMoreApps(CBLocation location)
+		{
+			Debug.Log("Chartboost: cache more apps " + location);
+			if (didCacheMoreApps != null)
+				didCacheMoreApps(location);
+		}
+
+		public static void showMoreApps(CBLocation location)
+		{
+			Debug.Log("Chartboost: show more apps " + location);
+			if (didCloseMoreApps != null)
+				didCloseMoreApps(location);
+		}
+	}
+}

@@ -1,0 +1,99 @@
+// Stand-in for the Facebook SDK's FB: signs in the local user the player names; Graph API calls are logged and answered from what is known of that user.
+using System;
+using System.Collections.Generic;
+using Facebook;
+using Newtonsoft.Json;
+using UnityEngine;
+
+public static class FB
+{
+	// The local user, set by the player from its settings.
+	public static string LocalUserId = "local-user";
+	public static string LocalUserName = "local-user";
+
+	static List<Action> pendingAnswers = new List<Action>();
+
+	public static bool IsInitialized { get; private set; }
+
+	public static bool IsLoggedIn { get; private set; }
+
+	public static string UserId { get; private set; }
+
+	public static void Init(InitDelegate onInitComplete)
+	{
+		IsInitialized = true;
+		later(delegate { onInitComplete(); });
+	}
+
+	public static void Login(string scope, FacebookDelegate callback)
+	{
+		Debug.Log("FB: login of " + LocalUserId + " (" + scope + ")");
+		IsLoggedIn = true;
+		UserId = LocalUserId;
+		Dictionary<string, object> answer = new Dictionary<string, object>();
+		answer.Add("is_logged_in", true);
+		answer.Add("user_id", UserId);
+		answerLater(callback, new FBResult(JsonConvert.SerializeObject(answer), null));
+	}
+
+	public static void Logout()
+	{
+		Debug.Log("FB: logout");
+		IsLoggedIn = false;
+		UserId = "";
+	}
+
+	// Only "me" is known: its id and name; other fields and other paths answer nothing.
+	public static void API(string query, HttpMethod method, FacebookDelegate callback, Dictionary<string, string> formData)
+	{
+		Debug.Log("FB: API " + method + " " + query);
+		if (!IsLoggedIn)
+		{
+			answerLater(callback, new FBResult("", "not logged in"));
+			return;
+		}
+		Dictionary<string, object> answer = new Dictionary<string, object>();
+		string path = query.TrimStart('/');
+		int fieldsAt = path.IndexOf("fields=");
+		List<string> fields = new List<string>(fieldsAt < 0 ? new string[] { "id", "name" } : path.Substring(fieldsAt + 7).Split('&')[0].Split(','));
+		if (path == "me" || path.StartsWith("me?"))
+		{
+			answer.Add("id", UserId);
+			if (fields.Contains("name"))
+				answer.Add("name", LocalUserName);
+		}
+		answerLater(callback, new FBResult(JsonConvert.SerializeObject(answer), null));
+	}
+
+	static void answerLater(FacebookDelegate callback, FBResult result)
+	{
+		if (callback != null)
+			later(delegate { callback(result); });
+	}
+
+	// The SDK answers in a later frame, through a Unity message: an exception in a callback is logged, not thrown to the caller.
+	static void later(Action answer)
+	{
+		if (pendingAnswers.Count == 0)
+			Engine.FrameStarted += deliver;
+		pendingAnswers.Add(answer);
+	}
+
+	static void deliver()
+	{
+		Engine.FrameStarted -= deliver;
+		List<Action> answers = new List<Action>(pendingAnswers);
+		pendingAnswers.Clear();
+		foreach (Action answer in answers)
+		{
+			try
+			{
+				answer();
+			}
+			catch (Exception e)
+			{
+				Debug.LogError(e.ToString());
+			}
+		}
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine.Font: a font asset known by name only.
+namespace UnityEngine
+{
+	public class Font : Object
+	{
+	}
+}
