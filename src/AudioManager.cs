@@ -67,6 +67,16 @@ public class AudioManager : MonoBehaviour
 {
     public static AudioManager inst;
 
+    public const int MENUPOP = (int)COMMON_SOUNDS.PopupOpen;
+    public const int MENUPOPOUT = (int)COMMON_SOUNDS.PopupClose;
+    public int popUpStart = MENUPOP;
+    public int popUpEnd = MENUPOPOUT;
+
+    public static class GameSound
+    {
+        public const int GoalbAppear = (int)GAMEPLAY_SOUNDS.GoalAppear;
+    }
+
     public AudioClip[] bgm;
 
     [SoundFX(false)]

@@ -385,7 +385,7 @@ public class BriefPopup : SnapCenterPopup {
 			AnimationDriver.SetupRunningTextForTextCtrl(goldText.gameObject, currentActualGold, BoosterManager.inst.CurrentTemporaryGold);
 		}
 		else{
-			if (CYROTO.GoldStore != null && CYROTO.GoldStore.IsGoldMarketActive) {
+			if (CYROTO.GoldStore.IsGoldMarketActive) {
 				BoosterManager.inst.SetSelectedStartGameBoosterWithoutCallBack(selectedBooster.BoosterType);
 				// This listener removes itself after one purchase, so each shortfall registers it
 				// once.

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using JungleCubes;
-using CYROTO;
+using static CYROTO;
 using Soomla.Store;
 using UnityEngine;
 

@@ -74,5 +74,12 @@ public enum CubeType
     TimeBombTopaz = 53,
     TimeBombAmethyst = 54,
     TimeBombHeart = 55,
-    TimeBombStar = 56
+    TimeBombStar = 56,
+
+    // Goals that count bombs of a kind set off: ColorBomb the super bombs, VHBomb the horizontal
+    // and vertical ones. Never on the board.
+    ColorBomb = 60,
+    SurroundBomb = 61,
+    CrossBomb = 62,
+    VHBomb = 63
 }

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using PPLSDK;
+using static PPLSDK;
 using Soomla;
 using Soomla.Store;
 using UnityEngine.Events;

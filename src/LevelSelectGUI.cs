@@ -372,7 +372,7 @@ public class LevelSelectGUI : MonoBehaviour {
 		// Without an active gold market the tap is not consumed, so it falls through to the
 		// controls below.
 		if (BtnGold != null && BtnGold.ProcessInput(pressed, hold, released, ray)) {
-			if(CYROTO.GoldStore!=null && CYROTO.GoldStore.IsGoldMarketActive){
+			if(CYROTO.GoldStore.IsGoldMarketActive){
 				AnalyticsHelper.getInstance().ViewScreen(ScreenType.GoldScreen,ScreenType.MapScreen);
 				// The listener removes itself in onPurchaseSuccessCallback. If no purchase
 				// happens, it stays attached.

@@ -191,7 +191,7 @@ public class OptionInGamePopup : BasePopup
         }
         if(buttonGold != null && buttonGold.ProcessInput(pressed, hold, released, ray))
         {
-            if (PPLSDK.GoldStore != null && PPLSDK.GoldStore.IsGoldMarketActive)
+            if (PPLSDK.GoldStore.IsGoldMarketActive)
             {
 
                 AnalyticsHelper.getInstance().ViewScreen(Analytics.ScreenType.GoldScreen, Analytics.ScreenType.MapScreen);

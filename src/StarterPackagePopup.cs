@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System;
 using Soomla;
 using Analytics;
-using PPLSDK;
+using static PPLSDK;
 using UnityEngine.Events;
 using GameScenes;
 

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using PPLSDK;
+using static PPLSDK;
 
 /// <summary>
 /// Victory popup: counts the score up, fills stars, shows a high-score badge, plays the one-time

@@ -10,7 +10,7 @@ using Newtonsoft.Json.Linq;
 
 namespace StubServer
 {
-    public class GameServer : IDisposable
+    public partial class GameServer : IDisposable
     {
         // billing: false = refuse every verification; only a test's own call sets it
         public bool AcceptPurchaseVerification;
@@ -157,6 +157,28 @@ namespace StubServer
                 {
                     Reply(context, 405, null);
                 }
+                return;
+            }
+
+            // {DeveloperAddress}/{platform}/{build}/{file}: the remote bundles are the shipped ones
+            if (path.Length == 4 && path[0] == "assetbundles" && method == "GET")
+            {
+                string file = Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "AssetBundles", path[1], path[3]);
+                if (!File.Exists(file))
+                {
+                    Reply(context, 404, ErrorBody("UnknownError", "no bundle " + path[3]));
+                    return;
+                }
+                byte[] bytes = File.ReadAllBytes(file);
+                context.Response.ContentLength64 = bytes.Length;
+                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                context.Response.Close();
+                return;
+            }
+
+            if (path.Length > 0 && path[0] == "pplsdk")
+            {
+                Social(context, method, path, body);
                 return;
             }
 

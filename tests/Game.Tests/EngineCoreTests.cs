@@ -67,8 +67,8 @@ public class EngineCoreTests
 		List<LogType> logged = new List<LogType>();
 		Application.LogCallback record = delegate(string text, string stack, LogType type) { logged.Add(type); };
 		Application.logMessageReceived += record;
-		SceneManager.LoadScene("Missing");
-		SceneManager.LoadScene("Two");
+		UnityEngine.SceneManagement.SceneManager.LoadScene("Missing");
+		UnityEngine.SceneManagement.SceneManager.LoadScene("Two");
 		Application.logMessageReceived -= record;
 		Assert.Equal(new[] { LogType.Error }, logged);
 		Engine.Step();

@@ -206,7 +206,7 @@ public class FrameworkTests : IDisposable
 		Assert.Equal("Already loaded", again.ErrorMessage);
 
 		GameObject asset = null;
-		manager.LoadAsset<GameObject>("shared", "MapAtlas", null, (result, loadedAsset) => { Console.WriteLine("DBG " + result.IsSuccess + " " + result.ErrorMessage + " " + ((object)loadedAsset == null) + " " + (loadedAsset == null)); asset = loadedAsset; });
+		manager.LoadAsset<GameObject>("shared", "MapAtlas", null, (result, loadedAsset) => { asset = loadedAsset; });
 		Assert.Equal("MapAtlas", asset.name);
 
 		ILoadResult level = null;

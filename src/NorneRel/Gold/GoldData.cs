@@ -7,6 +7,7 @@ namespace NorneRel.Gold
     {
         public GoldData() { }
 
-        public int Gold { get; set; }
+        public int Gold;
+        int IGoldData.Gold { get { return Gold; } set { Gold = value; } }
     }
 }

@@ -11,6 +11,7 @@ namespace UnityEngine
 		private RuntimeAnimatorController controller;
 		private Dictionary<string, int> parameters = new Dictionary<string, int>();
 		private List<string> layerStates = new List<string>();
+		private List<int> layerStarted = new List<int>();
 
 		public RuntimeAnimatorController runtimeAnimatorController
 		{
@@ -21,6 +22,7 @@ namespace UnityEngine
 				controller = value;
 				parameters.Clear();
 				layerStates.Clear();
+				layerStarted.Clear();
 			}
 		}
 
@@ -93,7 +95,11 @@ namespace UnityEngine
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
-			return new AnimatorStateInfo(layerIndex < layerStates.Count ? layerStates[layerIndex] : null);
+			if (layerIndex >= layerStates.Count)
+			{
+				return new AnimatorStateInfo(null, 1f);
+			}
+			return new AnimatorStateInfo(layerStates[layerIndex], Engine.frame > layerStarted[layerIndex] ? 1f : 0f);
 		}
 
 		void SetState(int layer, string name)
@@ -101,8 +107,10 @@ namespace UnityEngine
 			while (layerStates.Count <= layer)
 			{
 				layerStates.Add(null);
+				layerStarted.Add(0);
 			}
 			layerStates[layer] = name;
+			layerStarted[layer] = Engine.frame;
 		}
 	}
 }

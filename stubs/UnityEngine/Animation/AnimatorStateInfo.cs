@@ -4,10 +4,18 @@ namespace UnityEngine
 	public struct AnimatorStateInfo
 	{
 		private string m_Name;
+		private float m_NormalizedTime;
 
-		internal AnimatorStateInfo(string name)
+		internal AnimatorStateInfo(string name, float normalizedTime)
 		{
 			m_Name = name;
+			m_NormalizedTime = normalizedTime;
+		}
+
+		// clips have no content: a state is finished (1) from the frame after it started
+		public float normalizedTime
+		{
+			get { return m_NormalizedTime; }
 		}
 
 		public bool IsName(string name)

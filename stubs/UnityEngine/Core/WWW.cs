@@ -18,6 +18,8 @@ namespace UnityEngine
 		readonly string m_url;
 		readonly CancellationTokenSource cancel = new CancellationTokenSource();
 		volatile bool m_isDone;
+		readonly int startFrame = Engine.frame;
+		readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
 		byte[] m_bytes = new byte[0];
 		string m_error;
 		Dictionary<string, string> m_responseHeaders = new Dictionary<string, string>();
@@ -94,19 +96,26 @@ namespace UnityEngine
 			get { return m_url; }
 		}
 
+		// as in Unity, a request made in this frame is not done before a later one (or, for a caller that
+		// spins on isDone, a few milliseconds later)
+		bool Done
+		{
+			get { return m_isDone && (Engine.frame != startFrame || clock.ElapsedMilliseconds > 20); }
+		}
+
 		public bool isDone
 		{
-			get { return m_isDone; }
+			get { return Done; }
 		}
 
 		public override bool keepWaiting
 		{
-			get { return !m_isDone; }
+			get { return !Done; }
 		}
 
 		public float progress
 		{
-			get { return m_isDone ? 1f : 0f; }
+			get { return Done ? 1f : 0f; }
 		}
 
 		public string error

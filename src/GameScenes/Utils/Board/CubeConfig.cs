@@ -16,6 +16,8 @@ namespace GameScenes.Utils.Board
         public bool IsDesBlast { get; set; }
         // Destroyed when a combination next to it clears.
         public bool IsDesCombineRd { get; set; }
+        // Destroyed by the blast that spreads from a cube next to it.
+        public bool IsDesBlastRd { get; set; }
         // Clearing it in a combination also hits the tiles around it.
         public bool IsEmitBlastRd { get; set; }
         // Stops a blast from going past it.

@@ -1,0 +1,6 @@
+public enum BoosterState
+{
+	Idle,
+	Selected,
+	Disabled
+}

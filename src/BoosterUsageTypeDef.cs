@@ -1,0 +1,6 @@
+public enum BoosterUsageTypeDef
+{
+	StartGame,
+	InGame,
+	PermanantBooster
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// A plain sprite button (the in-game loader's Continue).
+/// </summary>
+public class Button : Button2D
+{
+}

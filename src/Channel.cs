@@ -1,0 +1,7 @@
+/// <summary>
+/// The parts of the game that DebugEx can print for.
+/// </summary>
+public enum Channel
+{
+	InternetChecker
+}

@@ -1,0 +1,5 @@
+public enum GameSettingSwtichType
+{
+	Music,
+	Sound
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Finds out whether the internet can be reached.
+/// </summary>
+public interface IInternetChecker
+{
+	InternetStatus ConnectivityStatus { get; }
+	void CheckInternet();
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Draws a map-piece search and says how long it takes.
+/// </summary>
+public interface ILottoGenerator
+{
+	bool GetLottoResult();
+	double WaitingTimeInHour();
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// A friend who has not played yet, someone to bring (back) to the game.
+/// </summary>
+public class IdleFriend
+{
+	public string SocialId;
+	public string Name;
+}

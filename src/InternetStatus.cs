@@ -1,0 +1,8 @@
+public enum InternetStatus
+{
+	Checking,
+	Connected,
+	NoConnectivity,
+	BadInternet,
+	IsChecking = Checking
+}

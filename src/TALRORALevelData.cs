@@ -1,0 +1,75 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// A level of this game: its goal (objective, with parallel lists targetType/targetNumber), how it
+/// ends (constraint, with objConfig moves or seconds), the limit on one drag (moveLimitation, with
+/// moveLimitationConfig, -1 for none) and the board it is played on.
+/// </summary>
+public class TALRORALevelData : LevelData
+{
+	public enum OBJECTIVE
+	{
+		DestroyCube,
+		ReachScore,
+		DropToBottom,
+		DestroyGel,
+		DefeatBoss,
+		Drop4Puzzle,
+		CollectJelly,
+		ClearBoard,
+		ClearJellies
+	}
+
+	public enum CONSTRAINT
+	{
+		Move,
+		TimeAttack,
+		MOVES = Move
+	}
+
+	// The older name of the move constraint, kept for the board code that still compares with it.
+	public static class LEVEL_CONSTRAINT
+	{
+		public const CONSTRAINT Move = CONSTRAINT.Move;
+	}
+
+	// MoveLimitation (0) is a plain path, with no limit beyond moveLimitationConfig tiles.
+	public enum LIMITATION_CONSTRAINT
+	{
+		MoveLimitation,
+		TileLimitation,
+		AreaLimitation,
+		TimeLimitation
+	}
+
+	// Names match CubeType where a target is a cube, so the board can parse one into the other.
+	public enum TARGET_TYPE
+	{
+		Ruby,
+		Sapphire,
+		Emerald,
+		Topaz,
+		Amethyst,
+		Heart,
+		Star,
+		ObjectiveGem1,
+		Corn,
+		StandardBlocker1,
+		StandardCage,
+		ColorBomb,
+		SurroundBomb,
+		CrossBomb,
+		VHBomb
+	}
+
+	public string boardName;
+	public OBJECTIVE objective;
+	public CONSTRAINT constraint;
+	public int objConfig;
+	public LIMITATION_CONSTRAINT moveLimitation;
+	public int moveLimitationConfig = -1;
+	public List<TARGET_TYPE> targetType = new List<TARGET_TYPE>();
+	public List<int> targetNumber = new List<int>();
+	public int ControlCubeDroprate;
+	public bool DisableBombCreation;
+}
