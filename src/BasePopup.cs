@@ -9,17 +9,13 @@ using UnityEngine;
 public class BasePopup : MonoBehaviour
 {
 	// The PopupType it was spawned as.
-	[HideInInspector]
 	public string popupName;
 	public Action<string> callback;
-	[HideInInspector]
 	public bool toShow;
-	[HideInInspector]
 	public bool toDestroy;
-	// The node whose legacy animation destroyAnimName plays on close.
+	// The node whose legacy animation destroyAnimName plays on close; the popup sets it.
 	[HideInInspector]
 	public Transform node;
-	[HideInInspector]
 	public string destroyAnimName;
 
 	// The ads promotion code keeps the spawned popup as its GameObject.

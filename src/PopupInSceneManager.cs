@@ -3,9 +3,10 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Spawns popups from their prefabs ("Popups/" + name; a placeholder where there is none), keeps
-/// the open ones in a stack whose top gets the input, and destroys a despawned popup once it has
-/// finished closing. Popups are children of the current scene's root, so a scene load takes them.
+/// Spawns popups from their prefabs ("Popups/" + name; a placeholder where there is none) in the
+/// middle of the screen, keeps the open ones in a stack whose top gets the input, and destroys a
+/// despawned popup once it has finished closing. Popups are children of the current scene's root
+/// (its camera's object), so they move with the camera and a scene load takes them.
 /// </summary>
 public class PopupInSceneManager : MonoBehaviour
 {
@@ -63,7 +64,9 @@ public class PopupInSceneManager : MonoBehaviour
 		{
 			go.transform.SetParent(parent, false);
 		}
-		go.transform.localPosition = new Vector3(0f, 0f, -LAYER_DEPTH * (stack.Count + 1));
+		// In the middle of the screen, in front of the scene and of the popups below.
+		float z = (parent != null ? parent.position.z : 0f) - LAYER_DEPTH * (stack.Count + 1);
+		go.transform.position = ScreenToWorld(new Vector3(Screen.width / 2f, Screen.height / 2f, 0f), z);
 
 		Type type = PopupType.ClassOf(popupType);
 		BasePopup popup = (BasePopup)go.GetComponent(type);
@@ -194,7 +197,7 @@ public class PopupInSceneManager : MonoBehaviour
 	public static Vector3 ScreenToWorld(Vector3 screenPoint, float z)
 	{
 		Transform root = SceneRoot();
-		Camera cam = root != null ? root.GetComponent<Camera>() : null;
+		Camera cam = root != null ? SceneManager.Held<Camera>(root.gameObject) : null;
 		if (cam == null)
 		{
 			cam = Camera.main;

@@ -105,7 +105,7 @@ public partial class SceneManager : MonoBehaviour
 			yield return new WaitForSeconds(FADE_TIME);
 		}
 		state = ScenceState.Loading;
-		BaseScene leaving = currentScene != null ? currentScene.GetComponent<BaseScene>() : null;
+		BaseScene leaving = Held<BaseScene>(currentScene);
 		if (leaving != null)
 		{
 			leaving.Destroy();
@@ -132,7 +132,7 @@ public partial class SceneManager : MonoBehaviour
 		previousSceneName = currentSceneName;
 		currentSceneName = sceneName;
 		currentScene = FindSceneRoot();
-		BaseScene entered = currentScene != null ? currentScene.GetComponent<BaseScene>() : null;
+		BaseScene entered = Held<BaseScene>(currentScene);
 		if (entered != null)
 		{
 			entered.Init();
@@ -145,6 +145,26 @@ public partial class SceneManager : MonoBehaviour
 		}
 		state = ScenceState.Normal;
 		DeliverPending();
+	}
+
+	/// <summary>
+	/// The component of that type on the object itself, if it has one; unlike GetComponent this
+	/// never grows one on a placeholder.
+	/// </summary>
+	public static T Held<T>(GameObject go) where T : Component
+	{
+		if (go == null)
+		{
+			return null;
+		}
+		foreach (T c in go.GetComponentsInChildren<T>(true))
+		{
+			if (c.gameObject == go)
+			{
+				return c;
+			}
+		}
+		return null;
 	}
 
 	// The scene's root: its message handler's object, else the main camera's.
@@ -178,7 +198,7 @@ public partial class SceneManager : MonoBehaviour
 
 	private void DeliverPending()
 	{
-		MessageHandler handler = currentScene != null ? currentScene.GetComponent<MessageHandler>() : null;
+		MessageHandler handler = Held<MessageHandler>(currentScene);
 		if (handler == null)
 		{
 			return;
