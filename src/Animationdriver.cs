@@ -39,7 +39,7 @@ public class AnimationDriver {
 	/// Same counter animation for TextCtrl, but clears existing nodes first so only this count
 	/// runs.
 	/// </summary>
-	public static void SetupRunningTextForTextCtrl(GameObject fx, int start, int target, float time, string format="0")
+	public static void SetupRunningTextForTextCtrl(GameObject fx, int start, int target, float time=0.1f, string format="0")
 	{
 		var text = fx.GetComponent<TextCtrl>();
 		

@@ -136,8 +136,7 @@ public class BoosterManager
 	#region Choice
 
 	/// <summary>
-	/// The boosters a screen shows, each starting idle (a start-game booster already chosen
-	/// starts selected).
+	/// The boosters a screen shows, each starting idle and unchosen.
 	/// </summary>
 	public List<BoosterStatus> CreateBoosterStatusList(List<BoosterTypeDef> boosterTypes)
 	{
@@ -146,8 +145,9 @@ public class BoosterManager
 		{
 			BoosterStatus status = new BoosterStatus();
 			status.BoosterType = boosterType;
-			status.CurrentState = selectedStartGameBoosters.Contains(boosterType) ? BoosterState.Selected : BoosterState.Idle;
+			status.CurrentState = BoosterState.Idle;
 			boosterStatusList.Add(status);
+			selectedStartGameBoosters.Remove(boosterType);
 		}
 		CurrentActiveIngameBooster = null;
 		return boosterStatusList;

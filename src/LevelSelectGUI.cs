@@ -867,7 +867,7 @@ public class LevelSelectGUI : MonoBehaviour {
 	/// Hiding destroys the icon and then rebuilds all icons, so the remaining ones close the gap
 	/// and move to lower slots.
 	/// </summary>
-	public void ShowBundleIcon(BundleEventData.BundleType type, bool isShow) {
+	public void ShowBundleIcon(BundleEventData.BundleType type, bool isShow=true) {
 		if(!bundleIconMap.ContainsKey(type)){
 			return;
 		}

@@ -172,7 +172,7 @@ public class StandardEventWrapper
     /// An empty levelID selects the overload without a level. A null levelID takes the other
     /// branch.
     /// </summary>
-    public void SendInvite(int friendInviteCount, string levelID)
+    public void SendInvite(int friendInviteCount, string levelID="")
     {
         if (levelID == string.Empty)
         {

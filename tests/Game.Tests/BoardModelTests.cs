@@ -155,12 +155,17 @@ public class BoardModelTests
         Dictionary<string, KeyValuePair<string, string>> bySymbol = symbols();
         foreach (KeyValuePair<string, string> entry in bySymbol.Values.Where(e => e.Key == "Cube" && e.Value != "RandomCube"))
             Assert.True(Enum.IsDefined(typeof(CubeType), entry.Value), entry.Value);
-        for (int level = 1; level <= 5; level++)
+        string[] boards = Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources", "Boards"), "*.txt");
+        Assert.Equal(10, boards.Length);
+        foreach (string path in boards)
         {
-            BoardFile file = BoardFile.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Boards", "1-" + level + ".txt")));
+            BoardFile file = BoardFile.Parse(File.ReadAllText(path));
             Assert.NotEmpty(file.CubeChances);
             foreach (string cell in file.Cells.SelectMany(r => r))
+            {
                 Assert.Single(cell.Split(','), p => bySymbol.ContainsKey(p) && bySymbol[p].Key == "BoardTile");
+                names(cell, bySymbol); // throws on a part no entry names
+            }
         }
     }
 

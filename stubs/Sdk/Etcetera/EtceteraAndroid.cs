@@ -33,4 +33,10 @@ public class EtceteraAndroid
 		Debug.Log("Etcetera: notification " + notification.Id + " in " + secondsFromNow + " s: " + title + " - " + subtitle);
 		return notification.Id;
 	}
+
+	public static void cancelAllNotifications()
+	{
+		ScheduledNotifications.Clear();
+		Debug.Log("Etcetera: notifications cancelled");
+	}
 }

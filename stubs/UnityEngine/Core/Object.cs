@@ -90,6 +90,12 @@ namespace UnityEngine
 			Engine.QueueDestroy(obj, t);
 		}
 
+		// Unity's older name for Destroy
+		public static void DestroyObject(Object obj)
+		{
+			Destroy(obj, 0f);
+		}
+
 		public static void DestroyImmediate(Object obj)
 		{
 			DestroyImmediate(obj, false);
