@@ -17,7 +17,7 @@ public class FileManager
 
 	/// <summary>
 	/// A file shipped with the app: from Resources (named without its extension), else from
-	/// StreamingAssets. Null when there is none.
+	/// StreamingAssets. Empty when there is none (Localization falls back to its defaults on that).
 	/// </summary>
 	public static string LoadAppFile(string fileName)
 	{
@@ -34,7 +34,7 @@ public class FileManager
 		}
 
 		Debug.LogWarning("[FileManager] App file not found: " + fileName);
-		return null;
+		return string.Empty;
 	}
 
 	/// <summary>
