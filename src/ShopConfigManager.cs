@@ -73,6 +73,7 @@ public class ShopConfigManager
         serverConfigManager.Init();
         if (LoadedData == null)
             LoadedData = serverConfigManager.DefaultConfig;
+        GoldStoreManager.Instance.OnVerifySuccess.AddListener(CountPurchase);
     }
 
     public void Destroy()
@@ -118,6 +119,28 @@ public class ShopConfigManager
             return 0.99;
         else
             return marketItem.Price;
+    }
+
+    /// <summary>
+    /// The offer's clock starts the first time it is asked for, when the offer is first listed,
+    /// and is kept on the device. TimeLimit is in hours, like the other limits of this config.
+    /// </summary>
+    public int GetSecondsUntilOfferExpired(string productId)
+    {
+        PersistentStorage.SetStringIfNotExist("OfferStart:" + productId, DateTime.UtcNow.Ticks.ToString());
+        DateTime start = new DateTime(long.Parse(PersistentStorage.GetString("OfferStart:" + productId)), DateTimeKind.Utc);
+        TimeSpan left = start.AddHours(ShopConfig.OfferItems.Find(x => x.ProductId == productId).TimeLimit).Subtract(DateTime.UtcNow);
+        return Math.Max(0, (int)left.TotalSeconds);
+    }
+
+    public int GetRemainingPurchaseLimit(string productId)
+    {
+        return Math.Max(0, ShopConfig.OfferItems.Find(x => x.ProductId == productId).PurchaseLimit - PersistentStorage.GetInt("OfferPurchases:" + productId));
+    }
+
+    private void CountPurchase(string productId)
+    {
+        PersistentStorage.SetInt("OfferPurchases:" + productId, PersistentStorage.GetInt("OfferPurchases:" + productId) + 1);
     }
 
     /// <summary>

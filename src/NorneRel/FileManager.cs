@@ -38,13 +38,13 @@ public class FileManager
 	}
 
 	/// <summary>
-	/// A user file's text as stored (still ciphered if it was saved so), or null when there is none.
+	/// A user file's text as stored (still ciphered if it was saved so), or empty when there is none.
 	/// </summary>
 	public static string LoadUserFile(string fileName)
 	{
 		WaitForWrites();
 		string path = UserPath(fileName);
-		return File.Exists(path) ? File.ReadAllText(path) : null;
+		return File.Exists(path) ? File.ReadAllText(path) : string.Empty;
 	}
 
 	/// <summary>
