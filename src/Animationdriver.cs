@@ -177,6 +177,13 @@ public class AnimationDriver {
 		SetupScalingSprite(fx, targetScale, time, new MathUtils.EaseEquation(MathUtils.EaseInExpo));
 	}
 	
+	// z eases as y when no z ease is given
+	public static void SetupMovingAndScalingSpriteEaseXYZ(Transition fx, Vector3 targetGlobalPosition, Vector3 targetScale, float time, 
+	                                                      MathUtils.EaseEquation easeX, MathUtils.EaseEquation easeY)
+	{
+		SetupMovingAndScalingSpriteEaseXYZ(fx, targetGlobalPosition, targetScale, time, easeX, easeY, easeY);
+	}
+	
 	public static void SetupMovingSpriteInGlobalPositionEaseXYZ(Transition fx, Vector3 target, float time, 
 	                                                            MathUtils.EaseEquation easeX, MathUtils.EaseEquation easeY, MathUtils.EaseEquation easeZ)
 	{

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Soomla.Store;
-using ELTEZA;
 
 /// <summary>
 /// First gold offer popup. Both buttons only consume the input, and the close button does not

@@ -36,6 +36,7 @@ public class CubeManager : MonoBehaviour
 	public Dictionary<CubeType, CubeConfig> cubeConfigList { get; private set; }
 
 	private const string CUBE_POOL = "CubePool";
+	private const string CUBE_LAYER = "3_Cubes";
 
 	private int timeBombCountDown;
 	private List<GenericCube> uncountedTimeBombs = new List<GenericCube>();
@@ -307,7 +308,9 @@ public class CubeManager : MonoBehaviour
 			{
 				cubePool = PoolManager.Pools.Create(CUBE_POOL);
 			}
-			cubePool.transform.parent = transform;
+			// Cubes sit in the board's cube layer, which the board places and scales.
+			UnityEngine.GameObject cubeLayer = UnityEngine.GameObject.Find(CUBE_LAYER);
+			cubePool.transform.parent = cubeLayer != null ? cubeLayer.transform : transform;
 			cubePool.transform.localPosition = Vector3.zero;
 			cubePool.transform.localScale = Vector3.one;
 		}

@@ -1,7 +1,6 @@
 using GameScenes.Data.Board;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine.SocialPlatforms.Impl;
 
 /// <summary>
 /// Chooses which goal to highlight, favouring the most remaining target and rotating through types

@@ -569,7 +569,7 @@ public class SFXManager : MonoBehaviour
 		
 	}
 	
-	public void PlayTotalCombinationFX( int totalCombo, float x, float y , float scale = 1 )
+	public void PlayTotalCombinationFX( int totalCombo, float x = 0, float y = 0, float scale = 1 )
 	{	
 		
 

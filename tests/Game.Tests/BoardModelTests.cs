@@ -3,9 +3,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml;
+using GameScenes.Data.Board;
 using GameScenes.Data.Board.Interface;
 using GameScenes.Data.GameObject.Cubes;
+using GameScenes.Data.GameObject.Portal;
 using GameScenes.Utils.Board;
+using GameScenes.Utils.GameObject;
+using UnityEngine;
 using Xunit;
 
 // Rules of the board model: runs, falls, refills, slides, the flow, and the shipped board files.
@@ -167,18 +171,33 @@ public class BoardModelTests
                 names(cell, bySymbol); // throws on a part no entry names
             }
         }
+        // Rows of different lengths.
+        Assert.Throws<FormatException>(() => BoardFile.Parse("CubeChance Ruby:1\nBoard\nN N\nN\n"));
     }
 
     [Fact]
-    public void ABoardFileNamesTheTilesCubesAndWallsOfItsCells()
+    public void ABoardFileIsLoadedIntoTheTilesCubesAndWallsItNames()
     {
-        Dictionary<string, KeyValuePair<string, string>> bySymbol = symbols();
-        BoardFile file = BoardFile.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Boards", "1-4.txt")));
-        Assert.Equal(7, file.Cells.Count);
-        Assert.All(file.Cells, r => Assert.Equal(7, r.Count));
-        Assert.Equal(new[] { "NormalBoardTile", "RandomCube", "WallDown1" }, names(file.Cells[3][1], bySymbol));
-        Assert.Equal(new[] { "NormalBoardTile", "StandardBlocker0" }, names(file.Cells[5][1], bySymbol));
-        Assert.Equal(new[] { "NormalBoardTile", "PortalIn" }, names("N,PI-2", bySymbol));
-        Assert.Throws<FormatException>(() => BoardFile.Parse("CubeChance Ruby:1\nBoard\nN N\nN\n"));
+        Engine.Reset(Path.Combine(Path.GetTempPath(), "board-model-tests"), false);
+        new GameObject("Cubes").AddComponent<CubeManager>();
+        WallManager.Init();
+        PortalManager.InitPortalManager();
+
+        // 1-9: random cubes of its four colours, blocked cells, a portal pair and walls.
+        BoardData board = BoardDataFilesUtil.LoadBoardDataFromFile("1-9");
+        Assert.Equal(7, board.TileList.Count);
+        Assert.All(board.TileList, r => Assert.Equal(7, r.Count));
+        GenericBoardTileData portalIn = board.TileList[2][1];
+        Assert.IsType<NormalBoardTile>(portalIn);
+        Assert.InRange(portalIn.GetCubeData(TileLayer.Mid).Type, CubeType.Ruby, CubeType.Topaz);
+        Assert.IsType<PortalIn>(portalIn.PortalData);
+        Assert.Equal(new Vector2(1, 4), PortalManager.GetPortalOutPosition(1));
+        Assert.IsType<EmptyBlockBoardTile>(board.TileList[3][1]);
+        Assert.NotNull(WallManager.GetWallAtDirection(new Vector2(3, 4), WallManager.DirectionFromBoardPosition.Buttom));
+        Assert.Null(WallManager.GetWallAtDirection(new Vector2(3, 3), WallManager.DirectionFromBoardPosition.Buttom));
+
+        // The boss level's board holds the cubes the boss stands on.
+        board = BoardDataFilesUtil.LoadBoardDataFromFile("1-10");
+        Assert.Equal(2, board.TileList.SelectMany(r => r).Count(t => t.GetCubeData(TileLayer.Mid) != null && CubeManager.IsBossCube(t.GetCubeData(TileLayer.Mid).Type)));
     }
 }

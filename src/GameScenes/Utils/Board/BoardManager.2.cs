@@ -810,7 +810,7 @@ namespace GameScenes.Utils.Board
 		void SpawnGhostsFx(GenericCube startCube, GenericCube endCube)
 		{
 			// The ghost effect is scaled by the app scale on x and y only, with z left at 1.
-			Transform ghosFx = (Transform)GameObject.Instantiate(SFXManager.inst.GhostFxPrefab);
+			Transform ghosFx = (Transform)UnityEngine.GameObject.Instantiate(SFXManager.inst.GhostFxPrefab);
 			ghosFx.localScale = new Vector3(Main.APP_SCALE, 
 				Main.APP_SCALE, 1);
 

@@ -1,10 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using GameScenesGui;
-using GameScenes.Utils.AudioUtils;
 using GameScenes.Utils.Board.MoveRangeCalculation;
-using GameScenes.Utils.ResourceUtils;
 using GameScenes.Utils.TileBombCalculation;
 using PathologicalGames;
 
@@ -257,7 +254,7 @@ namespace GameScenes.Utils.Board
             return trimMoveRange;
         }
 
-        public void SwapDragTile(Data.Board.GenericBoardTileData currentTile, Data.Board.GenericBoardTileData newBoardTile, bool isAddNewTile)
+        public void SwapDragTile(Data.Board.GenericBoardTileData currentTile, Data.Board.GenericBoardTileData newBoardTile, bool isAddNewTile = true)
         {
             // Cleared so a pickup never treats an earlier release tile as bomb origin.
             _lastHoldTileData = null;
@@ -520,7 +517,7 @@ namespace GameScenes.Utils.Board
             }
         }
 
-        public bool CheckIsCubeCombineInBoardExist(bool isIgnoreResult)
+        public bool CheckIsCubeCombineInBoardExist(bool isIgnoreResult = true)
         {
             List<CombineCubeData> combineList = new List<CombineCubeData>();
             bool isHasCombineCube = false;

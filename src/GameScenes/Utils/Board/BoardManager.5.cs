@@ -3,11 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GameScenes.Data.Board;
-using GameScenes.Entities.Scene;
-using GameScenes.Entities.GUI;
 using PathologicalGames;
 using GameScenes.Data.GameObject.Cubes;
-using GameScenes.Entities;
 using GameScenes.Data.Board.Interface;
 namespace GameScenes.Utils.Board {
 	public partial class BoardManager : MonoBehaviour

@@ -2,18 +2,14 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using FruitSugarJsonData;
 using GameScenes.Data;
 using GameScenes.Data.Board;
-using FruitCakeDatabase;
 using GameScenes;
 using GameScenes.Data.Board.Interface;
 using GameScenes.Data.GameObject;
 using GameScenes.Data.GameObject.Cubes;
-using GameScenes.Utils.Path;
 using PathologicalGames;
 using UnityEngine;
-using AssemblyCSharp;
 using Random = UnityEngine.Random;
 
 
@@ -208,14 +204,14 @@ namespace GameScenes.Utils.Board
                 if (_destroyTileList.Contains(tile))
                     return true;
 
-                int cubeType = (int)tile.GetCubeData(TileLayer.TileBomb).Type;
+                int bombCubeType = (int)tile.GetCubeData(TileLayer.TileBomb).Type;
 
                 // A tile bomb under a Top-layer cube is not triggered; the cover has to go first.
                 if (tile.GetCubeData(TileLayer.Top) != null)
                 {
                     return true;
                 }
-                if (cubeType > (int)CubeType.Corn)
+                if (bombCubeType > (int)CubeType.Corn)
                 {
                     if (isTileHasScenObject)
                     {
@@ -226,10 +222,10 @@ namespace GameScenes.Utils.Board
                         playBombEffect(currentSequence.OriginateTile, layer, newTileSequence);
                     }
                 }
-                else if (cubeType <= (int)CubeType.Corn)
+                else if (bombCubeType <= (int)CubeType.Corn)
                 {
                     Transform effectTransform = tile.TileSceneObject.transform;
-                    SFXManager.inst.PlayFruitFX(cubeType, effectTransform.position.x, effectTransform.position.y);
+                    SFXManager.inst.PlayFruitFX(bombCubeType, effectTransform.position.x, effectTransform.position.y);
                 }
 
                 // Without a Mid cube, setting off a tile bomb scores nothing.
@@ -782,7 +778,7 @@ namespace GameScenes.Utils.Board
 
         private void DrawConnectionLine()
         {
-            Transform m_LinePath = GameObject.Find("05_LinePath").transform;
+            Transform m_LinePath = UnityEngine.GameObject.Find("05_LinePath").transform;
             if (pathPool == null)
             {
                 pathPool = PoolManager.Pools["LinePath"];

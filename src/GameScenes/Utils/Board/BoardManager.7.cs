@@ -10,9 +10,7 @@ using GameScenes.Data;
 using GameScenes.Data.Board;
 using GameScenes.Data.GameObject.Cubes;
 using GameScenes.Data.GameObject.Portal;
-using GameScenes.Utils.GUI;
 using GameScenes.Utils.GameObject;
-using GameScenes.Utils.Cursor;
 
 namespace GameScenes.Utils.Board
 {

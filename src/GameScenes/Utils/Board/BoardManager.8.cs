@@ -1077,7 +1077,7 @@ namespace GameScenes.Utils.Board
 		    // Standard blockers and StandardBlocker0 get no collect effect.
 		    if (!CubeManager.IsStandardBlocker(moveCube.Type) && moveCube.Type != CubeType.StandardBlocker0)
 			{
-				Transform cubeTransform = ((MonoBehaviour) currentTile.TileSceneObject).transform;
+				Transform cubeTransform = ((Component) currentTile.TileSceneObject).transform;
 				SFXManager.inst.PlayCollectFX((int) cubeType, cubeTransform.position.x, cubeTransform.position.y);
 			}
 		}

@@ -300,7 +300,7 @@ namespace GameScenes.Utils.Board
         /// Plays the combo reminder on idle normal cubes of each pending combination. Combinations
         /// already inside a bomb pattern are skipped. With isShow false nothing is triggered.
         /// </summary>
-        private void ShowCombinationIndicator(bool isShow)
+        private void ShowCombinationIndicator(bool isShow = true)
         {
             if (_combineListForDestroy == null || _bombPatternList == null)
                 return;

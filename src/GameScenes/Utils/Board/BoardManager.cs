@@ -2,16 +2,13 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
-using GameScenes.Utils.FirebaseWrapper;
 using GameScenes.Utils.GameObject;
-using GameScenes.Utils.PlayerProfiles;
 using PathologicalGames;
 using Debug = UnityEngine.Debug;
 using GameScenes.Data.Board;
 using GameScenes.Data.Board.Interface;
 using GameScenes.Data.GameObject;
 using GameScenes.Data.GameObject.Cubes;
-using GameScenes.Data.GameObject.Interface;
 
 namespace GameScenes.Utils.Board
 {

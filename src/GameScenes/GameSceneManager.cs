@@ -152,6 +152,8 @@ namespace GameScenes
             // for a frame.
             settledFrames = isBoardSettled ? settledFrames + 1 : 0;
             updateBossConstraint();
+            if (CurrentLevelData.constraint == TALRORALevelData.CONSTRAINT.Move)
+                GUIManager.inst.CheckBlinkingBarByMove(Mathf.CeilToInt(boardManager.GameConstraint));
 
             if (phase == Phase.Playing)
             {
@@ -238,8 +240,9 @@ namespace GameScenes
             yield return null;
 
             UserProgressController progress = UserProgressHandler.GetInstance().Controller;
-            CurrentHiScore = progress.GetLevelHighScore(CurrentLevelData.id);
-            progress.IncreaseLevelPlayCount(CurrentLevelData.id);
+            CurrentHiScore = progress == null ? 0 : progress.GetLevelHighScore(CurrentLevelData.id);
+            if (progress != null)
+                progress.IncreaseLevelPlayCount(CurrentLevelData.id);
 
             // Taken before the board loads: loading resets the boosters' choice.
             List<CubeType> bombs = startBoosterBombs(BoosterManager.inst.GetStartGameBooster());
@@ -255,6 +258,9 @@ namespace GameScenes
             for (int i = 0; i < CurrentLevelData.targetType.Count; i++)
                 boardManager.GameTarget.Add(0);
             boardManager.LoadBoardData(CurrentLevelData.boardName);
+            // Loading resets the HUD's goal counters, so they are shown after it.
+            GUIManager.inst.SetupDisplayTargetPanelNumber();
+            GUIManager.inst.DisplayMoveCountInGuage1();
 
             TutorialManager.inst.StartTutorial("Level" + CurrentLevelData.id + "GamePlay");
             SetShowGUI(true);
@@ -318,8 +324,8 @@ namespace GameScenes
         {
             phase = Phase.Ended;
             UserProgressController progress = UserProgressHandler.GetInstance().Controller;
-            bool isNewLevelUnlocked = progress.SetLevelCleared(CurrentLevelData.id, Score);
-            if (isNewLevelUnlocked && UserItemHandler.GetInstance() != null && UserItemHandler.GetInstance().Controller != null)
+            bool isNewLevelUnlocked = progress != null && progress.SetLevelCleared(CurrentLevelData.id, Score);
+            if (isNewLevelUnlocked && UserItemHandler.GetInstance().Controller != null)
                 UserItemHandler.GetInstance().Controller.IsJustPassLevel = true;
             Debug.Log("GameSceneManager: level " + CurrentLevelData.id + " won with " + Score);
             PopupInSceneManager.inst.SpawnPopup("LevelCompletePopup", WIN);
@@ -339,12 +345,13 @@ namespace GameScenes
             if (CurrentLevelData.constraint == TALRORALevelData.CONSTRAINT.TimeAttack)
             {
                 boardManager.GameConstraint += MORE_TIME;
+                StartCoroutine(GUIManager.inst.PlayBonusGameConstraint((int)MORE_TIME));
             }
             else
             {
                 boardManager.GameConstraint += MORE_MOVES;
-                if (GUIManager.inst != null)
-                    GUIManager.inst.ShowPlusFiveMoveAnimation();
+                GUIManager.inst.ShowPlusFiveMoveAnimation();
+                StartCoroutine(GUIManager.inst.PlayBonusGameConstraint(MORE_MOVES));
             }
             if (boardManager.IsTimeBombExploding())
                 boardManager.AddTimeBombValues(MORE_TIME_BOMB_MOVES);
