@@ -73,6 +73,7 @@ public class UiFrameworkTests
 		Engine.Step();
 		Assert.Equal(PopupType.ShopConfirmPopup, PopupInSceneManager.inst.GetLatestPopupName());
 		popup.buttonClose.transform.localPosition = new Vector3(500f, 0f, 0f);
+		popup.buttonOk.transform.localPosition = new Vector3(-500f, 0f, 0f);
 
 		Ray ok = RayAt(popup.buttonOk);
 		Assert.True(PopupInSceneManager.inst.ProcessInput(true, true, false, ok));
