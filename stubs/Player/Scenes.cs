@@ -36,7 +36,12 @@ namespace Player
 		static void BuildMain()
 		{
 			SceneCamera();
-			Root("Main", "Main", "Localization", "SceneManager", "PopupInSceneManager", "GoldStoreManager", "VideoAdsController", "TALRORAChartBoostController", "HUDFPS");
+			GameObject main = Root("Main", "Main", "Localization", "SceneManager", "PopupInSceneManager", "GoldStoreManager", "VideoAdsController", "TALRORAChartBoostController", "HUDFPS");
+			// Localization falls back to its first font and multiplier
+			Font font = new Font();
+			font.name = "Default";
+			Set(main, "Localization", "fontList", new Font[] { font });
+			Set(main, "Localization", "fontSizeMultipliers", new float[] { 1f });
 			GameObject audio = Root("AudioManager", "AudioManager");
 			BlankSounds(audio);
 			Root("SFXManager", "SFXManager");
@@ -110,6 +115,20 @@ namespace Player
 					go.AddComponent(type);
 			}
 			return go;
+		}
+
+		// A serialized field of a component the scene holds, as the scene file sets it.
+		static void Set(GameObject go, string typeName, string field, object value)
+		{
+			Type type = GameType(typeName);
+			Component c = type == null ? null : go.GetComponent(type);
+			if (c == null)
+				return;
+			FieldInfo f = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			if (f == null)
+				Console.WriteLine("[Player] " + typeName + " has no field " + field);
+			else
+				f.SetValue(c, value);
 		}
 
 		// A scene's references between its own components, as the scene file holds them.

@@ -1,8 +1,5 @@
 using System;
-using System.IO;
-using System.Net;
 using System.Net.Sockets;
-using System.Threading;
 using NorneRel;
 using NorneRel.Data;
 using NorneRel.Utilities.Mono;
@@ -11,7 +8,7 @@ using UnityEngine;
 using Xunit;
 
 // The data framework (DataCenter, SyncController, DataStorage) against the file store and the server stand-in.
-public class DataFrameworkTests : IDisposable
+public class DataFrameworkTests : ServerTestBase
 {
 	public class Progress
 	{
@@ -72,31 +69,8 @@ public class DataFrameworkTests : IDisposable
 		}
 	}
 
-	string dataPath = Path.Combine(Path.GetTempPath(), "data-tests-" + Guid.NewGuid().ToString("N"));
-	GameServer server;
-
-	public DataFrameworkTests()
+	public DataFrameworkTests() : base(true)
 	{
-		Engine.Reset(dataPath, true);
-		// A free port, so that test runs side by side don't meet.
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		ServicesConfig.inst.Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		server = new GameServer(ServicesConfig.inst.Port);
-		server.Start();
-	}
-
-	public void Dispose()
-	{
-		server.Stop();
-		Directory.Delete(dataPath, true);
-	}
-
-	// BackendHandler times requests out by frame time, so frames must not outrun the network.
-	static void RunUntil(Func<bool> done)
-	{
-		Assert.True(Engine.StepUntil(() => { Thread.Sleep(2); return done(); }, 5000));
 	}
 
 	[Theory]

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
 using System.Net.Sockets;
-using System.Threading;
 using NorneRel;
 using NorneRel.Data;
 using NorneRel.Request;
@@ -13,37 +11,20 @@ using UnityEngine;
 using Xunit;
 
 // The SDK facade against the server stand-in: gold, purchases, and requests between players.
-public class FacadeTests : IDisposable
+public class FacadeTests : ServerTestBase
 {
-	string dataPath = Path.Combine(Path.GetTempPath(), "facade-tests-" + Guid.NewGuid().ToString("N"));
-	GameServer server;
-
-	public FacadeTests()
+	public FacadeTests() : base(false)
 	{
-		Engine.Reset(dataPath, false);
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		ServicesConfig.inst.Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		server = new GameServer(ServicesConfig.inst.Port);
-		server.Start();
 		bool? started = null;
 		PPLSDK.Init("game", "secret", "1.0", success => { started = success; }, null);
 		RunUntil(() => started.HasValue);
 		Assert.True(started.Value);
 	}
 
-	public void Dispose()
+	public override void Dispose()
 	{
 		SoomlaStore.TestPurchasesSucceed = false;
-		server.Stop();
-		Directory.Delete(dataPath, true);
-	}
-
-	// BackendHandler times requests out by frame time, so frames must not outrun the network.
-	static void RunUntil(Func<bool> done)
-	{
-		Assert.True(Engine.StepUntil(() => { Thread.Sleep(2); return done(); }, 5000));
+		base.Dispose();
 	}
 
 	static void SignIn(string id)

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Net;
 using System.Net.Sockets;
-using System.Threading;
 using NorneRel;
 using NorneRel.Analytics.Events.Api;
 using NorneRel.Analytics.Events.Impl;
@@ -19,7 +16,7 @@ using UnityEngine;
 using Xunit;
 
 // The framework's gold, purchase, artifact, asset bundle and analytics parts, against the server stand-in.
-public class FrameworkTests : IDisposable
+public class FrameworkTests : ServerTestBase
 {
 	class Store : IPurchaseManager
 	{
@@ -55,31 +52,8 @@ public class FrameworkTests : IDisposable
 		}
 	}
 
-	string dataPath = Path.Combine(Path.GetTempPath(), "framework-tests-" + Guid.NewGuid().ToString("N"));
-	GameServer server;
-
-	public FrameworkTests()
+	public FrameworkTests() : base(false)
 	{
-		Engine.Reset(dataPath, false);
-		// A free port, so that test runs side by side don't meet.
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		ServicesConfig.inst.Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		server = new GameServer(ServicesConfig.inst.Port);
-		server.Start();
-	}
-
-	public void Dispose()
-	{
-		server.Stop();
-		Directory.Delete(dataPath, true);
-	}
-
-	// BackendHandler times requests out by frame time, so frames must not outrun the network.
-	static void RunUntil(Func<bool> done)
-	{
-		Assert.True(Engine.StepUntil(() => { Thread.Sleep(2); return done(); }, 5000));
 	}
 
 	static BackendHandler Backend(string account)
