@@ -1,5 +1,4 @@
 using System;
-using System.Net.Sockets;
 using NorneRel;
 using NorneRel.Data;
 using NorneRel.Utilities.Mono;

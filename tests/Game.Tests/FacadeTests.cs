@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net.Sockets;
 using NorneRel;
 using NorneRel.Data;
 using NorneRel.Request;

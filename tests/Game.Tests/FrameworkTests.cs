@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Net.Sockets;
 using NorneRel;
 using NorneRel.Analytics.Events.Api;
 using NorneRel.Analytics.Events.Impl;
