@@ -47,9 +47,22 @@ public class ButtonBooster : Button2D
 		DisplayAnimationfromBoosterState();
 	}
 
+	// A tap selects the booster, or deselects it; the brief and the game hear of it through
+	// BoosterManager's callbacks.
+	protected override void OnClicked()
+	{
+		BoosterManager.inst.SetSelectedStartGameBooster(BoosterType);
+	}
+
+	// The tutorial's copy stands for this button: a tap on it selects the booster too.
 	public bool ProcessInputTutorialButton(bool pressed, bool hold, bool released, Ray ray)
 	{
-		return ButtonTutorial != null && ButtonTutorial.ProcessInput(pressed, hold, released, ray);
+		if (ButtonTutorial == null || !ButtonTutorial.ProcessInput(pressed, hold, released, ray))
+		{
+			return false;
+		}
+		OnClicked();
+		return true;
 	}
 
 	public void HideBoosterIcon()

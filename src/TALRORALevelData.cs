@@ -7,6 +7,9 @@ using System.Collections.Generic;
 /// </summary>
 public class TALRORALevelData : LevelData
 {
+	// CollectJelly and ClearJellies are other names of the jelly goal DestroyGel: the board keeps
+	// JellyCount under ClearJellies, the HUD and the goal list show it under CollectJelly, and the
+	// win is judged on it under DestroyGel.
 	public enum OBJECTIVE
 	{
 		DestroyCube,
@@ -15,9 +18,9 @@ public class TALRORALevelData : LevelData
 		DestroyGel,
 		DefeatBoss,
 		Drop4Puzzle,
-		CollectJelly,
 		ClearBoard,
-		ClearJellies
+		CollectJelly = DestroyGel,
+		ClearJellies = DestroyGel
 	}
 
 	public enum CONSTRAINT

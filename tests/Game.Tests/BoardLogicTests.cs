@@ -1,15 +1,18 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using GameScenes.Data.Board;
 using GameScenes.Data.Board.Interface;
 using GameScenes.Utils.Board;
 using GameScenes.Utils.Board.MoveRangeCalculation;
 using GameScenes.Utils.TileBombCalculation;
+using PathologicalGames;
 using UnityEngine;
 using Xunit;
 
-// Rules the board rests on: the bomb each pattern of runs makes, walls in a blast's and a drag's
-// way, paying for boosters, beating the boss.
+// Rules the board rests on: the bomb each pattern of runs makes, what a tile bomb reaches, walls in
+// a blast's and a drag's way, paying for boosters, beating the boss.
 public class BoardLogicTests
 {
     private static Dictionary<Vector2, GenericBoardTileData> grid = new Dictionary<Vector2, GenericBoardTileData>();
@@ -67,18 +70,73 @@ public class BoardLogicTests
         Assert.Equal(new List<CombineCubeData> { three }, rest);
     }
 
+    // Board 1-9 in a BoardManager as LoadBoardData sets it up, without the scene it also builds.
+    private static BoardManager boardManager(out BoardData board)
+    {
+        Engine.Reset(Path.Combine(Path.GetTempPath(), "board-logic-tests"), false);
+        new GameObject("Cubes").AddComponent<CubeManager>();
+        PoolManager.Pools.Create("BonusCubePool");
+        BoardManager manager = new GameObject("Board").AddComponent<BoardManager>();
+        WallManager.Init();
+        BoardData loaded = BoardDataFilesUtil.LoadBoardDataFromFile("1-9");
+        GameBoard<GenericBoardTileData> gameBoard = new GameBoard<GenericBoardTileData>();
+        gameBoard.CreateSquareBoard((uint)loaded.TileList[0].Count, (uint)loaded.TileList.Count);
+        gameBoard.SetTilesUserData((x, y) => loaded.TileList[(int)y][(int)x]);
+        typeof(BoardManager).GetField("boardData", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(manager, loaded);
+        typeof(BoardManager).GetField("gameBoard", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(manager, gameBoard);
+        board = loaded;
+        return manager;
+    }
+
+    // Sets off a bomb at (x, y) as a move does, with a run of three through its tile; the tiles it
+    // reaches, in order, and the walls it strikes.
+    private static void setOff(CubeType bomb, int x, int y, out List<Vector2> reached, out List<GenericWall> struck, params Vector2[] blockers)
+    {
+        BoardData board;
+        BoardManager manager = boardManager(out board);
+        foreach (Vector2 blocker in blockers)
+            CubeManager.inst.SpawnCubeInTile(CubeType.StandardBlocker1, board.TileList[(int)blocker.y][(int)blocker.x]);
+        CubeManager.inst.SpawnCubeInTile(bomb, board.TileList[y][x]);
+        for (int i = x - 1; i <= x + 1; i++)
+            board.TileList[y][i].GetCubeData(TileLayer.Mid).Type = CubeType.Emerald;
+        Assert.True(manager.CheckIsCubeCombineInBoardExist(true));
+        IBombSequence blast = manager.BombSequencePool[new Vector2(x, y)];
+        reached = blast.TileList.Where(t => t != null).Select(t => t.PositionInBoard).ToList();
+        struck = blast.WallList.Where(w => w != null).SelectMany(w => w).ToList();
+    }
+
     [Fact]
-    public void WallsInABlastsWay()
+    public void ATileBombReachesToABlockerAndStrikesTheWallsOnItsWay()
+    {
+        List<Vector2> reached;
+        List<GenericWall> struck;
+        // On 1-9 a wall lies over (2..4, 5). A column bomb from the bottom row goes on past the
+        // wall, striking it once, and stops at the first blocker, which it takes.
+        setOff(CubeType.VerticalTilebomb, 3, 6, out reached, out struck, new Vector2(3, 2));
+        Assert.Equal(new List<Vector2> { new Vector2(3, 5), new Vector2(3, 4), new Vector2(3, 3), new Vector2(3, 2) }, reached);
+        GenericWall wall = WallManager.GetWallAtDirection(new Vector2(3, 5), WallManager.DirectionFromBoardPosition.Top);
+        Assert.NotNull(wall);
+        Assert.Equal(new List<GenericWall> { wall }, struck);
+
+        // A surround bomb over the wall reaches all eight tiles round it, and strikes each wall
+        // that faces it, a diagonal neighbour's too.
+        setOff(CubeType.SurroundTileBomb, 3, 4, out reached, out struck);
+        Assert.Equal(8, reached.Count);
+        Assert.Contains(new Vector2(2, 5), reached);
+        List<GenericWall> walls = new List<GenericWall>();
+        for (int x = 2; x <= 4; x++)
+            walls.Add(WallManager.GetWallAtDirection(new Vector2(x, 5), WallManager.DirectionFromBoardPosition.Top));
+        Assert.Equal(walls, struck);
+    }
+
+    [Fact]
+    public void AWallIsOneEdgeOfTwoCellsAndIsBrokenOnce()
     {
         WallManager.Init();
         GenericWall wall = WallManager.SpawnWallInGrid(null, new Vector2(1, 1), WallManager.WallSide.Right, (int)CubeType.WallVertical1, 0, false);
         // The same edge seen from the next cell.
         Assert.Same(wall, WallManager.GetWallAtDirection(new Vector2(2, 1), WallManager.DirectionFromBoardPosition.Left));
         Assert.Same(wall, WallManager.GetWallInBetweenPosition(new Vector2(2, 1), new Vector2(1, 1)));
-        // A surround bomb at (2, 2) reaching (1, 1) meets the walls facing it.
-        GenericWall below = WallManager.SpawnWallInGrid(null, new Vector2(1, 1), WallManager.WallSide.Buttom, (int)CubeType.WallHorizontal1, 0, false);
-        Assert.Equal(new List<GenericWall> { wall, below }, new List<GenericWall>(WallManager.GetWallFromStartPositionTowardEndPosition(new Vector2(1, 1), new Vector2(2, 2))));
-        Assert.Equal(2, WallManager.CountSurroundWallsAtBoardPosition(new Vector2(1, 1)));
         // A wall is broken once, however many blasts reach it.
         Assert.True(WallManager.AddWallDataToDestroyList(wall, new Vector2(3, 1)));
         Assert.False(WallManager.AddWallDataToDestroyList(wall, new Vector2(0, 1)));
@@ -116,6 +174,27 @@ public class BoardLogicTests
         // A booster not yet unlocked is refused too.
         BoosterManager.inst.UseBooster(BoosterTypeDef.RemoveColorCube, delegate (bool result) { paid = result; }, Analytics.ScreenType.GameScreen);
         Assert.False(paid);
+    }
+
+    [Fact]
+    public void ATapOnABoosterButtonOrItsTutorialCopySelectsTheBoosterOrLetsItGo()
+    {
+        Engine.Reset(Path.Combine(Path.GetTempPath(), "board-logic-tests"), false);
+        BoosterManager.inst.Init();
+        List<string> heard = new List<string>();
+        BoosterManager.inst.SetupSelectedInGameBoosterCallBack(delegate (BoosterStatus s) { heard.Add(s.BoosterType + " " + s.CurrentState); }, delegate { heard.Add("none"); });
+        ButtonBooster button = Engine.Placeholder("Booster").AddComponent<ButtonBooster>();
+        button.BoosterType = BoosterTypeDef.FiveMoreMove;
+        button.gameObject.AddComponent<BoxCollider2D>();
+        button.ButtonTutorial.transform.localPosition = new Vector3(500f, 0f, 0f);
+        Engine.Step();
+        Ray ray = new Ray(new Vector3(0f, 0f, -1000f), new Vector3(0f, 0f, 1f));
+        button.ProcessInput(true, true, false, ray);
+        Assert.True(button.ProcessInput(false, false, true, ray));
+        ray = new Ray(new Vector3(500f, 0f, -1000f), new Vector3(0f, 0f, 1f));
+        button.ProcessInputTutorialButton(true, true, false, ray);
+        Assert.True(button.ProcessInputTutorialButton(false, false, true, ray));
+        Assert.Equal(new List<string> { "FiveMoreMove Selected", "none" }, heard);
     }
 
     [Fact]

@@ -54,7 +54,7 @@ public class ProgressTests : IDisposable
 		Assert.Contains(levels, l => l.constraint == TALRORALevelData.CONSTRAINT.Move);
 		foreach (TALRORALevelData l in levels)
 		{
-			Assert.NotNull(FileManager.LoadAppFile("Boards/" + l.boardName + ".txt"));
+			Assert.NotEmpty(FileManager.LoadAppFile("Boards/" + l.boardName + ".txt"));
 			Assert.Equal(3, l.scoreTarget.Count);
 			Assert.Equal(l.targetType.Count, l.targetNumber.Count);
 		}
