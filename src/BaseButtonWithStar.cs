@@ -22,6 +22,12 @@ public class BaseButtonWithStar : Button2D
 		}
 	}
 
+	// The map reads a node's id before it sets the node up.
+	void Awake()
+	{
+		NodeId = IdFromName(name);
+	}
+
 	public override void Initialize()
 	{
 		NodeId = IdFromName(name);

@@ -165,8 +165,8 @@ public class BoosterManager
 
 	public void SetupBoosterGuiUpdater(Action<List<BoosterStatus>> updater)
 	{
+		// Only kept: both callers bind their buttons after registering (BriefPopup has no list yet).
 		boosterGuiUpdater = updater;
-		updateGui();
 	}
 
 	public void SetupSelectedInGameBoosterCallBack(Action<BoosterStatus> selectedCallBack, Action deSelectedCallBack)

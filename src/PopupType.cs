@@ -49,7 +49,7 @@ public class PopupType
 
 	/// <summary>
 	/// The popup class for a name; a name with no class of its own (RateUsPopup, DebugPopup ...)
-	/// gets a plain BasePopup.
+	/// gets a MessagePopup.
 	/// </summary>
 	public static Type ClassOf(string popupName)
 	{
@@ -61,7 +61,7 @@ public class PopupType
 		Type type = typeof(PopupType).Assembly.GetType(className);
 		if (type == null || !typeof(BasePopup).IsAssignableFrom(type))
 		{
-			return typeof(BasePopup);
+			return typeof(MessagePopup);
 		}
 		return type;
 	}

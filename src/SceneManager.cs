@@ -41,6 +41,7 @@ public partial class SceneManager : MonoBehaviour
 
 	public static SceneManager inst;
 
+	[HideInInspector]
 	public GameObject currentScene;
 	public string currentSceneName = string.Empty;
 	public string previousSceneName = string.Empty;
@@ -105,11 +106,20 @@ public partial class SceneManager : MonoBehaviour
 			yield return new WaitForSeconds(FADE_TIME);
 		}
 		state = ScenceState.Loading;
+		if (sceneName == "LevelSelect")
+		{
+			sceneName = "LevelSelect" + mapOfLevel();
+		}
 		BaseScene leaving = Held<BaseScene>(currentScene);
 		if (leaving != null)
 		{
 			leaving.Destroy();
 		}
+		// Named before the load: the new scene's Start reads it (LevelSelect takes its world from it).
+		string leavingName = currentSceneName;
+		string leavingPrevious = previousSceneName;
+		previousSceneName = currentSceneName;
+		currentSceneName = sceneName;
 		if (isAsync)
 		{
 			AsyncOperation op = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(sceneName);
@@ -126,11 +136,11 @@ public partial class SceneManager : MonoBehaviour
 		yield return null;
 		if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != sceneName)
 		{
+			currentSceneName = leavingName;
+			previousSceneName = leavingPrevious;
 			state = ScenceState.Normal;
 			yield break;
 		}
-		previousSceneName = currentSceneName;
-		currentSceneName = sceneName;
 		currentScene = FindSceneRoot();
 		BaseScene entered = Held<BaseScene>(currentScene);
 		if (entered != null)
@@ -145,6 +155,14 @@ public partial class SceneManager : MonoBehaviour
 		}
 		state = ScenceState.Normal;
 		DeliverPending();
+	}
+
+	// The map asked for by plain "LevelSelect": the world of the level chosen, else of the last one unlocked.
+	private static int mapOfLevel()
+	{
+		LevelData selected = LevelDataManager.GetSelectedLevelData();
+		int world = selected == null ? 0 : LevelDataManager.GetWorldIdByLevelId(selected.id);
+		return world > 0 ? world : UserProgressHandler.GetInstance().Controller.GetLastUnlocedkWorldId();
 	}
 
 	/// <summary>

@@ -5,7 +5,8 @@ namespace GameScenes
 {
 	/// <summary>
 	/// The level's objectives in play: one slot per target ("Objective1" ... up to MAX_SLOTS),
-	/// each with its counter ("Text"), its check-mark animator ("Anim") and its picture ("Sprite").
+	/// each with its counter ("Text"), its check-mark animator ("Anim") and its picture ("Sprite",
+	/// named "Obj_" and the target, as the intro flyer names them); the slots left are hidden.
 	/// </summary>
 	public class ObjectiveDisplay : MonoBehaviour
 	{
@@ -20,6 +21,7 @@ namespace GameScenes
 			TextCounterList.Clear();
 			ObjAnimatorList.Clear();
 			ObjSpriteList.Clear();
+			List<string> targets = targetSprites((TALRORALevelData)LevelDataManager.GetSelectedLevelData());
 			for (int i = 1; i <= MAX_SLOTS; i++)
 			{
 				Transform slot = transform.FindChild("Objective" + i);
@@ -27,10 +29,40 @@ namespace GameScenes
 				{
 					break;
 				}
+				slot.gameObject.SetActive(i <= targets.Count);
+				if (i > targets.Count)
+				{
+					continue;
+				}
 				TextCounterList.Add(Part<TextCtrl>(slot, "Text"));
 				ObjAnimatorList.Add(Part<Animator>(slot, "Anim"));
-				ObjSpriteList.Add(Part<SwitchSprite>(slot, "Sprite"));
+				SwitchSprite sprite = Part<SwitchSprite>(slot, "Sprite");
+				if (sprite != null)
+				{
+					sprite.ChangeSprite(targets[i - 1]);
+				}
+				ObjSpriteList.Add(sprite);
 			}
+		}
+
+		// A score level has no target to show; a mud level shows the mud.
+		private static List<string> targetSprites(TALRORALevelData level)
+		{
+			List<string> names = new List<string>();
+			if (level == null || level.objective == TALRORALevelData.OBJECTIVE.ReachScore)
+			{
+				return names;
+			}
+			if (level.objective == TALRORALevelData.OBJECTIVE.DestroyGel)
+			{
+				names.Add("Obj_mud");
+				return names;
+			}
+			for (int i = 0; i < level.targetType.Count && i < MAX_SLOTS; i++)
+			{
+				names.Add("Obj_" + level.targetType[i]);
+			}
+			return names;
 		}
 
 		private static T Part<T>(Transform slot, string path) where T : Component

@@ -1,12 +1,13 @@
-// Stand-in for the game's Unity scenes: each scene's root objects and the game components it holds, found by name in the Game assembly.
+// Stand-in for the game's Unity scenes: each scene's root objects, the game components it holds and the content their code counts on.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using GameScenes.Utils.Board;
 using UnityEngine;
 
 namespace Player
 {
-	static class Scenes
+	public static class Scenes
 	{
 		public const string First = "Main";
 		// the worlds of the map, as WorldTransitionPopup counts them
@@ -20,8 +21,7 @@ namespace Player
 		{
 			Engine.RegisterScene(First, delegate { Build(First, BuildMain); });
 			Engine.RegisterScene("WelcomeScreen", delegate { Build("WelcomeScreen", BuildTitle); });
-			// the map of a world is "LevelSelect" + its number; plain "LevelSelect" is what the code asks the game's SceneManager for
-			Engine.RegisterScene("LevelSelect", delegate { Build("LevelSelect", BuildMap); });
+			// the map of a world is "LevelSelect" + its number (the game's SceneManager turns plain "LevelSelect" into one)
 			for (int i = 1; i <= Worlds; i++)
 			{
 				string name = "LevelSelect" + i;
@@ -33,46 +33,172 @@ namespace Player
 		}
 
 		// Main and what it reaches beside it; Main keeps its object across loads, AudioManager and SFXManager keep theirs.
+		// The title is here too: a returning player waits on its play button (its Start turns Main.SkipTitleScreen
+		// off), and it passes the popups their input.
 		static void BuildMain()
 		{
 			SceneCamera();
+			TitleButtons(Root("TitleScreen", "TitleScreen"));
 			GameObject main = Root("Main", "Main", "Localization", "SceneManager", "PopupInSceneManager", "GoldStoreManager", "VideoAdsController", "TALRORAChartBoostController", "HUDFPS");
 			// Localization falls back to its first font and multiplier
+			Localization localization = main.GetComponent<Localization>();
 			Font font = new Font();
 			font.name = "Default";
-			Set(main, "Localization", "fontList", new Font[] { font });
-			Set(main, "Localization", "fontSizeMultipliers", new float[] { 1f });
+			localization.fontList = new Font[] { font };
+			localization.fontSizeMultipliers = new float[] { 1f };
 			GameObject audio = Root("AudioManager", "AudioManager");
 			BlankSounds(audio);
-			Root("SFXManager", "SFXManager");
+			EffectPrefabs(Root("SFXManager", "SFXManager").GetComponent<SFXManager>());
+			PopupContent();
+		}
+
+		// Each kind of effect indexes its prefabs by its enum (GameFXTypes.cs); blocker breaks by the blocker's level.
+		static void EffectPrefabs(SFXManager sfx)
+		{
+			const int BlockerLevels = 4;
+			sfx.particleFxPrefabs = Prefabs("ParticleFx", Enum.GetValues(typeof(PARTICLE_FX_TYPE)).Length);
+			sfx.textFxPrefabs = Prefabs("TextFx", Enum.GetValues(typeof(TEXT_FX_TYPE)).Length);
+			sfx.webFxPrefabs = Prefabs("WebFx", 1);
+			sfx.sandFxPrefabs = Prefabs("SandFx", 1);
+			sfx.streakFxPrefabs = Prefabs("StreakFx", Enum.GetValues(typeof(STREAK_FX_TYPE)).Length);
+			sfx.bombBlastFxPrefab = Prefabs("BombBlastFx", 1);
+			sfx.blockerBreakPrefabs = Prefabs("BlockerBreakFx", BlockerLevels);
+			sfx.boosterFxPrefabs = Prefabs("BoosterFx", Enum.GetValues(typeof(BOOSTER_FX_TYPE)).Length);
+			sfx.bossFxPrefabs = Prefabs("BossFx", Enum.GetValues(typeof(BOSS_FX_TYPE)).Length);
+		}
+
+		// What popup prefabs hold that their code counts by: the brief popup pairs its booster buttons with the
+		// start-game boosters (three in BoosterManager) by child order.
+		static void PopupContent()
+		{
+			const int StartGameBoosters = 3;
+			GameObject brief = Resources.Load<GameObject>(PopupInSceneManager.PREFAB_FOLDER + "BriefPopup");
+			for (int i = 0; i < StartGameBoosters; i++)
+				brief.transform.Find("Boosters/ButtonBooster" + i).gameObject.AddComponent<ButtonBooster>();
 		}
 
 		static void BuildTitle()
 		{
 			SceneCamera();
-			Root("TitleScreen", "TitleScreen");
+			TitleButtons(Root("TitleScreen", "TitleScreen"));
 		}
 
+		// apart on the screen, so that a tap finds one
+		static void TitleButtons(GameObject title)
+		{
+			title.transform.Find("PlayButton").localPosition = new Vector3(Screen.width / 2f, Screen.height * 0.3f, 0f);
+			title.transform.Find("LoginButton").localPosition = new Vector3(Screen.width / 2f, Screen.height * 0.15f, 0f);
+			title.transform.Find("SettingsButton").localPosition = new Vector3(Screen.width * 0.1f, Screen.height * 0.1f, 0f);
+		}
+
+		// The map of one world: a frame the width of the screen, and a node per level and gate of its chapters
+		// ("Map/Chapter<c>/Level<id>", the name giving the node its id), from the bottom up.
 		static void BuildMap()
 		{
+			const float NodeSpacing = 160f;
 			SceneCamera("LevelSelect", "SceneBundleLoader");
-			Root("Map");
-			Root("LevelSelectGUI", "LevelSelectGUI");
+			GameObject map = Root("Map");
+			int world = MapWorld(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			int nodes = 0;
+			foreach (ChapterData chapter in LevelDataManager.adventureData)
+			{
+				if (chapter.WorldId != world)
+					continue;
+				List<int> ids = new List<int>();
+				if (chapter.GateId != 0)
+					ids.Add(chapter.GateId);
+				ids.AddRange(chapter.LevelIds);
+				if (chapter == LevelDataManager.adventureData[LevelDataManager.adventureData.Count - 1])
+					ids.Add(LevelDataManager.ComingSoonNodeId);
+				foreach (int id in ids)
+				{
+					Transform node = map.transform.Find("Chapter" + chapter.ChapterId + "/Level" + id);
+					node.gameObject.AddComponent<ButtonWithStar>();
+					nodes++;
+					node.localPosition = new Vector3(nodes % 2 == 0 ? 484f : 284f, NodeSpacing * nodes, 0f);
+				}
+			}
+			float height = NodeSpacing * (nodes + 1);
+			GameObject frame = map.transform.Find("MapFrame").gameObject;
+			frame.transform.localPosition = new Vector3(Screen.width / 2f, height / 2f, 0f);
+			MapFrame mapFrame = frame.AddComponent<MapFrame>();
+			mapFrame.Width = Screen.width;
+			mapFrame.MaxWidth = Screen.width;
+			mapFrame.Height = height;
+			mapFrame.MaxHeight = height;
+
+			GameObject gui = Root("LevelSelectGUI", "LevelSelectGUI");
+			gui.transform.Find("BtnShop").gameObject.AddComponent<Button2DMultiIdle>();
+			HeartSlots(gui.transform.Find("HeartBarUI/HeartGroup"));
+			HeartSlots(gui.transform.Find("HeartBarExtraUI/HeartGroup"));
 		}
 
-		// the board's layers are found by name (GameObject.Find), so they are made here
+		// "LevelSelect3" is world 3
+		static int MapWorld(string scene)
+		{
+			int world;
+			return int.TryParse(scene.Substring("LevelSelect".Length), out world) ? world : 1;
+		}
+
+		// A heart bar shows its hearts by child index, up to the extra-lives maximum.
+		static void HeartSlots(Transform group)
+		{
+			const int Slots = 8;
+			for (int i = 1; i <= Slots; i++)
+				group.Find("Heart" + i);
+		}
+
+		// The board's layers are found by name (GameObject.Find); its pools by their exact names; the HUD pairs
+		// its four booster buttons with the boosters by child order.
 		static void BuildGame()
 		{
 			SceneCamera("GameSceneManager");
+			// before the board, which takes a pool in its Awake
+			GameObject pools = Root("Pools");
+			foreach (string pool in new string[] { "TilePool", "CubePool", "BonusCubePool", "FingerPool", "ConsequencePool", "LinePath" })
+				Pool(pools.transform, pool);
 			GameObject elements = Root("GameScreenElements", "BoardManager", "CubeManager", "TutorialManager");
 			foreach (string layer in new string[] { "1_BoardTile", "3_Cubes", "4_Bombs", "05_LinePath", "6_Consequence", "7_FingerIndicator" })
 				elements.transform.Find(layer);
-			Root("GUIManager", "GUIManager");
+			// tiles: plain, objective, mask; portals: in, out
+			BoardManager board = elements.GetComponent<BoardManager>();
+			board.TilePrefab = Prefabs("Tile", 3, typeof(SpriteRenderer));
+			board.PortalPrefab = Prefabs("Portal", 2);
+			GameObject gui = Root("GUIManager", "GUIManager");
+			for (int i = 0; i < 4; i++)
+				gui.transform.Find("boosterGUI/Anim/ButtonBooster" + i).gameObject.AddComponent<ButtonBooster>();
 		}
 
+		// A pool registers under poolName when it wakes, which is after the scene is built.
+		static void Pool(Transform parent, string name)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.parent = parent;
+			go.AddComponent<PathologicalGames.SpawnPool>().poolName = name;
+		}
+
+		// Blank prefabs (assets outside the scene), with the components their users read off every clone.
+		static Transform[] Prefabs(string name, int count, params Type[] components)
+		{
+			Transform[] prefabs = new Transform[count];
+			for (int i = 0; i < count; i++)
+			{
+				prefabs[i] = Resources.Load<Transform>("ScenePrefabs/" + name + i);
+				foreach (Type type in components)
+					prefabs[i].gameObject.AddComponent(type);
+			}
+			return prefabs;
+		}
+
+		// The loading screen's mini-game: cubes of the plain colours fall from the top of the screen to its bottom.
 		static void BuildLoader()
 		{
-			SceneCamera("InGameLoaderScreen", "LoaderGameManager");
+			GameObject pools = Root("Pools");
+			Pool(pools.transform, "CubePool");
+			GameObject cam = SceneCamera("InGameLoaderScreen", "LoaderGameManager");
+			cam.GetComponent<LoaderGameManager>().CubePrefab = Prefabs("LoaderCube", (int)CubeType.StandardCube6);
+			cam.transform.Find("StartPoint").localPosition = new Vector3(0f, Screen.height, 0f);
+			cam.transform.Find("FinishPoint").localPosition = Vector3.zero;
 			Root("LoaderBar", "LoaderBarBhv");
 		}
 
@@ -86,6 +212,7 @@ namespace Player
 		{
 			missing.Clear();
 			built.Clear();
+			Console.WriteLine("[Player] scene " + scene);
 			build();
 			Wire();
 			if (missing.Count > 0)
@@ -117,20 +244,6 @@ namespace Player
 			return go;
 		}
 
-		// A serialized field of a component the scene holds, as the scene file sets it.
-		static void Set(GameObject go, string typeName, string field, object value)
-		{
-			Type type = GameType(typeName);
-			Component c = type == null ? null : go.GetComponent(type);
-			if (c == null)
-				return;
-			FieldInfo f = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-			if (f == null)
-				Console.WriteLine("[Player] " + typeName + " has no field " + field);
-			else
-				f.SetValue(c, value);
-		}
-
 		// A scene's references between its own components, as the scene file holds them.
 		static void Wire()
 		{
@@ -147,12 +260,26 @@ namespace Player
 							continue;
 						if (!typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType == typeof(Transform) || (object)f.GetValue(c) != null)
 							continue;
-						Component match = all.Find(delegate(Component other) { return other != c && f.FieldType.IsInstanceOfType(other); });
-						if (match != null)
-							f.SetValue(c, match);
+						// a child named after the field is the scene's own content for it
+						if (HasChild(c.transform, f.Name))
+							continue;
+						List<Component> matches = all.FindAll(delegate(Component other) { return other != c && f.FieldType.IsInstanceOfType(other); });
+						if (matches.Count == 1)
+							f.SetValue(c, matches[0]);
 					}
 				}
 			}
+		}
+
+		// Transform.Find would grow the child on a placeholder.
+		static bool HasChild(Transform parent, string name)
+		{
+			for (int i = 0; i < parent.childCount; i++)
+			{
+				if (parent.GetChild(i).name == name)
+					return true;
+			}
+			return false;
 		}
 
 		// AudioManager indexes its music by BGM and its effects by their enums: a blank clip for each value.
