@@ -31,10 +31,27 @@ public class FyberAdsManager
 	/// </summary>
 	public void PlayRewardVideo(string placementId, Action<bool> rewardCallback)
 	{
-		Debug.Log("Fyber: rewarded video " + (placementId == null ? "default" : placementId) + " watched to the end");
-		if (rewardCallback != null)
+		// The video comes back on a later frame, as the SDK's does: the caller logs its start first.
+		GameObject video = new GameObject("FyberVideo");
+		video.AddComponent<Video>().Play(placementId == null ? "default" : placementId, rewardCallback);
+	}
+
+	private class Video : MonoBehaviour
+	{
+		public void Play(string placement, Action<bool> rewardCallback)
 		{
-			rewardCallback(true);
+			StartCoroutine(watch(placement, rewardCallback));
+		}
+
+		private System.Collections.IEnumerator watch(string placement, Action<bool> rewardCallback)
+		{
+			yield return null;
+			Debug.Log("Fyber: rewarded video " + placement + " watched to the end");
+			Destroy(gameObject);
+			if (rewardCallback != null)
+			{
+				rewardCallback(true);
+			}
 		}
 	}
 }

@@ -8,6 +8,9 @@ public class StarGauge : MonoBehaviour
 {
 	private int[] targets = new int[0];
 	private int lit;
+	// on the win popup: the popup and the stars it has heard of
+	private SummaryWinPopup winPopup;
+	private int announced;
 
 	public float Percent { get; private set; }
 
@@ -58,7 +61,25 @@ public class StarGauge : MonoBehaviour
 	public int WinPopupSetStar(int score)
 	{
 		SetPercent(score);
+		winPopup = PopupInSceneManager.inst.GetPopupByType(PopupType.WinPopup) as SummaryWinPopup;
+		announced = 0;
 		return lit;
+	}
+
+	// On the win popup the lit stars fill one a frame, each telling the popup as its animation
+	// does; the third first asks for the three-star reward.
+	private void Update()
+	{
+		if (winPopup == null || announced >= lit)
+		{
+			return;
+		}
+		announced++;
+		if (announced == 3)
+		{
+			winPopup.CheckCanGetGoldReward();
+		}
+		winPopup.checkReadyToShowButtonOnFirstAndSecondStar(announced);
 	}
 
 	public bool IsGet3Star(int score)

@@ -143,6 +143,9 @@ namespace GameScenes
 
             // The popups take touches whatever the level's state.
             ProcessInput();
+            // Refusing more opens the fail summary (the offer's close message comes on a buy too).
+            if (phase == Phase.OfferMore && PopupInSceneManager.inst.GetPopupByType(PopupType.FailPopup) != null)
+                loseLevel();
             if (isPaused || phase == Phase.OfferMore || phase == Phase.Ended)
                 return;
 
@@ -199,8 +202,7 @@ namespace GameScenes
 
         /// <summary>
         /// From the board: NoMove (the board reshuffled itself); from the HUD: the no-move notice
-        /// has played; from the popups: Resume, which after running out means more was bought,
-        /// and a closed offer of more, which ends the level.
+        /// has played; from the popups: Resume, which after running out means more was bought.
         /// </summary>
         public override bool MessageReciever(MessageData data)
         {
@@ -214,10 +216,6 @@ namespace GameScenes
                 if (phase == Phase.OfferMore)
                     addMoreConstraint();
                 Resume();
-            }
-            else if (data.From == (int)SceneType.OPTION_GAMESCREEN && data.EventType == 0 && phase == Phase.OfferMore)
-            {
-                loseLevel();
             }
             else if (data.EventType == SceneEvent.HidenGUI)
             {
@@ -272,7 +270,7 @@ namespace GameScenes
         // Waiting for the player, or, with the objective met, resolving the board until ended.
         private bool isBoardWaiting()
         {
-            Match3Flow.GameState state = boardManager.GetCurrentGameState();
+            Match3Flow.GameState state = Match3Flow.StateOf((int)boardManager.GetCurrentGameState());
             return state == Match3Flow.GameState.WaitForUserInput
                 || (state == Match3Flow.GameState.ResolveCombination && boardManager.ObjectiveCleared());
         }

@@ -193,7 +193,7 @@ namespace Player
 			}
 		}
 
-		static void Drag(Vector2 from, Vector2 to, int frames)
+		public static void Drag(Vector2 from, Vector2 to, int frames)
 		{
 			SetTouch(from, TouchPhase.Began);
 			Frames(1);

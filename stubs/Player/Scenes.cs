@@ -19,6 +19,8 @@ namespace Player
 
 		public static void Register()
 		{
+			// a Transition with no owner moves its own object (cubes as they swap and fall, counters as they count)
+			Engine.LeaveEmpty(typeof(Transition), "owner");
 			Engine.RegisterScene(First, delegate { Build(First, BuildMain); });
 			Engine.RegisterScene("WelcomeScreen", delegate { Build("WelcomeScreen", BuildTitle); });
 			// the map of a world is "LevelSelect" + its number (the game's SceneManager turns plain "LevelSelect" into one)
@@ -75,6 +77,25 @@ namespace Player
 			GameObject brief = Resources.Load<GameObject>(PopupInSceneManager.PREFAB_FOLDER + "BriefPopup");
 			for (int i = 0; i < StartGameBoosters; i++)
 				brief.transform.Find("Boosters/ButtonBooster" + i).gameObject.AddComponent<ButtonBooster>();
+			// the end-of-level popups' buttons apart, so that a tap finds one
+			Apart("FailConfirmPopup", "ButtonAddMore", "ButtonWatchVideo", "ButtonClose");
+			Apart(PopupType.FailPopup, "buttonRetry", "buttonQuit", "PermanantBoosterShop");
+			Apart(PopupType.WinPopup, "buttonRetry", "buttonNext");
+			// what their animators go on to by themselves, which their code waits for
+			AnimatorChain.Add(Resources.Load<GameObject>(PopupInSceneManager.PREFAB_FOLDER + "LevelCompletePopup").transform, "Anim", "Destroy", "LevelComplete_Stage4");
+			AnimatorChain.Add(Resources.Load<GameObject>(PopupInSceneManager.PREFAB_FOLDER + PopupType.WinPopup).transform, "GoldRewardSequenceAnimator", "Show", "Finish");
+			Transform fail = Resources.Load<GameObject>(PopupInSceneManager.PREFAB_FOLDER + PopupType.FailPopup).transform;
+			AnimatorChain.Add(fail, "FailTutorial", null, "FinishState");
+			// the fail summary's shop button idles in its own way
+			fail.Find("PermanantBoosterShop").gameObject.AddComponent<Button2DMultiIdle>();
+		}
+
+		// in a row below the popup's middle, 200 apart
+		static void Apart(string popup, params string[] buttons)
+		{
+			Transform prefab = Resources.Load<GameObject>(PopupInSceneManager.PREFAB_FOLDER + popup).transform;
+			for (int i = 0; i < buttons.Length; i++)
+				prefab.Find(buttons[i]).localPosition = new Vector3(200f * i - 100f * (buttons.Length - 1), -200f, 0f);
 		}
 
 		static void BuildTitle()
@@ -163,6 +184,9 @@ namespace Player
 			// tiles: plain, objective, mask; portals: in, out
 			BoardManager board = elements.GetComponent<BoardManager>();
 			board.TilePrefab = Prefabs("Tile", 3, typeof(SpriteRenderer));
+			// the board hit-tests touches on the tiles' boxes: the art is 128 square, a cell (80) at the board's 0.625 scale
+			foreach (Transform tile in board.TilePrefab)
+				tile.gameObject.AddComponent<BoxCollider>().size = new Vector3(128f, 128f, 1f);
 			board.PortalPrefab = Prefabs("Portal", 2);
 			GameObject gui = Root("GUIManager", "GUIManager");
 			for (int i = 0; i < 4; i++)

@@ -10,7 +10,7 @@ using Newtonsoft.Json.Linq;
 
 namespace StubServer
 {
-    public partial class GameServer : IDisposable
+    public partial class GameServer
     {
         // billing: false = refuse every verification; only a test's own call sets it
         public bool AcceptPurchaseVerification;
@@ -55,11 +55,6 @@ namespace StubServer
                 thread.Join(2000);
             }
             thread = null;
-        }
-
-        public void Dispose()
-        {
-            Stop();
         }
 
         /// <summary>
@@ -210,15 +205,7 @@ namespace StubServer
         // Body: {"operations":[{"key":K,"value":V,"scope":"private"|"public"}, {"key":K,"value":null}],"revision":N}
         private void PutOperations(HttpListenerContext context, string game, string user, UserRecord record, string body)
         {
-            JObject put;
-            try
-            {
-                put = JObject.Parse(body);
-            }
-            catch (JsonException)
-            {
-                put = null;
-            }
+            JObject put = ParseObject(body);
             JArray operations = put == null ? null : put["operations"] as JArray;
             JToken revisionToken = put == null ? null : put["revision"];
             if (operations == null || revisionToken == null || revisionToken.Type != JTokenType.Integer)
@@ -358,17 +345,11 @@ namespace StubServer
         private void Verify(HttpListenerContext context, string body)
         {
             string signedRequest = null;
-            try
+            JObject json = ParseObject(body);
+            JToken token = json == null ? null : json["signedRequest"];
+            if (token != null && token.Type == JTokenType.String)
             {
-                JObject json = JObject.Parse(body);
-                JToken token = json["signedRequest"];
-                if (token != null && token.Type == JTokenType.String)
-                {
-                    signedRequest = (string)token;
-                }
-            }
-            catch (JsonException)
-            {
+                signedRequest = (string)token;
             }
             JObject answer = new JObject();
             if (string.IsNullOrEmpty(signedRequest))
@@ -396,6 +377,18 @@ namespace StubServer
             using (StreamReader reader = new StreamReader(request.InputStream, Encoding.UTF8))
             {
                 return reader.ReadToEnd();
+            }
+        }
+
+        private static JObject ParseObject(string body)
+        {
+            try
+            {
+                return JObject.Parse(body);
+            }
+            catch (JsonException)
+            {
+                return null;
             }
         }
 

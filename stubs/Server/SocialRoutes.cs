@@ -200,17 +200,5 @@ namespace StubServer
             json["name"] = socialNames[id];
             return json;
         }
-
-        private static JObject ParseObject(string body)
-        {
-            try
-            {
-                return JObject.Parse(body);
-            }
-            catch (JsonException)
-            {
-                return null;
-            }
-        }
     }
 }

@@ -100,28 +100,10 @@ namespace UnityEngine
 			Object asset;
 			if (!loadedAssets.TryGetValue(key, out asset))
 			{
-				asset = Blank(type, assetName);
+				asset = Resources.Blank(type, assetName);
 				loadedAssets[key] = asset;
 			}
 			return asset;
-		}
-
-		// as Resources makes missing art: a prefab outside the scene, or an empty asset
-		private static Object Blank(Type type, string name)
-		{
-			bool component = typeof(Component).IsAssignableFrom(type);
-			if (type == typeof(GameObject) || (component && !type.IsAbstract))
-			{
-				GameObject prefab = new GameObject(name, true);
-				prefab.isPlaceholder = true;
-				prefab.isAsset = true;
-				return component ? (Object)prefab.GetComponent(type) : prefab;
-			}
-			if (component || type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null)
-				return null;
-			Object blank = (Object)Activator.CreateInstance(type);
-			blank.name = name;
-			return blank;
 		}
 
 		public T[] LoadAllAssets<T>() where T : Object

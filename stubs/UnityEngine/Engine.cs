@@ -37,6 +37,8 @@ namespace UnityEngine
 		static List<InvokeEntry> invokes = new List<InvokeEntry>();
 		static Dictionary<Type, Dictionary<string, MethodInfo>> methods = new Dictionary<Type, Dictionary<string, MethodInfo>>();
 		static bool building;
+		// serialized fields that content leaves empty (the code reads empty as "this object" or "none")
+		static HashSet<FieldInfo> leftEmpty = new HashSet<FieldInfo>();
 
 		public static event Action FrameStarted;
 		public static event Action FrameEnded;
@@ -69,6 +71,12 @@ namespace UnityEngine
 		public static void RegisterScene(string name, Action build)
 		{
 			scenes[name] = build;
+		}
+
+		// Placeholders leave this serialized field empty instead of filling it.
+		public static void LeaveEmpty(Type type, string field)
+		{
+			leftEmpty.Add(type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic));
 		}
 
 		public static void LoadFirstScene(string name)
@@ -281,7 +289,7 @@ namespace UnityEngine
 				CallNamed(c, "OnDisable");
 			}
 			if (!active && c is MonoBehaviour && Coroutine.running.Count > 0)
-				Coroutine.Stop((MonoBehaviour)c, null, null);
+				Coroutine.Stop((MonoBehaviour)c, null);
 		}
 
 		static void CallNamed(Component c, string method)
@@ -434,7 +442,7 @@ namespace UnityEngine
 			c.destroyed = true;
 			if (c is MonoBehaviour)
 			{
-				Coroutine.Stop((MonoBehaviour)c, null, null);
+				Coroutine.Stop((MonoBehaviour)c, null);
 				invokes.RemoveAll(delegate(InvokeEntry e) { return ReferenceEquals(e.owner, c); });
 			}
 		}
@@ -550,7 +558,7 @@ namespace UnityEngine
 			{
 				foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (!IsSerialized(f) || f.IsDefined(typeof(HideInInspector), true) || f.GetValue(c) != null)
+					if (!IsSerialized(f) || f.IsDefined(typeof(HideInInspector), true) || leftEmpty.Contains(f) || f.GetValue(c) != null)
 						continue;
 					object value = Blank(go, f.FieldType, f.Name);
 					if (value != null)

@@ -26,15 +26,5 @@ namespace UnityEngine
 		{
 			return ToString().GetHashCode();
 		}
-
-		public static bool operator ==(Hash128 a, Hash128 b)
-		{
-			return a.Equals(b);
-		}
-
-		public static bool operator !=(Hash128 a, Hash128 b)
-		{
-			return !a.Equals(b);
-		}
 	}
 }

@@ -117,15 +117,15 @@ public class BoardModelTests
     public void TheFlowLeavesInitializeBoardByItselfAndTellsWhereItCameFrom()
     {
         Match3Flow flow = new Match3Flow();
-        List<int> from = new List<int>();
+        List<GameFlow.State> from = new List<GameFlow.State>();
         flow.SetUpdateDelegate(() => flow.GetState(Match3Flow.GameState.WaitForUserInput), Match3Flow.GameState.ResolveCombination);
-        flow.SetTransitionDelegate(s => from.Add(s.Id), Match3Flow.GameState.WaitForUserInput);
+        flow.SetTransitionDelegate(s => from.Add(s), Match3Flow.GameState.WaitForUserInput);
         flow.Start(Match3Flow.GameState.InitializeBoard);
         flow.Update();
-        Assert.Equal((int)Match3Flow.GameState.ResolveCombination, flow.CurrentState.Id);
+        Assert.Same(flow.GetState(Match3Flow.GameState.ResolveCombination), flow.CurrentState);
         flow.Update();
-        Assert.Equal(Match3Flow.GameState.WaitForUserInput, (Match3Flow.GameState)flow.CurrentState.Id);
-        Assert.Equal(new[] { 5 }, from);
+        Assert.Equal(Match3Flow.GameState.WaitForUserInput, Match3Flow.StateOf(flow.CurrentState.Id));
+        Assert.Equal(new[] { flow.GetState(Match3Flow.GameState.ResolveCombination) }, from);
     }
 
     [Fact]

@@ -48,8 +48,9 @@ public class ProgressTests : IDisposable
 		List<TALRORALevelData> levels = LevelDataManager.levelDataPack.Values.Cast<TALRORALevelData>().ToList();
 		foreach (TALRORALevelData.OBJECTIVE objective in Enum.GetValues(typeof(TALRORALevelData.OBJECTIVE)))
 			Assert.Contains(levels, l => l.objective == objective);
+		// MoveLimitation is left out: the board's drag (CheckMovementLimitation) takes no tile under it.
 		foreach (TALRORALevelData.LIMITATION_CONSTRAINT limit in Enum.GetValues(typeof(TALRORALevelData.LIMITATION_CONSTRAINT)))
-			Assert.Contains(levels, l => l.moveLimitation == limit);
+			Assert.Equal(limit != TALRORALevelData.LIMITATION_CONSTRAINT.MoveLimitation, levels.Any(l => l.moveLimitation == limit));
 		Assert.Contains(levels, l => l.constraint == TALRORALevelData.CONSTRAINT.TimeAttack);
 		Assert.Contains(levels, l => l.constraint == TALRORALevelData.CONSTRAINT.Move);
 		foreach (TALRORALevelData l in levels)

@@ -1,9 +1,6 @@
-using System.Collections.Generic;
-
 namespace NorneRel.Purchase
 {
     public interface IItemDataGenerator
     {
-        List<IItemData> GenerateItemList();
     }
 }

@@ -5,8 +5,6 @@ namespace NorneRel.Purchase
     /// </summary>
     public class ItemData : IItemData
     {
-        public ItemData() { }
-
         public string IAPKey { get; set; }
         public int Quantity { get; set; }
     }

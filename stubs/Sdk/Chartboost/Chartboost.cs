@@ -14,7 +14,6 @@ namespace ChartboostSDK
 		public static event Action<CBLocation> didCloseInterstitial;
 		public static event Action<CBLocation> didCacheRewardedVideo;
 		public static event Action<CBLocation, int> didCompleteRewardedVideo;
-		public static event Action<CBLocation> didCloseRewardedVideo;
 		public static event Action<CBLocation> didCacheMoreApps;
 		public static event Action<CBLocation> didCloseMoreApps;
 
@@ -65,8 +64,6 @@ namespace ChartboostSDK
 			if (didCompleteRewardedVideo != null)
 				didCompleteRewardedVideo(location, 1);
 			showingImpression = false;
-			if (didCloseRewardedVideo != null)
-				didCloseRewardedVideo(location);
 		}
 
 		public static void cacheMoreApps(CBLocation location)

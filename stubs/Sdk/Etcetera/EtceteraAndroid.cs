@@ -1,19 +1,9 @@
-// Stand-in for Prime31's EtceteraAndroid: a dialog is answered at once with its first button; local notifications are recorded.
-using System.Collections.Generic;
+// Stand-in for Prime31's EtceteraAndroid: a dialog is answered at once with its first button; local notifications are logged.
 using UnityEngine;
 
 public class EtceteraAndroid
 {
-	public class Notification
-	{
-		public int Id;
-		public long SecondsFromNow;
-		public string Title;
-		public string Subtitle;
-		public string TickerText;
-	}
-
-	public static readonly List<Notification> ScheduledNotifications = new List<Notification>();
+	static int scheduled = 0;
 
 	public static void showAlert(string title, string message, string positiveButton, string negativeButton)
 	{
@@ -23,20 +13,14 @@ public class EtceteraAndroid
 
 	public static int scheduleNotification(long secondsFromNow, string title, string subtitle, string tickerText)
 	{
-		Notification notification = new Notification();
-		notification.Id = ScheduledNotifications.Count + 1;
-		notification.SecondsFromNow = secondsFromNow;
-		notification.Title = title;
-		notification.Subtitle = subtitle;
-		notification.TickerText = tickerText;
-		ScheduledNotifications.Add(notification);
-		Debug.Log("Etcetera: notification " + notification.Id + " in " + secondsFromNow + " s: " + title + " - " + subtitle);
-		return notification.Id;
+		scheduled++;
+		Debug.Log("Etcetera: notification " + scheduled + " in " + secondsFromNow + " s: " + title + " - " + subtitle);
+		return scheduled;
 	}
 
 	public static void cancelAllNotifications()
 	{
-		ScheduledNotifications.Clear();
+		scheduled = 0;
 		Debug.Log("Etcetera: notifications cancelled");
 	}
 }

@@ -13,15 +13,12 @@ public static class FB
 
 	static List<Action> pendingAnswers = new List<Action>();
 
-	public static bool IsInitialized { get; private set; }
-
 	public static bool IsLoggedIn { get; private set; }
 
 	public static string UserId { get; private set; }
 
 	public static void Init(InitDelegate onInitComplete)
 	{
-		IsInitialized = true;
 		later(delegate { onInitComplete(); });
 	}
 

@@ -4,8 +4,7 @@ namespace Facebook
 	public enum HttpMethod
 	{
 		GET,
-		POST,
-		DELETE
+		POST
 	}
 
 	public delegate void InitDelegate();

@@ -59,10 +59,7 @@ namespace Soomla.Store
 
 	public interface IStoreAssets
 	{
-		int GetVersion();
-		VirtualCurrency[] GetCurrencies();
 		VirtualGood[] GetGoods();
 		VirtualCurrencyPack[] GetCurrencyPacks();
-		VirtualCategory[] GetCategories();
 	}
 }

@@ -1,26 +1,15 @@
-// Stand-in for Swrve.IAP receipts: holds the receipt text it was made from.
+// Stand-in for Swrve.IAP receipts: the receipt types the framework's converter names (the stand-in reads none).
 namespace Swrve.IAP
 {
     public class IapReceipt
     {
-        protected string receipt;
-
-        public string GetReceipt()
-        {
-            return receipt;
-        }
     }
 
     public class Base64EncodedReceipt : IapReceipt
     {
-        private Base64EncodedReceipt(string receipt)
-        {
-            this.receipt = receipt;
-        }
-
         public static IapReceipt FromString(string receipt)
         {
-            return new Base64EncodedReceipt(receipt);
+            return new Base64EncodedReceipt();
         }
     }
 }

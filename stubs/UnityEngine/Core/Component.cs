@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine.Component: a part of a GameObject, with the GameObject's lookups.
-using System;
-
 namespace UnityEngine
 {
 	public class Component : Object
@@ -21,25 +19,9 @@ namespace UnityEngine
 			get { return m_gameObject.transform; }
 		}
 
-		public string tag
-		{
-			get { return m_gameObject.tag; }
-			set { m_gameObject.tag = value; }
-		}
-
-		public Animation animation
-		{
-			get { return GetComponent<Animation>(); }
-		}
-
 		public T GetComponent<T>()
 		{
 			return m_gameObject.GetComponent<T>();
-		}
-
-		public Component GetComponent(Type type)
-		{
-			return m_gameObject.GetComponent(type);
 		}
 
 		public T GetComponentInChildren<T>()
@@ -50,21 +32,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>()
 		{
 			return m_gameObject.GetComponentsInChildren<T>();
-		}
-
-		public T[] GetComponentsInChildren<T>(bool includeInactive)
-		{
-			return m_gameObject.GetComponentsInChildren<T>(includeInactive);
-		}
-
-		public void SendMessage(string methodName)
-		{
-			m_gameObject.SendMessage(methodName);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			m_gameObject.SendMessage(methodName, value);
 		}
 	}
 }

@@ -40,15 +40,13 @@ namespace UnityEngine
 			return c;
 		}
 
-		internal static void Stop(MonoBehaviour owner, string methodName, IEnumerator routine)
+		internal static void Stop(MonoBehaviour owner, string methodName)
 		{
 			foreach (Coroutine c in running.ToArray())
 			{
 				if (!ReferenceEquals(c.owner, owner))
 					continue;
 				if (methodName != null && c.methodName != methodName)
-					continue;
-				if (routine != null && c.routine != routine)
 					continue;
 				c.Finish();
 			}

@@ -45,11 +45,6 @@ namespace UnityEngine
 			get { return m_transform; }
 		}
 
-		public GameObject gameObject
-		{
-			get { return this; }
-		}
-
 		public string tag
 		{
 			get { return m_tag; }

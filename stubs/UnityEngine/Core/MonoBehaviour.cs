@@ -23,12 +23,7 @@ namespace UnityEngine
 
 		public void StopCoroutine(string methodName)
 		{
-			Coroutine.Stop(this, methodName, null);
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			Coroutine.Stop(this, null, routine);
+			Coroutine.Stop(this, methodName);
 		}
 
 		public void StopCoroutine(Coroutine routine)
@@ -39,7 +34,7 @@ namespace UnityEngine
 
 		public void StopAllCoroutines()
 		{
-			Coroutine.Stop(this, null, null);
+			Coroutine.Stop(this, null);
 		}
 
 		public void Invoke(string methodName, float time)

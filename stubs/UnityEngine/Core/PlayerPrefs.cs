@@ -9,7 +9,7 @@ namespace UnityEngine
 {
 	public static class PlayerPrefs
 	{
-		// each value is stored with its kind: i (int), f (float) or s (string)
+		// each value is stored with its kind: i (int) or s (string)
 		static Dictionary<string, string> values = new Dictionary<string, string>();
 
 		static string FilePath
@@ -59,41 +59,15 @@ namespace UnityEngine
 			return value == null ? defaultValue : int.Parse(value, CultureInfo.InvariantCulture);
 		}
 
-		public static int GetInt(string key)
-		{
-			return GetInt(key, 0);
-		}
-
 		public static void SetInt(string key, int value)
 		{
 			Set(key, 'i', value.ToString(CultureInfo.InvariantCulture));
-		}
-
-		public static float GetFloat(string key, float defaultValue)
-		{
-			string value = Get(key, 'f');
-			return value == null ? defaultValue : float.Parse(value, CultureInfo.InvariantCulture);
-		}
-
-		public static float GetFloat(string key)
-		{
-			return GetFloat(key, 0f);
-		}
-
-		public static void SetFloat(string key, float value)
-		{
-			Set(key, 'f', value.ToString("R", CultureInfo.InvariantCulture));
 		}
 
 		public static string GetString(string key, string defaultValue)
 		{
 			string value = Get(key, 's');
 			return value == null ? defaultValue : value;
-		}
-
-		public static string GetString(string key)
-		{
-			return GetString(key, string.Empty);
 		}
 
 		public static void SetString(string key, string value)
@@ -104,18 +78,6 @@ namespace UnityEngine
 		public static bool HasKey(string key)
 		{
 			return key != null && values.ContainsKey(key);
-		}
-
-		public static void DeleteKey(string key)
-		{
-			if (values.Remove(key))
-				Save();
-		}
-
-		public static void DeleteAll()
-		{
-			values.Clear();
-			Save();
 		}
 	}
 }

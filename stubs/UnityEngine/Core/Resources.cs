@@ -37,18 +37,23 @@ namespace UnityEngine
 			string file = FindFile(path);
 			if (file != null && type.IsAssignableFrom(typeof(TextAsset)))
 				return new TextAsset(name, File.ReadAllBytes(file));
+			if (type == typeof(Object) || type == typeof(TextAsset))
+				return null;
+			return Blank(type, name);
+		}
+
+		// missing art (here and in asset bundles): a prefab outside the scene, cloned by Instantiate, or an empty asset
+		internal static Object Blank(Type type, string name)
+		{
 			bool component = typeof(Component).IsAssignableFrom(type);
 			if (type == typeof(GameObject) || (component && !type.IsAbstract))
 			{
-				// a prefab: an asset outside the scene, cloned by Instantiate
 				GameObject prefab = new GameObject(name, true);
 				prefab.isPlaceholder = true;
 				prefab.isAsset = true;
 				return component ? (Object)prefab.GetComponent(type) : prefab;
 			}
-			if (component || type.IsAbstract || type == typeof(Object) || type == typeof(TextAsset))
-				return null;
-			if (type.GetConstructor(Type.EmptyTypes) == null)
+			if (component || type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null)
 				return null;
 			Object blank = (Object)Activator.CreateInstance(type);
 			blank.name = name;

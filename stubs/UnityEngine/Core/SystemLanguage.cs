@@ -3,7 +3,6 @@ namespace UnityEngine
 {
 	public enum SystemLanguage
 	{
-		English = 10,
-		Unknown = 42
+		English = 10
 	}
 }

@@ -21,10 +21,5 @@ namespace UnityEngine
 		{
 			get { return Encoding.UTF8.GetString(m_bytes).TrimStart('\uFEFF'); }
 		}
-
-		public byte[] bytes
-		{
-			get { return m_bytes; }
-		}
 	}
 }

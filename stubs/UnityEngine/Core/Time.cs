@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Time: game time advancing a fixed 1/60 s a frame, scaled by timeScale.
+// Stand-in for UnityEngine.Time: game time advancing a fixed 1/60 s a frame.
 namespace UnityEngine
 {
 	public static class Time
@@ -6,9 +6,6 @@ namespace UnityEngine
 		const float Step = 1f / 60f;
 		// kept in double so that whole seconds of frames add up exactly
 		static double m_time;
-		static float m_deltaTime = Step;
-		static float m_timeScale = 1f;
-		static double m_realtime;
 		static double m_levelLoadTime;
 
 		public static float time
@@ -18,13 +15,7 @@ namespace UnityEngine
 
 		public static float deltaTime
 		{
-			get { return m_deltaTime; }
-		}
-
-		public static float timeScale
-		{
-			get { return m_timeScale; }
-			set { m_timeScale = value; }
+			get { return Step; }
 		}
 
 		public static float timeSinceLevelLoad
@@ -34,14 +25,13 @@ namespace UnityEngine
 
 		public static float realtimeSinceStartup
 		{
-			get { return (float)m_realtime; }
+			// no time scale here, so real time is game time
+			get { return (float)m_time; }
 		}
 
 		internal static void Advance()
 		{
-			m_deltaTime = Step * m_timeScale;
-			m_time += m_timeScale / 60.0;
-			m_realtime += 1.0 / 60.0;
+			m_time += 1.0 / 60.0;
 		}
 
 		internal static void LevelLoaded()
@@ -52,9 +42,6 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			m_time = 0;
-			m_deltaTime = Step;
-			m_timeScale = 1f;
-			m_realtime = 0;
 			m_levelLoadTime = 0;
 		}
 	}

@@ -40,17 +40,6 @@ namespace UnityEngine
 			set { SetParent(value, true); }
 		}
 
-		public Transform root
-		{
-			get
-			{
-				Transform t = this;
-				while ((object)t.m_parent != null)
-					t = t.m_parent;
-				return t;
-			}
-		}
-
 		public int childCount
 		{
 			get { return children.Count; }
@@ -148,12 +137,6 @@ namespace UnityEngine
 		public Vector3 lossyScale
 		{
 			get { return (object)m_parent == null ? localScale : Vector3.Scale(m_parent.lossyScale, localScale); }
-		}
-
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
 		}
 
 		public Vector3 localEulerAngles

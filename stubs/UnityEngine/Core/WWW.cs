@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -28,25 +27,17 @@ namespace UnityEngine
 		AssetBundle m_assetBundle;
 		Texture2D m_texture;
 
-		public WWW(string url) : this(url, null, null)
-		{
-		}
-
-		public WWW(string url, byte[] postData) : this(url, postData, null)
-		{
-		}
-
-		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
+		public WWW(string url)
 		{
 			m_url = url;
-			Begin(postData, headers);
+			Begin();
 		}
 
-		void Begin(byte[] postData, Dictionary<string, string> headers)
+		void Begin()
 		{
 			lock (sync)
 				pending++;
-			Task.Run(delegate { Fetch(postData, headers); });
+			Task.Run(delegate { Fetch(); });
 		}
 
 		static HttpClient NewClient()
@@ -78,7 +69,7 @@ namespace UnityEngine
 			}
 			cache = true;
 			cacheHash = hash;
-			Begin(null, null);
+			Begin();
 		}
 
 		public static WWW LoadFromCacheOrDownload(string url, Hash128 hash)
@@ -89,11 +80,6 @@ namespace UnityEngine
 		public static WWW LoadFromCacheOrDownload(string url, Hash128 hash, uint crc)
 		{
 			return new WWW(url, hash);
-		}
-
-		public string url
-		{
-			get { return m_url; }
 		}
 
 		// as in Unity, a request made in this frame is not done before a later one (or, for a caller that
@@ -121,16 +107,6 @@ namespace UnityEngine
 		public string error
 		{
 			get { return m_isDone ? m_error : null; }
-		}
-
-		public byte[] bytes
-		{
-			get { return m_isDone ? m_bytes : new byte[0]; }
-		}
-
-		public string text
-		{
-			get { return m_isDone ? Encoding.UTF8.GetString(m_bytes).TrimStart('\uFEFF') : string.Empty; }
 		}
 
 		public Dictionary<string, string> responseHeaders
@@ -195,14 +171,14 @@ namespace UnityEngine
 			return Uri.EscapeDataString(s);
 		}
 
-		void Fetch(byte[] postData, Dictionary<string, string> headers)
+		void Fetch()
 		{
 			try
 			{
 				if (m_url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) || Path.IsPathRooted(m_url))
 					ReadFile();
 				else
-					Send(postData, headers);
+					Send();
 				if (cache && m_error == null)
 					Caching.Store(m_url, cacheHash, m_bytes);
 			}
@@ -228,29 +204,9 @@ namespace UnityEngine
 				m_error = "Couldn't open file " + path;
 		}
 
-		void Send(byte[] postData, Dictionary<string, string> headers)
+		void Send()
 		{
-			HttpRequestMessage request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, m_url);
-			if (postData != null)
-			{
-				request.Content = new ByteArrayContent(postData);
-				request.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
-			}
-			if (headers != null)
-			{
-				foreach (KeyValuePair<string, string> h in headers)
-				{
-					if (request.Content != null && h.Key.StartsWith("Content-", StringComparison.OrdinalIgnoreCase))
-					{
-						request.Content.Headers.Remove(h.Key);
-						request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
-					}
-					else
-					{
-						request.Headers.TryAddWithoutValidation(h.Key, h.Value);
-					}
-				}
-			}
+			HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, m_url);
 			using (HttpResponseMessage response = client.SendAsync(request, cancel.Token).Result)
 			{
 				// Unity names response headers in capitals, with the status line as STATUS

@@ -18,10 +18,5 @@ namespace UnityEngine.Events
 		{
 			listeners.RemoveAll(delegate(Delegate d) { return d.Equals(call); });
 		}
-
-		public void RemoveAllListeners()
-		{
-			listeners.Clear();
-		}
 	}
 }

@@ -25,7 +25,6 @@ namespace UnityEngine
 		}
 
 		public static Color grey { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
-		public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
 
 		public static Color Lerp(Color a, Color b, float t)
 		{

@@ -1,19 +1,10 @@
-// Stand-in for UnityEngine.Vector4: four floats, as handed to material properties.
+// Stand-in for UnityEngine.Vector4: a value handed to a material property (nothing reads it back here).
 namespace UnityEngine
 {
 	public struct Vector4
 	{
-		public float x;
-		public float y;
-		public float z;
-		public float w;
-
 		public Vector4(float x, float y)
 		{
-			this.x = x;
-			this.y = y;
-			this.z = 0f;
-			this.w = 0f;
 		}
 	}
 }

@@ -30,11 +30,5 @@ namespace UnityEngine
 			get { return m_SleepTimeout; }
 			set { m_SleepTimeout = value; }
 		}
-
-		public static void SetResolution(int width, int height, bool fullscreen)
-		{
-			m_Width = width;
-			m_Height = height;
-		}
 	}
 }

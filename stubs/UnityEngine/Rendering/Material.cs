@@ -1,12 +1,9 @@
-// Stand-in for UnityEngine.Material: a shader and the vector properties set on it.
-using System.Collections.Generic;
-
+// Stand-in for UnityEngine.Material: a shader; vector properties set on it draw nothing here.
 namespace UnityEngine
 {
 	public class Material : Object
 	{
 		private Shader m_Shader;
-		private Dictionary<string, Vector4> vectors = new Dictionary<string, Vector4>();
 
 		// For blank assets and renderers' own copies (Unity has no public one).
 		internal Material()
@@ -17,7 +14,6 @@ namespace UnityEngine
 		{
 			name = source.name;
 			m_Shader = source.m_Shader;
-			vectors = new Dictionary<string, Vector4>(source.vectors);
 		}
 
 		public Shader shader
@@ -28,7 +24,6 @@ namespace UnityEngine
 
 		public void SetVector(string name, Vector4 value)
 		{
-			vectors[name] = value;
 		}
 	}
 }

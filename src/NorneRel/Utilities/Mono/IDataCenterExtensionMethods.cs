@@ -3,14 +3,11 @@ using NorneRel.Data;
 namespace NorneRel.Utilities.Mono
 {
 	/// <summary>
-	/// Setting up a data center, one call after another:
-	/// Initialize().WithSyncController(controller).WithMonoEngine(engine).ProcessInit().
+	/// Setting up a data center, one call after another: WithSyncController(controller).WithMonoEngine(engine).
 	/// </summary>
 	public interface IDataCenterExtensionMethods
 	{
-		IDataCenterExtensionMethods Initialize();
 		IDataCenterExtensionMethods WithSyncController(ISyncController value);
 		IDataCenterExtensionMethods WithMonoEngine(MonoUtility value);
-		void ProcessInit(bool runOnlineInitProcess = true);
 	}
 }

@@ -12,7 +12,7 @@ namespace GameScenes.Data.Board.Interface
     /// </summary>
     public class Match3Flow
     {
-        // The ids are fixed: the board code compares state ids with these numbers.
+        // The board code compares state ids with these numbers (see idOf).
         public enum GameState
         {
             InitializeBoard = 0,
@@ -30,7 +30,7 @@ namespace GameScenes.Data.Board.Interface
         public Match3Flow()
         {
             foreach (GameState gameState in Enum.GetValues(typeof(GameState)))
-                states.Add(gameState, new State((int)gameState));
+                states.Add(gameState, new State(idOf(gameState)));
             states[GameState.InitializeBoard].OnUpdate = updateInitializeBoard;
         }
 
@@ -66,6 +66,30 @@ namespace GameScenes.Data.Board.Interface
             fromState.Leave();
             CurrentState = nextState;
             nextState.Enter(fromState);
+        }
+
+        /// <summary>
+        /// The board takes touches where the state id is WaitForUserInput's or ResolveCombination's
+        /// number, and releases where it is one of InGameFlowStateEnum's: the two states a drag
+        /// lives in, waiting and ProcessInput. So ProcessInput carries ResolveCombination's number
+        /// and ResolveCombination ProcessInput's; BoardManager.GetCurrentGameState, a cast of the
+        /// id, reads them swapped (StateOf undoes it).
+        /// </summary>
+        private static int idOf(GameState gameState)
+        {
+            if (gameState == GameState.ProcessInput)
+                return (int)GameState.ResolveCombination;
+            if (gameState == GameState.ResolveCombination)
+                return (int)GameState.ProcessInput;
+            return (int)gameState;
+        }
+
+        public static GameState StateOf(int id)
+        {
+            foreach (GameState gameState in Enum.GetValues(typeof(GameState)))
+                if (idOf(gameState) == id)
+                    return gameState;
+            return GameState.InitializeBoard;
         }
 
         private State updateInitializeBoard()
