@@ -270,7 +270,7 @@ namespace GameScenes
         // Waiting for the player, or, with the objective met, resolving the board until ended.
         private bool isBoardWaiting()
         {
-            Match3Flow.GameState state = Match3Flow.StateOf((int)boardManager.GetCurrentGameState());
+            Match3Flow.GameState state = boardManager.GetCurrentGameState();
             return state == Match3Flow.GameState.WaitForUserInput
                 || (state == Match3Flow.GameState.ResolveCombination && boardManager.ObjectiveCleared());
         }

@@ -124,7 +124,7 @@ public class BoardModelTests
         flow.Update();
         Assert.Same(flow.GetState(Match3Flow.GameState.ResolveCombination), flow.CurrentState);
         flow.Update();
-        Assert.Equal(Match3Flow.GameState.WaitForUserInput, Match3Flow.StateOf(flow.CurrentState.Id));
+        Assert.Same(flow.GetState(Match3Flow.GameState.WaitForUserInput), flow.CurrentState);
         Assert.Equal(new[] { flow.GetState(Match3Flow.GameState.ResolveCombination) }, from);
     }
 

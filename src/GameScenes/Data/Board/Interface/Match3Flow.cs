@@ -69,27 +69,15 @@ namespace GameScenes.Data.Board.Interface
         }
 
         /// <summary>
-        /// The board takes touches where the state id is WaitForUserInput's or ResolveCombination's
-        /// number, and releases where it is one of InGameFlowStateEnum's: the two states a drag
-        /// lives in, waiting and ProcessInput. So ProcessInput carries ResolveCombination's number
-        /// and ResolveCombination ProcessInput's; BoardManager.GetCurrentGameState, a cast of the
-        /// id, reads them swapped (StateOf undoes it).
+        /// The board takes touches and releases only where the state id is ResolveCombination's or
+        /// WaitForUserInput's, and a drag lives in ProcessInput, so ProcessInput carries
+        /// ResolveCombination's id (5): the state a move comes back from.
         /// </summary>
         private static int idOf(GameState gameState)
         {
             if (gameState == GameState.ProcessInput)
                 return (int)GameState.ResolveCombination;
-            if (gameState == GameState.ResolveCombination)
-                return (int)GameState.ProcessInput;
             return (int)gameState;
-        }
-
-        public static GameState StateOf(int id)
-        {
-            foreach (GameState gameState in Enum.GetValues(typeof(GameState)))
-                if (idOf(gameState) == id)
-                    return gameState;
-            return GameState.InitializeBoard;
         }
 
         private State updateInitializeBoard()
