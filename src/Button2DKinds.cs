@@ -77,12 +77,10 @@ public class Button2DCheckbox : Button2D
 public class Button2DMessageBar : Button2DCheckbox
 {
 	public NorneRel.Request.RequestData Request { get; private set; }
-	public int LevelId { get; private set; }
 
 	public void SetupMessage(NorneRel.Request.RequestData request, int levelId)
 	{
 		Request = request;
-		LevelId = levelId;
 		IsChecked = false;
 	}
 }

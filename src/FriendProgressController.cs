@@ -7,12 +7,10 @@ using System.Collections.Generic;
 public class FriendProgressController
 {
 	private Dictionary<string, int> friendNodes;
-	private Dictionary<string, string> friendNames;
 
-	public FriendProgressController(Dictionary<string, int> friendNodes, Dictionary<string, string> friendNames)
+	public FriendProgressController(Dictionary<string, int> friendNodes)
 	{
 		this.friendNodes = friendNodes;
-		this.friendNames = friendNames;
 	}
 
 	/// <summary>
@@ -55,10 +53,7 @@ public class FriendProgressController
 		{
 			if (friend.Value <= 0)
 			{
-				IdleFriend idleFriend = new IdleFriend();
-				idleFriend.SocialId = friend.Key;
-				friendNames.TryGetValue(friend.Key, out idleFriend.Name);
-				idle.Add(idleFriend);
+				idle.Add(new IdleFriend());
 			}
 		}
 		return idle;

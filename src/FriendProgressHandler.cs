@@ -34,20 +34,17 @@ public class FriendProgressHandler
 	}
 
 	private Dictionary<string, int> friendNodes = new Dictionary<string, int>();
-	private Dictionary<string, string> friendNames = new Dictionary<string, string>();
 
 	public FriendProgressController Controller { get; private set; }
 
 	public void Initialize()
 	{
 		friendNodes = new Dictionary<string, int>();
-		friendNames = new Dictionary<string, string>();
 		foreach (FriendData friend in PPLSDK.FriendStore.GetFriendList())
 		{
 			friendNodes[friend.SocialId] = 0;
-			friendNames[friend.SocialId] = friend.Name;
 		}
-		Controller = new FriendProgressController(friendNodes, friendNames);
+		Controller = new FriendProgressController(friendNodes);
 
 		PPLSDK.callServer("users/{0}/friends", null, IWWW2_HttpMethod.GET, delegate(bool success, string body)
 		{

@@ -22,7 +22,6 @@ public enum GUISubState
 /// </summary>
 public enum IndependentGUIState
 {
-	None = 0
 }
 
 public enum CLICK_STATE

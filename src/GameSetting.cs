@@ -1,5 +1,4 @@
 using JsonFx.Json;
-using UnityEngine;
 
 /// <summary>
 /// The player's settings on this device (music, sound, language, a heart owed back), kept in the

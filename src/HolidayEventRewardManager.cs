@@ -1,22 +1,17 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// The holiday events (GameConfig's HolidayCampaigns) and the rewards they give through the
-/// store's reward manager and the gifts. Whether the player already owns a reward item is asked of
+/// The holiday events (GameConfig's HolidayCampaigns). Whether the player already owns a reward item is asked of
 /// the game's registered checkers.
 /// </summary>
 public class HolidayEventRewardManager
 {
 	public delegate bool IsItemUnlocked(string itemId);
 
-	private RewardManager rewardManager;
-	private GiftManager giftManager;
 	private List<IsItemUnlocked> itemCheckers = new List<IsItemUnlocked>();
 
 	public HolidayEventRewardManager(RewardManager rewardManager, GiftManager giftManager)
 	{
-		this.rewardManager = rewardManager;
-		this.giftManager = giftManager;
 	}
 
 	public void RegisterItemStatusChecker(IsItemUnlocked checker)

@@ -3,6 +3,4 @@
 /// </summary>
 public interface IInternetChecker
 {
-	InternetStatus ConnectivityStatus { get; }
-	void CheckInternet();
 }

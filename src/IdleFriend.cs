@@ -3,6 +3,4 @@
 /// </summary>
 public class IdleFriend
 {
-	public string SocialId;
-	public string Name;
 }
