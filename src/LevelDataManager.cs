@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// The map's levels and chapters, loaded once by the game's loader, and the level the player has
-/// chosen to play. Node ids: levels count from 1; a gate is 10000 + the id of the chapter it opens.
+/// chosen to play. Node ids: levels count from 1; the n-th gate is 10000 + n.
 /// </summary>
 public class LevelDataManager
 {

@@ -160,7 +160,7 @@ public class BoardModelTests
         foreach (KeyValuePair<string, string> entry in bySymbol.Values.Where(e => e.Key == "Cube" && e.Value != "RandomCube"))
             Assert.True(Enum.IsDefined(typeof(CubeType), entry.Value), entry.Value);
         string[] boards = Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources", "Boards"), "*.txt");
-        Assert.Equal(10, boards.Length);
+        Assert.Equal(12, boards.Length);
         foreach (string path in boards)
         {
             BoardFile file = BoardFile.Parse(File.ReadAllText(path));

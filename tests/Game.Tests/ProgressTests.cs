@@ -60,9 +60,10 @@ public class ProgressTests : IDisposable
 			Assert.Equal(l.targetType.Count, l.targetNumber.Count);
 		}
 
-		Assert.Equal(11, LevelDataManager.ComingSoonNodeId);
-		Assert.Equal(2, LevelDataManager.GetChapterNo(10002));
-		Assert.Equal(new[] { 10002 }, LevelDataManager.GetGateIdsByWorldId(1));
+		Assert.Equal(13, LevelDataManager.ComingSoonNodeId);
+		Assert.Equal(3, LevelDataManager.GetChapterNo(10002));
+		Assert.Equal(new[] { 10001, 10002, 10003, 10004, 10005 }, LevelDataManager.GetGateIdsByWorldId(1));
+		Assert.Equal(2, LevelDataManager.GetWorldIdByLevelId(10006));
 	}
 
 	[Fact]
@@ -86,18 +87,18 @@ public class ProgressTests : IDisposable
 		Assert.Equal(1, progress.GetLevelPlayCount(1));
 
 		// The last level of chapter 1 reaches the gate, which opens with three map pieces.
-		for (int id = 2; id <= 5; id++)
+		for (int id = 2; id <= 3; id++)
 			progress.SetLevelCleared(id, 0);
-		Assert.Equal(1, progress.GetLevelStar(5));
-		Assert.Equal(10002, progress.GetLastUnlockedNodeId());
-		Assert.Equal(5, progress.GetLastUnlockedNodeId(true));
-		Assert.False(progress.CanPassGate(10002));
-		progress.BuyMapPiece(10002, 2, false);
-		progress.AddFriendMapPiece(10002, "friend");
-		progress.AddFriendMapPiece(10002, "friend");
-		Assert.Equal(0, progress.GetMapPieceNeededToPass(10002));
-		Assert.Equal(6, progress.UnlockNextLevel(10002));
-		Assert.True(progress.IsNodeUnlocked(6));
+		Assert.Equal(1, progress.GetLevelStar(3));
+		Assert.Equal(10001, progress.GetLastUnlockedNodeId());
+		Assert.Equal(3, progress.GetLastUnlockedNodeId(true));
+		Assert.False(progress.CanPassGate(10001));
+		progress.BuyMapPiece(10001, 2, false);
+		progress.AddFriendMapPiece(10001, "friend");
+		progress.AddFriendMapPiece(10001, "friend");
+		Assert.Equal(0, progress.GetMapPieceNeededToPass(10001));
+		Assert.Equal(4, progress.UnlockNextLevel(10001));
+		Assert.True(progress.IsNodeUnlocked(4));
 	}
 
 	[Fact]
