@@ -193,6 +193,10 @@ namespace GameScenes
             if (released)
             {
                 boardManager.ReleaseDragMouse(false);
+                // A drag the move limit let go of waits only for the finger to lift, and the next
+                // drag gets a range of its own.
+                boardManager.EnableForceReleaseInput = false;
+                boardManager.RenderMovementRange(null);
                 return true;
             }
             if (pressed || hold)

@@ -1,0 +1,69 @@
+using System.Collections.Generic;
+using GameScenes;
+using GameScenes.Data.Board;
+using GameScenes.Data.Board.Interface;
+using GameScenes.Utils.Board;
+using UnityEngine;
+using Xunit;
+
+// Levels played through the game scene as the player drives it: the drag limits that bite within a
+// drag and not beyond it, and the rules that decide a level.
+public class BoardPlayTests : ServerTestBase
+{
+	public BoardPlayTests() : base(false)
+	{
+	}
+
+	// The game scene on level id, its board waiting for the player.
+	static BoardManager play(int id)
+	{
+		Player.Scenes.Register();
+		Engine.LoadFirstScene(Player.Scenes.First);
+		RunUntil(() => GameSceneManager.IsRunning);
+		LevelDataManager.SelectLevelById(id);
+		GameSceneManager.inst.Init();
+		RunUntil(() => GameSceneManager.IsRunning && GameSceneManager.inst.CurrentLevelData.id == id);
+		BoardManager board = GameSceneManager.CurrentBoardManager;
+		waitForPlayer(board);
+		return board;
+	}
+
+	static void waitForPlayer(BoardManager board)
+	{
+		RunUntil(() => board.GetCurrentGameState() == Match3Flow.GameState.WaitForUserInput && board.EnableRecieveTouchInput);
+	}
+
+	static Vector2 screen(GenericBoardTileData tile)
+	{
+		Vector3 point = Camera.main.WorldToScreenPoint(tile.TileSceneObject.position);
+		return new Vector2(point.x, point.y);
+	}
+
+	[Fact]
+	public void ADragHeldPastLevelFoursTimeLimitGoesBackAndTheNextDragIsTaken()
+	{
+		BoardManager board = play(4);
+		List<List<GenericBoardTileData>> tiles = board.GetCurrentBoardData().TileList;
+		// on the second cell by 2.5 s, still dragging at 10 s: the 5-second limit lets the cube go
+		Player.Program.Drag(screen(tiles[0][0]), screen(tiles[0][2]), 600);
+		waitForPlayer(board);
+		Assert.Equal(25f, board.GameConstraint);
+
+		Player.Program.Drag(screen(tiles[6][0]), screen(tiles[6][1]), 10);
+		waitForPlayer(board);
+		Assert.Equal(24f, board.GameConstraint);
+	}
+
+	[Fact]
+	public void LevelThreesAreaLimitTakesADragFarFromTheFirst()
+	{
+		BoardManager board = play(3);
+		List<List<GenericBoardTileData>> tiles = board.GetCurrentBoardData().TileList;
+		Player.Program.Drag(screen(tiles[0][0]), screen(tiles[0][1]), 10);
+		waitForPlayer(board);
+		// six cells from where the first drag started, three being the area
+		Player.Program.Drag(screen(tiles[6][6]), screen(tiles[6][5]), 10);
+		waitForPlayer(board);
+		Assert.Equal(2, board.MoveUsed);
+	}
+}
