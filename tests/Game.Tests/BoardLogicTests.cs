@@ -12,7 +12,7 @@ using UnityEngine;
 using Xunit;
 
 // Rules the board rests on: the bomb each pattern of runs makes, what a tile bomb reaches, walls in
-// a blast's and a drag's way, paying for boosters, beating the boss.
+// a blast's and a drag's way, paying for boosters.
 public class BoardLogicTests
 {
     private static Dictionary<Vector2, GenericBoardTileData> grid = new Dictionary<Vector2, GenericBoardTileData>();
@@ -195,20 +195,5 @@ public class BoardLogicTests
         button.ProcessInputTutorialButton(true, true, false, ray);
         Assert.True(button.ProcessInputTutorialButton(false, false, true, ray));
         Assert.Equal(new List<string> { "FiveMoreMove Selected", "none" }, heard);
-    }
-
-    [Fact]
-    public void TheBossIsBeatenOnceItsCubesAreCollected()
-    {
-        Engine.Reset(Path.Combine(Path.GetTempPath(), "board-logic-tests"), false);
-        BossManager boss = new GameObject("Board").AddComponent<BossManager>();
-        boss.Reset();
-        boss.AddObjective(CubeType.ObjectiveGem1);
-        boss.CubesRequired = 3;
-        boss.CollectCube(CubeType.Ruby, 5);
-        boss.CollectCube(CubeType.ObjectiveGem1, 2);
-        Assert.True(boss.PercentComplete < 1f);
-        boss.CollectCube(CubeType.ObjectiveGem1, 1);
-        Assert.Equal(1f, boss.PercentComplete);
     }
 }

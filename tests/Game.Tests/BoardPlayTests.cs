@@ -66,4 +66,17 @@ public class BoardPlayTests : ServerTestBase
 		waitForPlayer(board);
 		Assert.Equal(2, board.MoveUsed);
 	}
+
+	[Fact]
+	public void LevelTensBossIsBeatenOnlyWhenEachColourMeetsItsOwnTarget()
+	{
+		BoardManager board = play(10);
+		BossManager boss = board.GetComponent<BossManager>();
+		// Ruby and Emerald, 15 each
+		boss.CollectCube(CubeType.Emerald, 30);
+		boss.CollectCube(CubeType.Ruby, 14);
+		Assert.False(board.ObjectiveCleared());
+		boss.CollectCube(CubeType.Ruby, 1);
+		Assert.True(board.ObjectiveCleared());
+	}
 }

@@ -4,11 +4,11 @@ using UnityEngine;
 namespace GameScenes.Data.Board.Interface
 {
     /// <summary>
-    /// The boss of a DefeatBoss level, on the board's object. The boss is beaten once
-    /// CubesRequired of its objective cubes are collected. Every AttackInterval moves it attacks:
-    /// for AttackTime seconds the board waits, and a random plain cube becomes one of
-    /// ObstaclesTypes (the board's ReplaceRandomCubeWithObstacle). The board tells it the moves
-    /// left through AddMoreConstraint.
+    /// The boss of a DefeatBoss level, on the board's object. The boss is beaten once each of its
+    /// objective cubes is collected up to the level's target for it (CubesRequired in all). Every
+    /// AttackInterval moves it attacks: for AttackTime seconds the board waits, and a random plain
+    /// cube becomes one of ObstaclesTypes (the board's ReplaceRandomCubeWithObstacle). The board
+    /// tells it the moves left through AddMoreConstraint.
     /// </summary>
     public class BossManager : MonoBehaviour
     {
@@ -18,7 +18,7 @@ namespace GameScenes.Data.Board.Interface
         public float AttackTime = 1f;
 
         private List<CubeType> objectiveTypes = new List<CubeType>();
-        private int cubesCollected;
+        private Dictionary<CubeType, int> cubesCollected = new Dictionary<CubeType, int>();
         private int lastMovesLeft = -1;
         private int movesToAttack;
         private float attackTimeLeft;
@@ -31,14 +31,18 @@ namespace GameScenes.Data.Board.Interface
             {
                 if (CubesRequired <= 0)
                     return 0f;
-                return System.Math.Min(1f, (float)cubesCollected / CubesRequired);
+                // Cubes of a type beyond its own target count for nothing.
+                int counted = 0;
+                foreach (KeyValuePair<CubeType, int> collected in cubesCollected)
+                    counted += System.Math.Min(collected.Value, targetNumberOf(collected.Key));
+                return System.Math.Min(1f, (float)counted / CubesRequired);
             }
         }
 
         public void Reset()
         {
             objectiveTypes.Clear();
-            cubesCollected = 0;
+            cubesCollected.Clear();
             CubesRequired = 0;
             lastMovesLeft = -1;
             movesToAttack = AttackInterval;
@@ -80,7 +84,9 @@ namespace GameScenes.Data.Board.Interface
         {
             if (!IsObjectiveType(cubeType) || count <= 0)
                 return;
-            cubesCollected += count;
+            int collected;
+            cubesCollected.TryGetValue(cubeType, out collected);
+            cubesCollected[cubeType] = collected + count;
             if (Boss != null)
             {
                 Boss.Damage();
@@ -113,6 +119,18 @@ namespace GameScenes.Data.Board.Interface
                 movesToAttack = AttackInterval;
             }
             lastMovesLeft = movesLeft;
+        }
+
+        private static int targetNumberOf(CubeType cubeType)
+        {
+            TALRORALevelData level = GameSceneManager.inst.CurrentLevelData;
+            int number = 0;
+            for (int i = 0; i < level.targetType.Count; i++)
+            {
+                if (level.targetType[i].ToString() == cubeType.ToString())
+                    number += level.targetNumber[i];
+            }
+            return number;
         }
 
         private void Update()
