@@ -191,6 +191,15 @@ namespace Player
 			GameObject gui = Root("GUIManager", "GUIManager");
 			for (int i = 0; i < 4; i++)
 				gui.transform.Find("boosterGUI/Anim/ButtonBooster" + i).gameObject.AddComponent<ButtonBooster>();
+			Boss(elements);
+		}
+
+		// The board's boss (a BossManager beside it) is the monkey king, hidden until a boss level shows it.
+		static void Boss(GameObject board)
+		{
+			Transform king = board.transform.Find("Boss");
+			board.AddComponent<GameScenes.Data.Board.Interface.BossManager>().Boss = king.gameObject.AddComponent<MonkeyKingBhv>();
+			king.gameObject.SetActive(false);
 		}
 
 		// A pool registers under poolName when it wakes, which is after the scene is built.

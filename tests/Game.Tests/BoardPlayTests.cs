@@ -79,4 +79,27 @@ public class BoardPlayTests : ServerTestBase
 		boss.CollectCube(CubeType.Ruby, 1);
 		Assert.True(board.ObjectiveCleared());
 	}
+
+	[Fact]
+	public void LevelFourIsWonOnceItsMudIsCleared()
+	{
+		BoardManager board = play(4);
+		Assert.False(board.ObjectiveCleared());
+		foreach (List<GenericBoardTileData> row in board.GetCurrentBoardData().TileList)
+			foreach (GenericBoardTileData tile in row)
+				tile.SetCubeData(TileLayer.Bottom, null);
+		Assert.True(board.ObjectiveCleared());
+	}
+
+	[Fact]
+	public void BonusTimeSetsOffASuperBombThatNothingStandsOn()
+	{
+		BoardManager board = play(2);
+		GenericBoardTileData tile = board.GetCurrentBoardData().TileList[3][3];
+		CubeManager.inst.DeSpawnCube(tile.GetCubeData(TileLayer.Mid));
+		tile.SetCubeData(TileLayer.Mid, null);
+		CubeManager.inst.SpawnCubeInTile(CubeType.SuperTileBomb, tile);
+		Assert.False(board.ProcessBonusSequence());
+		Assert.True(board.IsProcessingBombList());
+	}
 }

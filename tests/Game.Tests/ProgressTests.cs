@@ -46,8 +46,9 @@ public class ProgressTests : IDisposable
 		Assert.Equal(new[] { 1000, 2500, 4000 }, level.scoreTarget);
 
 		List<TALRORALevelData> levels = LevelDataManager.levelDataPack.Values.Cast<TALRORALevelData>().ToList();
+		// Drop4Puzzle is left out: no rule of the board wins it (ObjectiveCleared has none).
 		foreach (TALRORALevelData.OBJECTIVE objective in Enum.GetValues(typeof(TALRORALevelData.OBJECTIVE)))
-			Assert.Contains(levels, l => l.objective == objective);
+			Assert.Equal(objective != TALRORALevelData.OBJECTIVE.Drop4Puzzle, levels.Any(l => l.objective == objective));
 		// MoveLimitation is left out: the board's drag (CheckMovementLimitation) takes no tile under it.
 		foreach (TALRORALevelData.LIMITATION_CONSTRAINT limit in Enum.GetValues(typeof(TALRORALevelData.LIMITATION_CONSTRAINT)))
 			Assert.Equal(limit != TALRORALevelData.LIMITATION_CONSTRAINT.MoveLimitation, levels.Any(l => l.moveLimitation == limit));

@@ -255,10 +255,10 @@ namespace GameScenes.Utils.Board {
 				AllBlastListForCheck.Add(tile);
 				var explodingTileList=new List<GenericBoardTileData>();
 				if(centerType!=-1){
-					// Tiles are matched on the bomb tile's own Mid cube type, not on centerType,
-					// so this branch needs a Mid cube on the bomb tile. Time bombs on both sides
-					// are compared by their normal cube type.
-					var cubeType=tile.GetCubeData(TileLayer.Mid).Type;
+					// Tiles are matched on the bomb tile's own Mid cube type, or on centerType when
+					// nothing stands on the bomb. Time bombs on both sides are compared by their
+					// normal cube type.
+					var cubeType=tile.GetCubeData(TileLayer.Mid)!=null?tile.GetCubeData(TileLayer.Mid).Type:(CubeType)centerType;
 					if (CubeManager.IsTimeBomb (cubeType)) {
 						cubeType=CubeManager.ConvertTimeBombTypeToNormalCubeType (cubeType);
 					}
@@ -323,7 +323,7 @@ namespace GameScenes.Utils.Board {
 						newTileData.TileSceneObject=item.TileSceneObject;
 						newTileData.SetCubeData(TileLayer.Mid,item.GetCubeData(TileLayer.Mid));
 						newTileData.SetCubeData(TileLayer.TileBomb,new GenericCube{Type=CubeType.SurroundTileBombChild});
-						CheckTileBombSequence(newTileData,(int)tile.GetCubeData(TileLayer.Mid).Type,null);
+						CheckTileBombSequence(newTileData,(int)cubeType,null);
 					}
 				}
 			} else if (tileBomb.Type == CubeType.CrossTilebomb) {

@@ -424,6 +424,8 @@ namespace GameScenes.Utils.Board
                     return result;
                 case TALRORALevelData.OBJECTIVE.DefeatBoss:
                     return boss.PercentComplete >= 1.0f;
+                case TALRORALevelData.OBJECTIVE.ClearBoard:
+                    return boardData.GetTotalMudAndTarInBoard() == 0;
                 default:
                     return false;
             }
