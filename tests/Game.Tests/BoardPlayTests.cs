@@ -20,8 +20,10 @@ public class BoardPlayTests : ServerTestBase
 		Player.Scenes.Register();
 		Engine.LoadFirstScene(Player.Scenes.First);
 		RunUntil(() => GameSceneManager.IsRunning);
+		// as the map starts a level
+		RunUntil(() => !SceneManager.inst.IsFading());
 		LevelDataManager.SelectLevelById(id);
-		GameSceneManager.inst.Init();
+		SceneManager.inst.LoadScene(0f, "GameScreen", false, true);
 		RunUntil(() => GameSceneManager.IsRunning && GameSceneManager.inst.CurrentLevelData.id == id);
 		BoardManager board = GameSceneManager.CurrentBoardManager;
 		waitForPlayer(board);
@@ -101,5 +103,18 @@ public class BoardPlayTests : ServerTestBase
 		CubeManager.inst.SpawnCubeInTile(CubeType.SuperTileBomb, tile);
 		Assert.False(board.ProcessBonusSequence());
 		Assert.True(board.IsProcessingBombList());
+	}
+
+	[Fact]
+	public void ACageBrokenOnLevelThreeCountsOnTheGoalPanel()
+	{
+		BoardManager board = play(3);
+		List<List<GenericBoardTileData>> tiles = board.GetCurrentBoardData().TileList;
+		TextCtrl cagesLeft = GameObject.Find("GUIManager").GetComponentInChildren<ObjectiveDisplay>().TextCounterList[0];
+		Assert.Equal("3", cagesLeft.Text);
+		tiles[3][2].GetCubeData(TileLayer.Top).InDirectDestroy();
+		// the next move's resolving takes the cage off the board
+		Player.Program.Drag(screen(tiles[0][0]), screen(tiles[0][1]), 10);
+		RunUntil(() => cagesLeft.Text != "3");
 	}
 }

@@ -141,6 +141,10 @@ namespace GameScenes.Utils.Board
                 if (AnimationDriver.IsMoving(transition))
                     return;
                 ProcessObjectiveCubeBeforeDestroy(targetCube);
+                // A cage breaks in place rather than flying to the goal panel, so the panel
+                // counts it now.
+                if (layer == TileLayer.Top)
+                    GUIManager.inst.PlayTargetCubeRunnintText(objectiveGoalIndex);
                 targetCube.ResetGameObjectStateToIdle();
                 CubeManager.inst.DeSpawnCube(targetCube);
                 targetCube = null;
