@@ -30,9 +30,11 @@ public class BoardPlayTests : ServerTestBase
 		return board;
 	}
 
+	// Waiting for the player ten frames running (a move comes back to waiting more than once).
 	static void waitForPlayer(BoardManager board)
 	{
-		RunUntil(() => board.GetCurrentGameState() == Match3Flow.GameState.WaitForUserInput && board.EnableRecieveTouchInput);
+		int frames = 0;
+		RunUntil(() => (frames = board.GetCurrentGameState() == Match3Flow.GameState.WaitForUserInput && board.EnableRecieveTouchInput ? frames + 1 : 0) >= 10);
 	}
 
 	static Vector2 screen(GenericBoardTileData tile)
@@ -116,5 +118,25 @@ public class BoardPlayTests : ServerTestBase
 		// the next move's resolving takes the cage off the board
 		Player.Program.Drag(screen(tiles[0][0]), screen(tiles[0][1]), 10);
 		RunUntil(() => cagesLeft.Text != "3");
+	}
+
+	[Fact]
+	public void ABrokenRegrowthCageOnLevelSevenTakesACubeAndGrowsBackOverIt()
+	{
+		BoardManager board = play(7);
+		List<List<GenericBoardTileData>> tiles = board.GetCurrentBoardData().TileList;
+		GenericBoardTileData caged = tiles[3][2];
+		// broken as the next move resolves
+		caged.GetCubeData(TileLayer.Top).InDirectDestroy();
+		Player.Program.Drag(screen(tiles[0][0]), screen(tiles[0][1]), 10);
+		waitForPlayer(board);
+		Assert.False(RegrowCageManager.GetInstance().IsRegrowCageIsActive(caged.PositionInBoard));
+
+		// the cube under it cleared by the move after: another falls in, and the cage grows back
+		caged.GetCubeData(TileLayer.Mid).InDirectDestroy();
+		Player.Program.Drag(screen(tiles[0][6]), screen(tiles[0][5]), 10);
+		waitForPlayer(board);
+		Assert.NotNull(caged.GetCubeData(TileLayer.Mid));
+		Assert.True(RegrowCageManager.GetInstance().IsRegrowCageIsActive(caged.PositionInBoard));
 	}
 }

@@ -93,7 +93,7 @@ namespace GameScenes.Data.Board
                 return true;
             if (!(data is NormalBoardTile))
                 return false;
-            if (data.GetCubeData(TileLayer.Top) != null)
+            if (isCaged(data))
                 return true;
             GenericCube cube = data.GetCubeData(TileLayer.Mid);
             return cube != null && !isMovableType(cube.Type);
@@ -102,7 +102,7 @@ namespace GameScenes.Data.Board
         private static bool isMovable(GameTile<GenericBoardTileData> tile)
         {
             GenericBoardTileData data = tile.UserData;
-            if (!(data is NormalBoardTile) || data.GetCubeData(TileLayer.Top) != null)
+            if (!(data is NormalBoardTile) || isCaged(data))
                 return false;
             GenericCube cube = data.GetCubeData(TileLayer.Mid);
             return cube != null && !cube.IsCubeMarkAsDestroyed() && isMovableType(cube.Type);
@@ -115,6 +115,15 @@ namespace GameScenes.Data.Board
                 return false;
             Transition transition = tile.UserData.GetCubeData(TileLayer.Mid).transition;
             return transition == null || !AnimationDriver.IsMoving(transition);
+        }
+
+        // A regrowth cage broken and not grown back holds nothing: cubes fall in and out of its cell.
+        private static bool isCaged(GenericBoardTileData data)
+        {
+            if (data.GetCubeData(TileLayer.Top) == null)
+                return false;
+            RegrowCageManager cages = RegrowCageManager.GetInstance();
+            return !cages.IsTopLayerIsRegrownCage(data.PositionInBoard) || cages.IsRegrowCageIsActive(data.PositionInBoard);
         }
 
         private static bool isMovableType(CubeType type)
