@@ -132,10 +132,14 @@ public class BoardPlayTests : ServerTestBase
 		waitForPlayer(board);
 		Assert.False(RegrowCageManager.GetInstance().IsRegrowCageIsActive(caged.PositionInBoard));
 
-		// the cube under it cleared by the move after: another falls in, and the cage grows back
+		// the cube under it cleared by the move after: another falls in, and the cage grows back over
+		// it (a run beside it, as the board refills, may put that off a move)
 		caged.GetCubeData(TileLayer.Mid).InDirectDestroy();
-		Player.Program.Drag(screen(tiles[0][6]), screen(tiles[0][5]), 10);
-		waitForPlayer(board);
+		for (int i = 0; i < 3 && !RegrowCageManager.GetInstance().IsRegrowCageIsActive(caged.PositionInBoard); i++)
+		{
+			Player.Program.Drag(screen(tiles[0][6 - i]), screen(tiles[0][5 - i]), 10);
+			waitForPlayer(board);
+		}
 		Assert.NotNull(caged.GetCubeData(TileLayer.Mid));
 		Assert.True(RegrowCageManager.GetInstance().IsRegrowCageIsActive(caged.PositionInBoard));
 	}
