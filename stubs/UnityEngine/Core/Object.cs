@@ -39,7 +39,7 @@ namespace UnityEngine
 		public override bool Equals(object other)
 		{
 			Object o = other as Object;
-			if (o == null && other != null)
+			if ((object)o == null && other != null)
 				return false;
 			return this == o;
 		}
@@ -56,11 +56,10 @@ namespace UnityEngine
 
 		public static bool operator ==(Object x, Object y)
 		{
-			bool xn = IsNull(x);
-			bool yn = IsNull(y);
-			if (xn || yn)
-				return xn && yn;
-			return ReferenceEquals(x, y);
+			// as Unity: two references compare by identity, destroyed or not; a destroyed one equals null
+			if ((object)x != null && (object)y != null)
+				return ReferenceEquals(x, y);
+			return IsNull(x) && IsNull(y);
 		}
 
 		public static bool operator !=(Object x, Object y)
