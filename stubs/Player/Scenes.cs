@@ -16,11 +16,15 @@ namespace Player
 		static Dictionary<string, Type> gameTypes;
 		static List<string> missing = new List<string>();
 		static List<GameObject> built = new List<GameObject>();
+		static HashSet<FieldInfo> leftEmpty = new HashSet<FieldInfo>();
 
 		public static void Register()
 		{
 			// a Transition with no owner moves its own object (cubes as they swap and fall, counters as they count)
-			Engine.LeaveEmpty(typeof(Transition), "owner");
+			LeaveEmpty(typeof(Transition), "owner");
+			// a map has the portals to the worlds beside it only (BuildMap)
+			LeaveEmpty(typeof(LevelSelect), "ButtonGoForth");
+			LeaveEmpty(typeof(LevelSelect), "ButtonGoBack");
 			Engine.RegisterScene(First, delegate { Build(First, BuildMain); });
 			Engine.RegisterScene("WelcomeScreen", delegate { Build("WelcomeScreen", BuildTitle); });
 			// the map of a world is "LevelSelect" + its number (the game's SceneManager turns plain "LevelSelect" into one)
@@ -69,15 +73,23 @@ namespace Player
 			sfx.bossFxPrefabs = Prefabs("BossFx", Enum.GetValues(typeof(BOSS_FX_TYPE)).Length);
 		}
 
-		// What popup prefabs hold that their code counts by: the brief popup pairs its booster buttons with the
-		// start-game boosters (three in BoosterManager) by child order.
+		// What popup prefabs hold that their code counts by, and their controls apart so that a tap finds one.
 		static void PopupContent()
 		{
-			const int StartGameBoosters = 3;
-			GameObject brief = Resources.Load<GameObject>(PopupInSceneManager.PREFAB_FOLDER + "BriefPopup");
-			for (int i = 0; i < StartGameBoosters; i++)
-				brief.transform.Find("Boosters/ButtonBooster" + i).gameObject.AddComponent<ButtonBooster>();
-			// the end-of-level popups' buttons apart, so that a tap finds one
+			BriefContent();
+			Grid(Popup(PopupType.ChapterGatePopup), 0f, "ButtonBuy", "ButtonAskFriends", "ButtonSearch", "ButtonWatchVideo", "buttonClose", "friendPanel/ButtonConnect");
+			Grid(Popup(PopupType.HeartRefillPopup), 0f, "buttonClose", "ButtonRefill", "ButtonAskFriends", "ButtonGetVideoReward");
+			MessageCenterContent();
+			WorldPickerContent();
+			GoldShopContent();
+			Grid(Popup("StarterPackagePopup"), 0f, "ButtonClose", "ButtonBuy", "BoosterInfoText");
+			Grid(Popup(PopupType.LogoutPopup), SidePopupMiddle(), "buttonClose", "buttonLogout");
+			Grid(Popup(PopupType.FirstFacebookPromptPopup), SidePopupMiddle(), "ButtonClose", "ButtonConnect");
+			OptionContent();
+			Grid(Popup(PopupType.HowToPlayPopup), SidePopupMiddle(), "buttonClose", "ButtonOk");
+			Grid(Popup(PopupType.BuyGoldReconnectPopup), SidePopupMiddle(), "buttonClose");
+			Grid(Popup(PopupType.BoosterInformationPopUp), 0f, "buttonClose", "buttonBuy", "friendPanel/ButtonConnect");
+			// the end-of-level popups' buttons
 			Apart("FailConfirmPopup", "ButtonAddMore", "ButtonWatchVideo", "ButtonClose");
 			Apart(PopupType.FailPopup, "buttonRetry", "buttonQuit", "PermanantBoosterShop");
 			Apart(PopupType.WinPopup, "buttonRetry", "buttonNext");
@@ -93,9 +105,110 @@ namespace Player
 		// in a row below the popup's middle, 200 apart
 		static void Apart(string popup, params string[] buttons)
 		{
-			Transform prefab = Resources.Load<GameObject>(PopupInSceneManager.PREFAB_FOLDER + popup).transform;
+			Transform prefab = Popup(popup);
 			for (int i = 0; i < buttons.Length; i++)
 				prefab.Find(buttons[i]).localPosition = new Vector3(200f * i - 100f * (buttons.Length - 1), -200f, 0f);
+		}
+
+		static Transform Popup(string name)
+		{
+			return Resources.Load<GameObject>(PopupInSceneManager.PREFAB_FOLDER + name).transform;
+		}
+
+		// A popup that snaps to the screen's left edge (SnapSidePopup) has the screen's middle this far to its right.
+		static float SidePopupMiddle()
+		{
+			return Screen.width / 2f;
+		}
+
+		// Three to a row about the popup's middle (x to its right), 200 across and 150 down; a parent before its children.
+		static void Grid(Transform popup, float x, params string[] paths)
+		{
+			for (int i = 0; i < paths.Length; i++)
+				popup.Find(paths[i]).position = new Vector3(x + 200f * (i % 3 - 1), 300f - 150f * (i / 3), 0f);
+		}
+
+		// The brief popup pairs its booster buttons with the start-game boosters (three in BoosterManager) by
+		// child order; each has its tutorial copy on it.
+		static void BriefContent()
+		{
+			const int StartGameBoosters = 3;
+			Transform brief = Popup(PopupType.BriefPopup);
+			List<string> controls = new List<string> { "buttonPlay", "buttonClose", "friendPanel/ButtonConnect" };
+			for (int i = 0; i < StartGameBoosters; i++)
+			{
+				brief.Find("Boosters/ButtonBooster" + i).gameObject.AddComponent<ButtonBooster>();
+				controls.Add("Boosters/ButtonBooster" + i);
+				controls.Add("Boosters/ButtonBooster" + i + "/ButtonTutorial");
+			}
+			controls.AddRange(FriendSlots(brief));
+			Grid(brief, 0f, controls.ToArray());
+		}
+
+		// The friend list's rows (MoveMe.Slots): the player's own score and the invitation to friends.
+		static string[] FriendSlots(Transform popup)
+		{
+			const int Slots = 2;
+			MoveMe moveMe = popup.Find("friendPanel/MoveMe").gameObject.AddComponent<MoveMe>();
+			moveMe.Slots = new FriendSlot[Slots];
+			string[] paths = new string[Slots];
+			for (int i = 0; i < Slots; i++)
+			{
+				paths[i] = "friendPanel/MoveMe/Slot" + i;
+				moveMe.Slots[i] = popup.Find(paths[i]).gameObject.AddComponent<FriendSlot>();
+			}
+			return paths;
+		}
+
+		// The message bars go on the slider, which lies in the content group to the right of the popup.
+		static void MessageCenterContent()
+		{
+			Transform prefab = Popup(PopupType.MessageCenterPopup);
+			MessageCenterPopup popup = prefab.gameObject.AddComponent<MessageCenterPopup>();
+			popup.contentGrp = prefab.Find("contentGrp");
+			popup.contentGrp.localPosition = new Vector3(SidePopupMiddle(), 0f, 0f);
+			popup.Slider = popup.contentGrp.Find("Slider").gameObject.AddComponent<Slider>();
+			Grid(prefab, SidePopupMiddle(), "buttonClose", "SelectAll", "Okay");
+		}
+
+		// A card per world (and one past the last, which the picker adds once every world is unlocked).
+		static void WorldPickerContent()
+		{
+			Transform prefab = Popup(PopupType.WorldTransitionPopup);
+			WorldTransitionPopup popup = prefab.gameObject.AddComponent<WorldTransitionPopup>();
+			popup.WorldTransitionSlot = Prefabs("WorldTransitionSlot", 1, typeof(WorldTransitionSlot))[0];
+			WorldTransitionSlot card = popup.WorldTransitionSlot.GetComponent<WorldTransitionSlot>();
+			card.MapName = new string[Worlds + 1];
+			card.MapPicture = new Sprite[Worlds + 1];
+			for (int i = 0; i <= Worlds; i++)
+			{
+				card.MapName[i] = "World " + (i + 1);
+				card.MapPicture[i] = Resources.Load<Sprite>("MapPictures/World" + (i + 1));
+			}
+			Grid(prefab, 0f, "ButtonOK", "ButtonClose", "ButtonLeft", "ButtonRight");
+		}
+
+		// GoldStorePopup stacks its offers 130 down from the content group's (250, -50): the group starts them
+		// above the popup's middle, so the five offers stay on the screen, clear of the close button.
+		static void GoldShopContent()
+		{
+			Transform prefab = Popup(PopupType.GoldShopPopup);
+			prefab.Find("contentGrp").localPosition = new Vector3(-250f, 300f, 0f);
+			prefab.Find("closeButton").localPosition = new Vector3(250f, 380f, 0f);
+		}
+
+		// The in-game options: its side bar buttons slide in, and it takes input once its advert group's
+		// animator has gone on to "Open".
+		static void OptionContent()
+		{
+			Transform prefab = Popup(PopupType.OptionPopup);
+			string[] sideBar = { "buttonHow", "buttonMusic", "buttonSound", "buttonQuit" };
+			Grid(prefab, 0f, "buttonClose", "buttonHow", "buttonMusic", "buttonSound", "buttonQuit", "buttonMore", "buttonLanguage", "buttonAds", "buttonDebug");
+			OptionInGamePopup popup = prefab.gameObject.AddComponent<OptionInGamePopup>();
+			popup.sideBarBtns = new List<Button2D>();
+			foreach (string button in sideBar)
+				popup.sideBarBtns.Add(prefab.Find(button).gameObject.AddComponent<Button2D>());
+			AnimatorChain.Add(prefab, "MainAdsGrp/TransformNode", null, "Open");
 		}
 
 		static void BuildTitle()
@@ -104,12 +217,21 @@ namespace Player
 			TitleButtons(Root("TitleScreen", "TitleScreen"));
 		}
 
-		// apart on the screen, so that a tap finds one
+		// apart on the screen, so that a tap finds one; Settings shows its option buttons above it
 		static void TitleButtons(GameObject title)
 		{
+			string[] options = { "MusicButton", "SoundButton" };
 			title.transform.Find("PlayButton").localPosition = new Vector3(Screen.width / 2f, Screen.height * 0.3f, 0f);
 			title.transform.Find("LoginButton").localPosition = new Vector3(Screen.width / 2f, Screen.height * 0.15f, 0f);
 			title.transform.Find("SettingsButton").localPosition = new Vector3(Screen.width * 0.1f, Screen.height * 0.1f, 0f);
+			Button2D[] buttons = new Button2D[options.Length];
+			for (int i = 0; i < options.Length; i++)
+			{
+				Transform button = title.transform.Find(options[i]);
+				button.localPosition = new Vector3(Screen.width * 0.1f, Screen.height * (0.2f + 0.1f * i), 0f);
+				buttons[i] = button.gameObject.AddComponent<Button2D>();
+			}
+			title.GetComponent<TitleScreen>().OptionButtons = buttons;
 		}
 
 		// The map of one world: a frame the width of the screen, and a node per level and gate of its chapters
@@ -117,10 +239,13 @@ namespace Player
 		static void BuildMap()
 		{
 			const float NodeSpacing = 160f;
-			SceneCamera("LevelSelect", "SceneBundleLoader");
+			GameObject cam = SceneCamera("LevelSelect", "SceneBundleLoader");
 			GameObject map = Root("Map");
+			// EnvironmentalSound scales its reach by the map's
+			map.tag = "Map";
 			int world = MapWorld(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 			int nodes = 0;
+			List<Vector3> path = new List<Vector3>();
 			foreach (ChapterData chapter in LevelDataManager.adventureData)
 			{
 				if (chapter.WorldId != world)
@@ -137,9 +262,14 @@ namespace Player
 					node.gameObject.AddComponent<ButtonWithStar>();
 					nodes++;
 					node.localPosition = new Vector3(nodes % 2 == 0 ? 484f : 284f, NodeSpacing * nodes, 0f);
+					path.Add(node.localPosition);
+					// a level node shows its number
+					if (id < 10000 && id != LevelDataManager.ComingSoonNodeId)
+						node.Find("Anim/Sprite/Text").gameObject.AddComponent<TextMesh>().text = id.ToString();
 				}
 			}
-			float height = NodeSpacing * (nodes + 1);
+			// room above the last node for the portal to the next world
+			float height = NodeSpacing * (nodes + 2);
 			GameObject frame = map.transform.Find("MapFrame").gameObject;
 			frame.transform.localPosition = new Vector3(Screen.width / 2f, height / 2f, 0f);
 			MapFrame mapFrame = frame.AddComponent<MapFrame>();
@@ -148,10 +278,100 @@ namespace Player
 			mapFrame.Height = height;
 			mapFrame.MaxHeight = height;
 
-			GameObject gui = Root("LevelSelectGUI", "LevelSelectGUI");
-			gui.transform.Find("BtnShop").gameObject.AddComponent<Button2DMultiIdle>();
-			HeartSlots(gui.transform.Find("HeartBarUI/HeartGroup"));
-			HeartSlots(gui.transform.Find("HeartBarExtraUI/HeartGroup"));
+			MapPath(map.transform, path);
+			map.transform.Find("EnvironmentalSound").gameObject.AddComponent<EnvironmentalSound>();
+
+			LevelSelect select = cam.GetComponent<LevelSelect>();
+			// a fling slows to a stop within a second or so; the avatar walks to a node in one
+			select.MoveFriction = 3f;
+			select.IndicatorMovingTime = 1f;
+			// world 1 has no world behind it, the last none beyond it
+			if (world < Worlds)
+				select.ButtonGoForth = Portal(map.transform, "ButtonGoForth", NodeSpacing * (nodes + 1));
+			if (world > 1)
+				select.ButtonGoBack = Portal(map.transform, "ButtonGoBack", NodeSpacing / 2f);
+			MapHud(Root("LevelSelectGUI", "LevelSelectGUI"), cam.transform);
+		}
+
+		static ButtonMapPortal Portal(Transform map, string name, float y)
+		{
+			Transform portal = map.Find(name);
+			portal.localPosition = new Vector3(Screen.width / 2f, y, 0f);
+			return portal.gameObject.AddComponent<ButtonMapPortal>();
+		}
+
+		// NodePath draws its dots through the children of its targets: one target, a point on each node.
+		static void MapPath(Transform map, List<Vector3> points)
+		{
+			Transform holder = map.Find("NodePathPoints");
+			for (int i = 0; i < points.Count; i++)
+				holder.Find("Point" + i).localPosition = points[i];
+			NodePath nodePath = map.Find("NodePath").gameObject.AddComponent<NodePath>();
+			nodePath.TargetObjects = new Transform[] { holder };
+			nodePath.Dot = Prefabs("PathDot", 1)[0];
+			nodePath.SegmentPerCurve = 1;
+		}
+
+		// The map's GUI follows the camera a little in front of the map; its controls in screen units, apart.
+		// The side bar hangs under BtnOption (ToggleOption sets its heights and switches its boxes); the code adds
+		// BtnGooglePlaySignout and, in a debug build, BtnDebug to it.
+		static void MapHud(GameObject gui, Transform cam)
+		{
+			const float Column = 60f;
+			const float Top = 900f;
+			// LevelSelectGUI.TOTAL_LEFTSIDE_ICON
+			const int LeftPanelIcons = 4;
+			string[] sideBar = { "BtnSound", "BtnMusic", "BtnHow", "BtnFacebook", "BtnTrophy", "BtnMailToSupport", "BtnGPAchievement", "BtnGooglePlaySignout", "BtnDebug" };
+			gui.transform.position = new Vector3(0f, 0f, cam.position.z + 10f);
+			FollowObject follow = gui.AddComponent<FollowObject>();
+			SetField(follow, "target", cam);
+			SetField(follow, "x", true);
+			SetField(follow, "y", true);
+			LevelSelectGUI hud = gui.GetComponent<LevelSelectGUI>();
+			Transform t = gui.transform;
+			t.Find("BtnOption").localPosition = new Vector3(Column, Top, 0f);
+			hud.sideBarBtns = new List<Button2D>();
+			for (int i = 0; i < sideBar.Length; i++)
+			{
+				Transform button = t.Find(sideBar[i]);
+				button.localPosition = new Vector3(Column, Top - 80f * (i + 1), 0f);
+				button.gameObject.AddComponent<BoxCollider2D>();
+				Button2D kind = sideBar[i] == "BtnFacebook" ? button.gameObject.AddComponent<Button2DSwitch>() : button.gameObject.AddComponent<Button2D>();
+				if (i < sideBar.Length - 2)
+					hud.sideBarBtns.Add(kind);
+			}
+			t.Find("BtnGold").localPosition = new Vector3(Screen.width - Column, Top + 60f, 0f);
+			t.Find("BtnShop").localPosition = new Vector3(Screen.width - Column, Top - 60f, 0f);
+			t.Find("BtnShop").gameObject.AddComponent<Button2DMultiIdle>();
+			t.Find("BtnMail").localPosition = new Vector3(Screen.width - Column, Top - 180f, 0f);
+			// UpdateLayout lays the more-apps button at its parent's bottom-right corner; the parent stands in from the
+			// screen's, so that the button is on the screen
+			Transform corner = t.Find("MoreAppsCorner");
+			corner.localPosition = new Vector3(-Column, Column, 0f);
+			hud.ChartBoostMoreAppButton = corner.Find("ChartBoostMoreAppButton").gameObject.AddComponent<Button2D>();
+			// the offers' icons go on the left panel's package slots, in a column beside the side bar (UpdateLayout
+			// sets the panel at the screen's top-left corner)
+			for (int i = 1; i <= LeftPanelIcons; i++)
+				t.Find("LeftPanel/Anim/Package_" + i).localPosition = new Vector3(Column + 100f, Top - 110f * (i - 1) - Screen.height, 0f);
+			// the normal and the extra heart bar take turns at the top (UpdateSwitchHeartBar)
+			hud.HeartBarUI = HeartBarAt(t.Find("HeartBarUI"), typeof(HeartBar));
+			hud.HeartBarExtraUI = (HeartBarExtra)HeartBarAt(t.Find("HeartBarExtraUI"), typeof(HeartBarExtra));
+			hud.NormalHeartBar = hud.HeartBarUI.transform;
+			hud.ExtraHearBar = hud.HeartBarExtraUI.transform;
+		}
+
+		static HeartBar HeartBarAt(Transform bar, Type kind)
+		{
+			bar.localPosition = new Vector3(Screen.width / 2f, Screen.height - 64f, 0f);
+			bar.Find("AddHeartsButton").localPosition = new Vector3(150f, 0f, 0f);
+			HeartSlots(bar.Find("HeartGroup"));
+			return (HeartBar)bar.gameObject.AddComponent(kind);
+		}
+
+		// A serialized field private to its class, as the scene sets it.
+		static void SetField(Component c, string field, object value)
+		{
+			c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(c, value);
 		}
 
 		// "LevelSelect3" is world 3
@@ -188,9 +408,23 @@ namespace Player
 			foreach (Transform tile in board.TilePrefab)
 				tile.gameObject.AddComponent<BoxCollider>().size = new Vector3(128f, 128f, 1f);
 			board.PortalPrefab = Prefabs("Portal", 2);
-			GameObject gui = Root("GUIManager", "GUIManager");
+			GameHud(Root("GUIManager", "GUIManager").transform);
+		}
+
+		// As GUIManager.UpdateLayout lays a portrait screen: the four boosters along the bottom from x 108 to 528
+		// (each with its tutorial copy above it, below the board), the pause button at the bottom right.
+		static void GameHud(Transform gui)
+		{
 			for (int i = 0; i < 4; i++)
-				gui.transform.Find("boosterGUI/Anim/ButtonBooster" + i).gameObject.AddComponent<ButtonBooster>();
+			{
+				Transform booster = gui.Find("boosterGUI/Anim/ButtonBooster" + i);
+				booster.gameObject.AddComponent<ButtonBooster>();
+				booster.localPosition = new Vector3(108f + 140f * i, 40f, 0f);
+				booster.Find("ButtonTutorial").localPosition = new Vector3(40f, 50f, 0f);
+			}
+			Transform pause = gui.Find("ButtonPause");
+			pause.localPosition = new Vector3(Screen.width - 60f, 60f, 0f);
+			pause.localScale = new Vector3(1.2f, 1.2f, 1f);
 		}
 
 		// A pool registers under poolName when it wakes, which is after the scene is built.
@@ -280,7 +514,7 @@ namespace Player
 				{
 					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					{
-						if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsDefined(typeof(HideInInspector), true))
+						if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsDefined(typeof(HideInInspector), true) || leftEmpty.Contains(f))
 							continue;
 						if (!typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType == typeof(Transform) || (object)f.GetValue(c) != null)
 							continue;
@@ -293,6 +527,13 @@ namespace Player
 					}
 				}
 			}
+		}
+
+		// The scene leaves it empty: neither a placeholder nor a reference fills it.
+		static void LeaveEmpty(Type type, string field)
+		{
+			Engine.LeaveEmpty(type, field);
+			leftEmpty.Add(type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic));
 		}
 
 		// Transform.Find would grow the child on a placeholder.

@@ -26,6 +26,7 @@ namespace Player
 		}
 
 		// "a/b/c" from a root, through active objects only; unlike Transform.Find it never grows a placeholder.
+		// "name#2" is the second active child of that name (clones share their prefab's name).
 		public static GameObject Find(string path)
 		{
 			string[] names = path.Trim('/').Split('/');
@@ -44,10 +45,18 @@ namespace Player
 
 		static Transform Child(Transform parent, string name)
 		{
+			int nth = 1;
+			int mark = name.LastIndexOf('#');
+			int given;
+			if (mark > 0 && int.TryParse(name.Substring(mark + 1), out given))
+			{
+				nth = given;
+				name = name.Substring(0, mark);
+			}
 			for (int i = 0; i < parent.childCount; i++)
 			{
 				Transform child = parent.GetChild(i);
-				if (child.name == name && child.gameObject.activeInHierarchy)
+				if (child.name == name && child.gameObject.activeInHierarchy && --nth == 0)
 					return child;
 			}
 			return null;
