@@ -9,5 +9,24 @@ public partial class PPLSDK
 		{
 			return LocalStorage.ForCurrentAccount().LoadUserData<PlayerProgress>("playerProgress");
 		}
+
+		/// <summary>
+		/// Saves the progress; a signed-in player's furthest node also goes on their record on the
+		/// SDK backend, where friends read it.
+		/// </summary>
+		public static void SaveProgress(PlayerProgress progress, int furthestNodeId)
+		{
+			LocalStorage.ForCurrentAccount().SaveUserData(progress, "playerProgress");
+			if (IsLoggedIn)
+			{
+				callServer("users/{0}/level", "{\"level\":" + furthestNodeId + "}", NorneRel.IWWW2_HttpMethod.PUT, delegate(bool success, string body)
+				{
+					if (!success)
+					{
+						UnityEngine.Debug.LogWarning("[PPLSDK] Furthest level not kept: " + body);
+					}
+				});
+			}
+		}
 	}
 }

@@ -37,7 +37,7 @@ public partial class PPLSDK
 		}
 
 		/// <summary>
-		/// Friends who do not play yet. The sign-in stand-in's friends all play, so there are none.
+		/// Friends who do not play yet, from the social network, in the order it gave them.
 		/// </summary>
 		public static List<InvitableFriendData> GetInvitableFriendList()
 		{
@@ -59,13 +59,51 @@ public partial class PPLSDK
 						friends.Add(friend);
 					}
 				}
-				done(success);
+				FB.API("me/invitable_friends", HttpMethod.GET, delegate(FBResult result)
+				{
+					invitableFriends = new List<InvitableFriendData>();
+					if (result.Error == null)
+					{
+						foreach (InvitableAnswer user in JsonReader.Deserialize<InvitableFriendsAnswer>(result.Text).data)
+						{
+							InvitableFriendData friend = new InvitableFriendData();
+							friend.InvitationId = user.id;
+							friend.Name = user.name;
+							friend.ProfilePictureUrl = user.picture.data.url;
+							invitableFriends.Add(friend);
+						}
+					}
+					done(success);
+				}, null);
 			});
 		}
 
 		internal static void Clear()
 		{
 			friends.Clear();
+			invitableFriends = new List<InvitableFriendData>();
+		}
+
+		private class InvitableFriendsAnswer
+		{
+			public InvitableAnswer[] data;
+		}
+
+		private class InvitableAnswer
+		{
+			public string id;
+			public string name;
+			public PictureAnswer picture;
+		}
+
+		private class PictureAnswer
+		{
+			public PictureData data;
+		}
+
+		private class PictureData
+		{
+			public string url;
 		}
 
 		private class FriendsAnswer
@@ -210,8 +248,9 @@ public partial class PPLSDK
 	public static class SocialHelper
 	{
 		/// <summary>
-		/// Invites friends who do not play; the callback gets success, the invite's id and who it
-		/// went to. Only signed-in players can invite.
+		/// Invites friends who do not play, as a social network app request (with no one named, the
+		/// player picks them); the callback gets success, the request's id and who it went to.
+		/// Only signed-in players can invite.
 		/// </summary>
 		public static void Invite(string message, string[] to, Action<bool, string, string[]> callback, string title)
 		{
@@ -223,12 +262,22 @@ public partial class PPLSDK
 				}
 				return;
 			}
-			string[] invited = to == null ? new string[0] : to;
-			Debug.Log("[PPLSDK] " + title + " \"" + message + "\" sent to " + invited.Length + " friends");
-			if (callback != null)
+			FB.AppRequest(message, to, title, delegate(FBResult result)
 			{
-				callback(true, Guid.NewGuid().ToString("N"), invited);
-			}
+				AppRequestAnswer answer = result.Error == null ? JsonReader.Deserialize<AppRequestAnswer>(result.Text) : null;
+				bool sent = answer != null && answer.request != null;
+				Debug.Log("[PPLSDK] " + title + (sent ? " sent to " + string.Join(", ", answer.to) : " not sent: " + (result.Error ?? "cancelled")));
+				if (callback != null)
+				{
+					callback(sent, sent ? answer.request : null, sent ? answer.to : null);
+				}
+			});
+		}
+
+		private class AppRequestAnswer
+		{
+			public string request;
+			public string[] to;
 		}
 
 		/// <summary>

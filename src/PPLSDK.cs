@@ -18,6 +18,7 @@ public partial class PPLSDK
 {
 	private const string LOCAL_ACCOUNT_ID = "NoId";
 	private const string LOGGED_IN_KEY = "PPLSDK.LoggedIn";
+	private const string GUEST_CARRIED_KEY = "PPLSDK.GuestCarried";
 
 	private static MonoUtility engine;
 	private static string gameId;
@@ -90,14 +91,15 @@ public partial class PPLSDK
 			}
 			else
 			{
-				startAccount(LOCAL_ACCOUNT_ID, LoginType.Offline, callback);
+				startAccount(LOCAL_ACCOUNT_ID, LoginType.Offline, null, callback);
 			}
 		});
 	}
 
 	/// <summary>
 	/// Signs in through Facebook, tells the SDK backend who the player is, loads the friends and
-	/// switches to the player's account. On failure the local account is used.
+	/// switches to the player's account; the first sign-in on this device carries the local
+	/// account's data into it. On failure the local account is used.
 	/// </summary>
 	public static void Login(Action<bool> callback)
 	{
@@ -106,14 +108,15 @@ public partial class PPLSDK
 			if (result.Error != null || !FB.IsLoggedIn)
 			{
 				Debug.LogWarning("[PPLSDK] Login failed: " + result.Error);
-				startAccount(LOCAL_ACCOUNT_ID, LoginType.Offline, delegate(bool started) { callback(false); });
+				startAccount(LOCAL_ACCOUNT_ID, LoginType.Offline, null, delegate(bool started) { callback(false); });
 				return;
 			}
 			string userId = FB.UserId;
 			FB.API("me?fields=id,name", HttpMethod.GET, delegate(FBResult me)
 			{
 				socialName = me.Error == null ? readName(me.Text) : string.Empty;
-				startAccount(userId, LoginType.OnlineSocial, delegate(bool started)
+				string carryFrom = PlayerPrefs.GetInt(GUEST_CARRIED_KEY, 0) == 0 ? LOCAL_ACCOUNT_ID : null;
+				startAccount(userId, LoginType.OnlineSocial, carryFrom, delegate(bool started)
 				{
 					callServer("users/{0}", "{\"name\":" + JsonFx.Json.JsonWriter.Serialize(socialName) + "}", IWWW2_HttpMethod.PUT, delegate(bool registered, string body)
 					{
@@ -125,6 +128,12 @@ public partial class PPLSDK
 							return;
 						}
 						PlayerPrefs.SetInt(LOGGED_IN_KEY, 1);
+						if (carryFrom != null)
+						{
+							// the data carried in is the account's from now on
+							PlayerPrefs.SetInt(GUEST_CARRIED_KEY, 1);
+							PushAccount();
+						}
 						FriendStore.Load(delegate(bool loaded) { callback(true); });
 					});
 				});
@@ -138,7 +147,7 @@ public partial class PPLSDK
 		PlayerPrefs.SetInt(LOGGED_IN_KEY, 0);
 		socialName = string.Empty;
 		FriendStore.Clear();
-		startAccount(LOCAL_ACCOUNT_ID, LoginType.Offline, null);
+		startAccount(LOCAL_ACCOUNT_ID, LoginType.Offline, null, null);
 	}
 
 	public static void SendFeedbackViaEmail(string email, string subject)
@@ -158,9 +167,10 @@ public partial class PPLSDK
 
 	/// <summary>
 	/// Builds the backend handler and data center for an account, starts its gold and gifts, and
-	/// pulls its data. done gets whether the pull worked.
+	/// pulls its data, into which the data of the account transferFromId (if any) is carried. done
+	/// gets whether the pull worked.
 	/// </summary>
-	private static void startAccount(string accountId, LoginType loginType, Action<bool> done)
+	private static void startAccount(string accountId, LoginType loginType, string transferFromId, Action<bool> done)
 	{
 		// The old account's requests and timers stop with its engine object.
 		if (dataCenter != null)
@@ -224,6 +234,11 @@ public partial class PPLSDK
 		};
 		center.OnPullFinishEvent += pulled;
 		center.ProcessInit(true);
+		// after the modules have loaded, while the pull is on its way
+		if (transferFromId != null)
+		{
+			center.Transfer(transferFromId);
+		}
 	}
 
 	/// <summary>

@@ -36,6 +36,6 @@ public class UserProgressHandler
 
 	private static void saveProgress(UserProgress progress)
 	{
-		LocalStorage.ForCurrentAccount().SaveUserData(progress.ConvertToPlayerProgress(), PROGRESS_FILE);
+		PPLSDK.PlayerProgressStore.SaveProgress(progress.ConvertToPlayerProgress(), instance.Controller.GetLastUnlockedNodeId());
 	}
 }

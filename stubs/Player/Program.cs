@@ -24,6 +24,7 @@ namespace Player
 			string dataDir = Path.Combine(Directory.GetCurrentDirectory(), "PlayerData");
 			bool debug = false;
 			string script = null;
+			string serverDir = null;
 			for (int i = 0; i < args.Length; i++)
 			{
 				if (args[i] == "--data" && i + 1 < args.Length)
@@ -32,9 +33,13 @@ namespace Player
 					debug = true;
 				else if (args[i] == "--script" && i + 1 < args.Length)
 					script = args[++i];
+				else if (args[i] == "--user" && i + 1 < args.Length)
+					FB.LocalUserId = FB.LocalUserName = args[++i];
+				else if (args[i] == "--server" && i + 1 < args.Length)
+					serverDir = Path.GetFullPath(args[++i]);
 				else
 				{
-					Console.Error.WriteLine("usage: Player [--data DIR] [--debug] [--script FILE]");
+					Console.Error.WriteLine("usage: Player [--data DIR] [--debug] [--script FILE] [--user NAME] [--server DIR]");
 					return 2;
 				}
 			}
@@ -45,7 +50,7 @@ namespace Player
 			}
 
 			Engine.Reset(dataDir, debug);
-			GameServer server = StartServer();
+			GameServer server = StartServer(serverDir);
 			Scenes.Register();
 			Console.WriteLine("[Player] data " + dataDir + (debug ? ", debug build" : ", release build") + "; first scene " + Scenes.First);
 			Engine.LoadFirstScene(Scenes.First);
@@ -84,10 +89,11 @@ namespace Player
 		}
 
 		// The port from ServicesConfig; if another program holds it, the servers move to a free one.
-		static GameServer StartServer()
+		// With a folder, their users, friends and requests are kept there for the next run.
+		static GameServer StartServer(string folder)
 		{
 			ServicesConfig config = ServicesConfig.inst;
-			GameServer server = new GameServer(config.Port);
+			GameServer server = new GameServer(config.Port, folder);
 			try
 			{
 				server.Start();
@@ -100,10 +106,11 @@ namespace Player
 				probe.Stop();
 				Console.WriteLine("[Player] port " + config.Port + " is not free (" + e.Message + "): the servers move to " + port);
 				config.Port = port;
-				server = new GameServer(port);
+				server = new GameServer(port, folder);
 				server.Start();
 			}
-			Console.WriteLine("[Player] server stand-in on 127.0.0.1:" + config.Port);
+			FB.GraphUrl = "http://127.0.0.1:" + config.Port + "/graph/";
+			Console.WriteLine("[Player] server stand-in on 127.0.0.1:" + config.Port + (folder == null ? "" : ", kept in " + folder) + "; signed-in user " + FB.LocalUserId);
 			return server;
 		}
 

@@ -145,10 +145,10 @@ namespace Player
 			Grid(brief, 0f, controls.ToArray());
 		}
 
-		// The friend list's rows (MoveMe.Slots): the player's own score and the invitation to friends.
+		// The friend list's rows (MoveMe.Slots): the player's own score, friends' and invitations to friends.
 		static string[] FriendSlots(Transform popup)
 		{
-			const int Slots = 2;
+			const int Slots = 4;
 			MoveMe moveMe = popup.Find("friendPanel/MoveMe").gameObject.AddComponent<MoveMe>();
 			moveMe.Slots = new FriendSlot[Slots];
 			string[] paths = new string[Slots];

@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the data server's user data with revisions, the config artifact and purchase verification, kept in memory.
+// Stand-in for the game's server: the data server's user data with revisions, the config artifact and purchase verification, kept in memory or in a folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,6 +25,12 @@ namespace StubServer
         public GameServer(int port)
         {
             this.port = port;
+        }
+
+        // folder: where users, friends and requests are kept between runs, shared by every server given it
+        public GameServer(int port, string folder) : this(port)
+        {
+            this.folder = folder;
         }
 
         public void Start()
@@ -88,7 +94,7 @@ namespace StubServer
                 }
                 try
                 {
-                    Handle(context);
+                    HandleKept(context);
                 }
                 catch (Exception e)
                 {
@@ -168,6 +174,12 @@ namespace StubServer
                 context.Response.ContentLength64 = bytes.Length;
                 context.Response.OutputStream.Write(bytes, 0, bytes.Length);
                 context.Response.Close();
+                return;
+            }
+
+            if (path.Length > 0 && path[0] == "graph")
+            {
+                Graph(context, method, path, body);
                 return;
             }
 

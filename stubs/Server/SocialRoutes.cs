@@ -1,4 +1,4 @@
-// Stand-in for the publisher SDK's social backend: the users who signed in, and the requests (send or ask an item) between them, kept in memory.
+// Stand-in for the publisher SDK's social backend: the users who signed in, their furthest level, and the requests (send or ask an item) between them.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -12,10 +12,12 @@ namespace StubServer
         // Signed-in users by social id, in the order they first signed in.
         private List<string> socialIds = new List<string>();
         private Dictionary<string, string> socialNames = new Dictionary<string, string>();
+        private Dictionary<string, int> socialLevels = new Dictionary<string, int>();
         private List<JObject> socialRequests = new List<JObject>();
         private int nextRequestId = 1;
 
         // pplsdk/users/{id}                  PUT {"name":N}
+        // pplsdk/users/{id}/level            PUT {"level":N}: the user's furthest node, which friends read
         // pplsdk/users/{id}/friends          GET: every other signed-in user
         // pplsdk/users/{id}/requests         GET: requests waiting for the user; POST {"to":[ids],"actionType","itemType","levelId"}
         // pplsdk/users/{id}/requests/accept  POST {"ids":[...]}: an accepted Ask sends the item back to the asker
@@ -40,7 +42,11 @@ namespace StubServer
                     Reply(context, 404, ErrorBody("UnknownUser", "user " + user + " never signed in"));
                     return;
                 }
-                if (route == "GET friends")
+                if (route == "PUT level")
+                {
+                    SetLevel(context, user, body);
+                }
+                else if (route == "GET friends")
                 {
                     Friends(context, user);
                 }
@@ -77,6 +83,19 @@ namespace StubServer
                 socialIds.Add(user);
             }
             socialNames[user] = (string)name;
+            Reply(context, 200, UserJson(user));
+        }
+
+        private void SetLevel(HttpListenerContext context, string user, string body)
+        {
+            JObject json = ParseObject(body);
+            JToken level = json == null ? null : json["level"];
+            if (level == null || level.Type != JTokenType.Integer)
+            {
+                Reply(context, 400, ErrorBody("InvalidBody", "expected {\"level\":N}"));
+                return;
+            }
+            socialLevels[user] = (int)level;
             Reply(context, 200, UserJson(user));
         }
 
@@ -198,6 +217,11 @@ namespace StubServer
             JObject json = new JObject();
             json["id"] = id;
             json["name"] = socialNames[id];
+            int level;
+            if (socialLevels.TryGetValue(id, out level))
+            {
+                json["level"] = level;
+            }
             return json;
         }
     }

@@ -65,6 +65,17 @@ namespace NorneRel.Data
 				this.Data = obj;
 			}
 		}
+		/// <summary>
+		/// Takes the data from other key-values, such as those of the account a transfer comes from.
+		/// </summary>
+		public void LoadFromKV (Func<string, string> getValue) {
+			T obj = convertToObject.ConvertTo(getValue);
+			if(obj == null) {
+				GenerateDefaultData ();
+			}else{
+				this.Data = obj;
+			}
+		}
 		public void LoadFromFile () {
             if (syncMode == SyncMode.BOTH) {
 				syncMode = SyncMode.OFFLINE;

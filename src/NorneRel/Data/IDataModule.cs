@@ -10,6 +10,7 @@ namespace NorneRel.Data
 		void Load();
 		void LoadFromFile();
 		void LoadFromKV();
+		void LoadFromKV(System.Func<string, string> getValue);
 		string Serialize();
 		void Deserialize(string rawData);
 		void GenerateDefaultData();

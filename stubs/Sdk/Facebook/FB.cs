@@ -1,6 +1,7 @@
-// Stand-in for the Facebook SDK's FB: signs in the local user the player names; Graph API calls are logged and answered from what is known of that user.
+// Stand-in for the Facebook SDK's FB: signs in the local user the player names; Graph API calls are logged, "me" is answered from what is known of that user, other paths and app requests go to the Graph API stand-in.
 using System;
 using System.Collections.Generic;
+using System.Text;
 using Facebook;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -10,6 +11,10 @@ public static class FB
 	// The local user, set by the player from its settings.
 	public static string LocalUserId = "local-user";
 	public static string LocalUserName = "local-user";
+	// The Graph API stand-in ("http://127.0.0.1:PORT/graph/"), set by the player; none: only "me" is answered.
+	public static string GraphUrl;
+
+	static System.Net.Http.HttpClient http = new System.Net.Http.HttpClient();
 
 	static List<Action> pendingAnswers = new List<Action>();
 
@@ -17,8 +22,12 @@ public static class FB
 
 	public static string UserId { get; private set; }
 
+	// The local user is known to the Graph API from the start, signed in or not.
 	public static void Init(InitDelegate onInitComplete)
 	{
+		Dictionary<string, object> user = new Dictionary<string, object>();
+		user.Add("name", LocalUserName);
+		graph("PUT", LocalUserId, user);
 		later(delegate { onInitComplete(); });
 	}
 
@@ -40,10 +49,10 @@ public static class FB
 		UserId = "";
 	}
 
-	// Only "me" is known: its id and name; other fields and other paths answer nothing.
+	// "me" is known here: its id and name; other paths of "me" go to the Graph API stand-in.
 	public static void API(string query, HttpMethod method, FacebookDelegate callback, Dictionary<string, string> formData)
 	{
-		Debug.Log("FB: API " + method + " " + query);
+		Debug.Log("FB: API " + method + " " + query + (formData == null ? "" : " " + JsonConvert.SerializeObject(formData)));
 		if (!IsLoggedIn)
 		{
 			answerLater(callback, new FBResult("", "not logged in"));
@@ -53,6 +62,11 @@ public static class FB
 		string path = query.TrimStart('/');
 		int fieldsAt = path.IndexOf("fields=");
 		List<string> fields = new List<string>(fieldsAt < 0 ? new string[] { "id", "name" } : path.Substring(fieldsAt + 7).Split('&')[0].Split(','));
+		if (path.StartsWith("me/"))
+		{
+			answerLater(callback, graph(method.ToString(), UserId + path.Substring(2), formData));
+			return;
+		}
 		if (path == "me" || path.StartsWith("me?"))
 		{
 			answer.Add("id", UserId);
@@ -60,6 +74,35 @@ public static class FB
 				answer.Add("name", LocalUserName);
 		}
 		answerLater(callback, new FBResult(JsonConvert.SerializeObject(answer), null));
+	}
+
+	// The request dialog: to null lets the user pick among the friends who do not play yet.
+	public static void AppRequest(string message, string[] to, string title, FacebookDelegate callback)
+	{
+		Debug.Log("FB: app request \"" + message + "\" to " + (to == null ? "friends picked in the dialog" : string.Join(", ", to)));
+		if (!IsLoggedIn)
+		{
+			answerLater(callback, new FBResult("", "not logged in"));
+			return;
+		}
+		Dictionary<string, object> request = new Dictionary<string, object>();
+		request.Add("message", message);
+		request.Add("title", title);
+		if (to != null)
+			request.Add("to", to);
+		answerLater(callback, graph("POST", UserId + "/apprequests", request));
+	}
+
+	static FBResult graph(string method, string path, object body)
+	{
+		if (GraphUrl == null)
+			return new FBResult("", "no Graph API");
+		System.Net.Http.HttpRequestMessage request = new System.Net.Http.HttpRequestMessage(new System.Net.Http.HttpMethod(method), GraphUrl + path);
+		if (body != null)
+			request.Content = new System.Net.Http.StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
+		System.Net.Http.HttpResponseMessage response = http.SendAsync(request).Result;
+		string text = response.Content.ReadAsStringAsync().Result;
+		return response.IsSuccessStatusCode ? new FBResult(text, null) : new FBResult("", text);
 	}
 
 	static void answerLater(FacebookDelegate callback, FBResult result)

@@ -1,17 +1,22 @@
+using System.Collections.Generic;
 using NorneRel.Data;
 
 namespace NorneRel.Utilities.Mono
 {
 	/// <summary>
 	/// Carries a player's data from another account (a guest's, say) into the data center's account:
-	/// file-kept modules take that account's files at once; key-value modules merge with the
-	/// account's data at the next successful pull.
+	/// file-kept modules take that account's files at once; key-value modules take that account's
+	/// saved key-values and merge them with the account's data at the next successful pull.
 	/// </summary>
 	public class DataTransfer
 	{
+		// where a data center keeps its account's key-values (DataCenter's kvFileName)
+		private const string KV_FILE = "kv-data.json";
+
 		private IDataCenter dataCenter;
 		private string fromAccountId;
 		private bool onlineTransferPending;
+		private Dictionary<string, string> fromValues;
 
 		public DataTransfer(IDataCenter dataCenter)
 		{
@@ -22,6 +27,10 @@ namespace NorneRel.Utilities.Mono
 		{
 			fromAccountId = fromId;
 			onlineTransferPending = true;
+			new SyncController(new DataStorage(fromId), null).SyncFromFile<Dictionary<string, string>>(KV_FILE, delegate(Dictionary<string, string> values)
+			{
+				fromValues = values;
+			});
 		}
 
 		/// <summary>
@@ -77,9 +86,19 @@ namespace NorneRel.Utilities.Mono
 
 			foreach (IDataModule module in dataCenter.GetRegisteredModules())
 			{
+				// The data brought in is the local side, the account's pulled key-values the remote side.
+				if (fromValues != null && module.GetSyncMode() != SyncMode.OFFLINE)
+				{
+					module.LoadFromKV(delegate(string key)
+					{
+						string value;
+						return fromValues.TryGetValue(key, out value) ? value : null;
+					});
+				}
 				module.MergeTransfer();
 			}
 			onlineTransferPending = false;
+			fromValues = null;
 			return true;
 		}
 	}
