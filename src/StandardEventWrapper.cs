@@ -67,14 +67,12 @@ public class StandardEventWrapper
     {
         Debug.LogWarning("StandardEventWrapper:setAppFlyersData Start");
         string appFlyersDataString = PersistentStorage.GetString("AppsFlyerConversionData");
-        // If the stored string is not a JSON object, the cast yields null and the ContainsKey call
-        // below throws.
         Dictionary<string, object> appsFlyerData = JsonReader.Deserialize(appFlyersDataString) as Dictionary<string, object>;
         UserData pUserData = new UserData();
 
         // A campaign referral is recorded only when the status is exactly "Non-Organic" and both
         // the campaign and media_source keys exist. Anything else is recorded as organic.
-        if (appsFlyerData.ContainsKey("af_status") &&
+        if (appsFlyerData != null && appsFlyerData.ContainsKey("af_status") &&
             appsFlyerData["af_status"].Equals("Non-Organic") &&
             appsFlyerData.ContainsKey("campaign") &&
             appsFlyerData.ContainsKey("media_source"))

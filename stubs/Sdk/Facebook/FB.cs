@@ -10,6 +10,11 @@ public static class FB
 	// The local user, set by the player from its settings.
 	public static string LocalUserId = "local-user";
 	public static string LocalUserName = "local-user";
+	// The local user's profile fields besides id and name; birthday in the Graph API's MM/dd/yyyy form.
+	public static Dictionary<string, object> LocalUserProfile = new Dictionary<string, object>()
+	{
+		{ "first_name", "Local" }, { "last_name", "User" }, { "birthday", "04/12/1990" }, { "gender", "female" }, { "locale", "en_US" }, { "timezone", 0 }
+	};
 
 	static List<Action> pendingAnswers = new List<Action>();
 
@@ -40,7 +45,7 @@ public static class FB
 		UserId = "";
 	}
 
-	// Only "me" is known: its id and name; other fields and other paths answer nothing.
+	// Only "me" is known: its id and the asked fields its profile holds; other paths answer nothing.
 	public static void API(string query, HttpMethod method, FacebookDelegate callback, Dictionary<string, string> formData)
 	{
 		Debug.Log("FB: API " + method + " " + query);
@@ -58,6 +63,9 @@ public static class FB
 			answer.Add("id", UserId);
 			if (fields.Contains("name"))
 				answer.Add("name", LocalUserName);
+			foreach (string field in fields)
+				if (LocalUserProfile.ContainsKey(field))
+					answer.Add(field, LocalUserProfile[field]);
 		}
 		answerLater(callback, new FBResult(JsonConvert.SerializeObject(answer), null));
 	}
