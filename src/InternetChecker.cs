@@ -84,7 +84,7 @@ public class InternetChecker : MonoBehaviour, IInternetChecker
 		
 		DebugEx.Print(Channel.InternetChecker, "Start to test connection");
 		// 接続テスト
-		WWW www = new WWW("https://www.google.com");
+		WWW www = new WWW(NorneRel.ServicesConfig.inst.GetURL(NorneRel.ServicesConfigData.Server.Probe));
 		while (!www.isDone && timeElapsed < timeout)
 		{
 			timeElapsed += Time.deltaTime;

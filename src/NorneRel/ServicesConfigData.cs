@@ -8,7 +8,8 @@ namespace NorneRel
 		public enum Server
 		{
 			Datacubes,
-			Artifact
+			Artifact,
+			Probe		//!<The connection check's address
 		}
 
 		public enum Environment

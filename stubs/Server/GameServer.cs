@@ -171,6 +171,13 @@ namespace StubServer
                 return;
             }
 
+            // the game's connection check
+            if (path.Length == 1 && path[0] == "probe" && method == "GET")
+            {
+                Reply(context, 200, null);
+                return;
+            }
+
             if (path.Length > 0 && path[0] == "pplsdk")
             {
                 Social(context, method, path, body);
