@@ -167,6 +167,8 @@ public class StarterPackagePopup : SnapCenterPopup {
     }
 
     void goldPurchaseSuccessful(PurchaseResult result) {
+        if(result.status != PurchaseStatus.SUCCESS)
+            return;
         TimeSpan ts = BundlePackagemanager.GetTimeDifferentFromStartTime(bundleData.BundlePackageType);
         StandardEventWrapper.GetInstance().SpecialOfferAccept(result.goldItem.ProductId, (int)ts.TotalSeconds);
         StartCoroutine(startPurchaseBooster(result));
