@@ -1,5 +1,6 @@
-// Stand-in for ChartboostSDK.Chartboost: a cached ad is ready at once; a shown ad is shown at once, watched to the end and closed.
+// Stand-in for ChartboostSDK.Chartboost: a cached ad is ready at once; a shown ad covers the game, then is reported watched to the end and closed on a later frame.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -7,8 +8,9 @@ namespace ChartboostSDK
 {
 	public class Chartboost : MonoBehaviour
 	{
+		static Chartboost instance;
 		static List<CBLocation> cachedRewardedVideos = new List<CBLocation>();
-		// True only while a shown video reports its end.
+		// True from the call that shows an ad until its end is reported.
 		static bool showingImpression = false;
 
 		public static event Action<CBLocation> didCloseInterstitial;
@@ -22,7 +24,8 @@ namespace ChartboostSDK
 			Debug.Log("Chartboost: started for app " + appId);
 			GameObject owner = new GameObject("Chartboost");
 			DontDestroyOnLoad(owner);
-			return owner.AddComponent<Chartboost>();
+			instance = owner.AddComponent<Chartboost>();
+			return instance;
 		}
 
 		public static bool isImpressionVisible()
@@ -38,8 +41,11 @@ namespace ChartboostSDK
 		public static void showInterstitial(CBLocation location)
 		{
 			Debug.Log("Chartboost: show interstitial " + location);
-			if (didCloseInterstitial != null)
-				didCloseInterstitial(location);
+			show(delegate
+			{
+				if (didCloseInterstitial != null)
+					didCloseInterstitial(location);
+			});
 		}
 
 		public static void cacheRewardedVideo(CBLocation location)
@@ -59,11 +65,26 @@ namespace ChartboostSDK
 		public static void showRewardedVideo(CBLocation location)
 		{
 			Debug.Log("Chartboost: show rewarded video " + location);
+			show(delegate
+			{
+				// The reward is set on the ad network's dashboard; one here.
+				if (didCompleteRewardedVideo != null)
+					didCompleteRewardedVideo(location, 1);
+			});
+		}
+
+		// The SDK reports an ad's end on a later frame, after the caller has gone on.
+		static void show(Action reportEnd)
+		{
 			showingImpression = true;
-			// The reward is set on the ad network's dashboard; one here.
-			if (didCompleteRewardedVideo != null)
-				didCompleteRewardedVideo(location, 1);
+			instance.StartCoroutine(endLater(reportEnd));
+		}
+
+		static IEnumerator endLater(Action reportEnd)
+		{
+			yield return null;
 			showingImpression = false;
+			reportEnd();
 		}
 
 		public static void cacheMoreApps(CBLocation location)
@@ -76,8 +97,11 @@ namespace ChartboostSDK
 		public static void showMoreApps(CBLocation location)
 		{
 			Debug.Log("Chartboost: show more apps " + location);
-			if (didCloseMoreApps != null)
-				didCloseMoreApps(location);
+			show(delegate
+			{
+				if (didCloseMoreApps != null)
+					didCloseMoreApps(location);
+			});
 		}
 	}
 }
