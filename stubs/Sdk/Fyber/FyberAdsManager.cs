@@ -1,10 +1,7 @@
+// Stand-in for the Fyber ad service's rewarded videos: always ready, played on a later frame and watched to the end.
 using System;
 using UnityEngine;
 
-/// <summary>
-/// Fyber's rewarded videos. A video is always ready; played, it is watched to the end and the
-/// callback is told the reward was earned.
-/// </summary>
 public class FyberAdsManager
 {
 	private static FyberAdsManager instance;
