@@ -1,8 +1,10 @@
-// Stand-in for the Swrve plugin helper: keeps every event, user update and purchase it is sent, to be read back.
+// Stand-in for the Swrve plugin helper: keeps every event, user update and purchase it is sent, to be read back; serves the user resources of Swrve/UserResources.json.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using NorneRel.Analytics.Events.Impl;
+using Newtonsoft.Json;
 using Swrve.IAP;
 using UnityEngine;
 
@@ -19,8 +21,10 @@ public class SwrvePluginHelper : ISwrveWrapper
         return inst;
     }
 
-    // Raised when Swrve pushes new resources; the stand-in has none to push.
+    // Raised when Swrve has the user resources: on the frame after Init.
     public event Action OnResourcesUpdate;
+    // resource id -> its attributes
+    private Dictionary<string, Dictionary<string, string>> resources = new Dictionary<string, Dictionary<string, string>>();
 
     public string UserId;
     public List<KeyValuePair<string, Dictionary<string, string>>> Events = new List<KeyValuePair<string, Dictionary<string, string>>>();
@@ -31,11 +35,33 @@ public class SwrvePluginHelper : ISwrveWrapper
     public void Init(int appId, string apiKey, string appVersion, object config)
     {
         Debug.Log("[Swrve] Init " + appId + " version " + appVersion);
+        string file = Path.Combine(AppContext.BaseDirectory, "Swrve", "UserResources.json");
+        resources = JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, string>>>(File.ReadAllText(file));
+        Engine.FrameStarted += resourcesArrived;
+    }
+
+    private void resourcesArrived()
+    {
+        Engine.FrameStarted -= resourcesArrived;
+        Debug.Log("[Swrve] " + resources.Count + " user resources");
+        try
+        {
+            if (OnResourcesUpdate != null)
+                OnResourcesUpdate();
+        }
+        catch (Exception e)
+        {
+            // The plugin calls listeners from its own update: an exception is logged, not thrown on.
+            Debug.LogError(e.ToString());
+        }
     }
 
     public Dictionary<string, string> GetResourceAttributes(string resourceId)
     {
-        return new Dictionary<string, string>();
+        Dictionary<string, string> attributes;
+        if (!resources.TryGetValue(resourceId, out attributes))
+            return new Dictionary<string, string>();
+        return new Dictionary<string, string>(attributes);
     }
 
     public void SendEvent(string name)
