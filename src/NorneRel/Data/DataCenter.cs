@@ -624,6 +624,8 @@ namespace NorneRel.Data {
 			Debug.LogWarning (string.Format ("[DataCubes]Error response on server push: {0}\nExpected Revision: {1}\nActual Revision: {2}", serverResponse.error.ToString(), serverResponse.revision, revision));
 			SaveDataToDataCore(serverResponse);
 			MergeAll ();
+			// Queued operations whose key the server or the merge has given another value are not sent again.
+			batchProcessor.RemoveWhere(op => op.GetValue() != GetValue(op.GetKey()));
 			Debug.Log ("[DataCubes]<color=green>Stale Revision conflict resolved.</color>");
 		}
 

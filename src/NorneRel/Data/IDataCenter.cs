@@ -7,6 +7,7 @@ namespace NorneRel.Data
 	{
 		event Action<bool> OnInitComplete;
 		event Action<bool> OnPullFinishEvent;
+		event Action<bool> OnPushFinishEvent;
 
 		void Register(IDataModule module);
 		IDataModule GetDataModule(string moduleID);

@@ -4,7 +4,7 @@ namespace NorneRel.Gold
 {
     /// <summary>
     /// Links the gold balance to the data center and raises OnGoldUpdate after each successful
-    /// pull.
+    /// pull and each push (a push refused as stale merges the server's balance).
     /// </summary>
     public class DataCubesGoldSynchronizer : IGoldSynchronizer
     {
@@ -19,6 +19,7 @@ namespace NorneRel.Gold
             // This subscription is never removed, so the synchronizer lives as long as the data
             // center holds it.
             dataCenter.OnPullFinishEvent += HandleOnPullFinishEvent;
+            dataCenter.OnPushFinishEvent += HandleOnPushFinishEvent;
         }
 
         public event System.Action<IGoldData> OnGoldUpdate;
@@ -26,6 +27,14 @@ namespace NorneRel.Gold
         private void HandleOnPullFinishEvent(bool success)
         {
             if(success && OnGoldUpdate != null)
+            {
+                OnGoldUpdate(goldDataModule.Data);
+            }
+        }
+
+        private void HandleOnPushFinishEvent(bool success)
+        {
+            if(OnGoldUpdate != null)
             {
                 OnGoldUpdate(goldDataModule.Data);
             }

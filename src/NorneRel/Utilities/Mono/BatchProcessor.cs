@@ -45,6 +45,15 @@ namespace NorneRel.Utilities.Mono
 			lastBatchCount = 0;
 		}
 
+		/// <summary>
+		/// Drops the queued items that match; no batch is pending after it.
+		/// </summary>
+		public void RemoveWhere(Predicate<T> match)
+		{
+			items.RemoveAll(match);
+			lastBatchCount = 0;
+		}
+
 		public void RemoveAll()
 		{
 			items.Clear();
