@@ -43,6 +43,20 @@ public class ShopAndAdsTests : ServerTestBase
 	}
 
 	[Fact]
+	public void RewardedVideoEndsAfterItsStartIsLogged()
+	{
+		new StandardEventWrapper();
+		TALRORAChartBoostController ads = new GameObject("ads").AddComponent<TALRORAChartBoostController>();
+		int hearts = 0;
+		// As HeartRefillPopup does: the end of the ad is logged, then the heart is given.
+		ads.SetupCompleteVideoCallBack(location => { StandardEventWrapper.GetInstance().MarketingAdsPresentComplete("chartboost"); hearts++; });
+		ads.ShowVideoAds(JNCCBLocation.HeartRefillVideo);
+		Assert.True(ads.IsShowingImpression);
+		RunUntil(() => hearts == 1);
+		Assert.False(ads.IsShowingImpression);
+	}
+
+	[Fact]
 	public void StaleRevisionMergeStandsOnServerAndInTheBalance()
 	{
 		DataCenter center = (DataCenter)Services.GetService<IDataCenter>();
