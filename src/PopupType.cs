@@ -44,7 +44,9 @@ public class PopupType
 		{ WinPopup, "SummaryWinPopup" },
 		{ OptionPopup, "OptionInGamePopup" },
 		{ LastLevelPopUp, "CrossPromotePopup" },
-		{ BoosterInformationPopUp, "BoosterInformationPopup" }
+		{ BoosterInformationPopUp, "BoosterInformationPopup" },
+		{ PromopackageData.POPUPTYPE_WITHBUTTON, "AdsPromotionPopup" },
+		{ PromopackageData.POPUPTYPE_WITHOUTBUTTON, "AdsPromotionPopup" }
 	};
 
 	/// <summary>
