@@ -89,6 +89,9 @@ namespace Player
 			Grid(Popup(PopupType.HowToPlayPopup), SidePopupMiddle(), "buttonClose", "ButtonOk");
 			Grid(Popup(PopupType.BuyGoldReconnectPopup), SidePopupMiddle(), "buttonClose");
 			Grid(Popup(PopupType.BoosterInformationPopUp), 0f, "buttonClose", "buttonBuy", "friendPanel/ButtonConnect");
+			Grid(Popup(PopupType.FakeShopPopup), 0f, "BuyFree", "friendPanel/ButtonConnect");
+			Grid(Popup(PopupType.BuyGoldRewardPopup), 0f, "ButtonOK", "ButtonClose");
+			Grid(Popup(PromopackageData.POPUPTYPE_WITHBUTTON), 0f, "buttonAction", "buttonClose");
 			// the end-of-level popups' buttons
 			Apart("FailConfirmPopup", "ButtonAddMore", "ButtonWatchVideo", "ButtonClose");
 			Apart(PopupType.FailPopup, "buttonRetry", "buttonQuit", "PermanantBoosterShop");
