@@ -11,6 +11,11 @@ public static class FB
 	// The local user, set by the player from its settings.
 	public static string LocalUserId = "local-user";
 	public static string LocalUserName = "local-user";
+	// The local user's profile fields besides id and name; birthday in the Graph API's MM/dd/yyyy form.
+	public static Dictionary<string, object> LocalUserProfile = new Dictionary<string, object>()
+	{
+		{ "first_name", "Local" }, { "last_name", "User" }, { "birthday", "04/12/1990" }, { "gender", "female" }, { "locale", "en_US" }, { "timezone", 0 }
+	};
 	// The Graph API stand-in ("http://127.0.0.1:PORT/graph/"), set by the player; none: only "me" is answered.
 	public static string GraphUrl;
 
@@ -49,7 +54,7 @@ public static class FB
 		UserId = "";
 	}
 
-	// "me" is known here: its id and name; other paths of "me" go to the Graph API stand-in.
+	// "me" is known here: its id and the asked fields its profile holds; other paths of "me" go to the Graph API stand-in.
 	public static void API(string query, HttpMethod method, FacebookDelegate callback, Dictionary<string, string> formData)
 	{
 		Debug.Log("FB: API " + method + " " + query + (formData == null ? "" : " " + JsonConvert.SerializeObject(formData)));
@@ -72,6 +77,9 @@ public static class FB
 			answer.Add("id", UserId);
 			if (fields.Contains("name"))
 				answer.Add("name", LocalUserName);
+			foreach (string field in fields)
+				if (LocalUserProfile.ContainsKey(field))
+					answer.Add(field, LocalUserProfile[field]);
 		}
 		answerLater(callback, new FBResult(JsonConvert.SerializeObject(answer), null));
 	}
