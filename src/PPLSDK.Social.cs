@@ -9,7 +9,8 @@ using NorneRel.Request;
 public partial class PPLSDK
 {
 	/// <summary>
-	/// The signed-in player's friends: the other players the SDK backend knows, loaded at sign-in.
+	/// The signed-in player's friends: the other players the SDK backend knows, with their furthest
+	/// node, loaded at sign-in.
 	/// </summary>
 	public static class FriendStore
 	{
@@ -56,6 +57,7 @@ public partial class PPLSDK
 						FriendData friend = new FriendData();
 						friend.SocialId = user.id;
 						friend.Name = user.name;
+						friend.Level = user.level;
 						friends.Add(friend);
 					}
 				}
@@ -115,6 +117,7 @@ public partial class PPLSDK
 		{
 			public string id;
 			public string name;
+			public int level;
 		}
 	}
 

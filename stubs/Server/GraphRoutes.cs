@@ -109,6 +109,7 @@ namespace StubServer
                     return;
                 }
             }
+            json.Remove("to");
             JObject request = Keep(user, "apprequests", json);
             request["to"] = to;
             Reply(context, 200, new JObject(new JProperty("request", request["id"]), new JProperty("to", to)));

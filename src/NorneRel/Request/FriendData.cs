@@ -7,5 +7,6 @@ namespace NorneRel.Request
 	{
 		public string SocialId;
 		public string Name;
+		public int Level;				//!<The friend's furthest node; 0 when they have not played
 	}
 }
