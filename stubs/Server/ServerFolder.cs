@@ -1,5 +1,4 @@
 // Stand-in for the game's server storage: the state of the servers given one folder, read before and written after each request, so runs one after another or side by side share it.
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
