@@ -7,8 +7,8 @@ public static class SceneEvent
 	public const int ShowGUI = 1;
 	public const int Close = 1;
 	public const int HidenGUI = 2;
-	public const int Refresh = 3;
-	public const int LoadLevel = 4;
+	public const int LoadLevel = 3;
+	public const int Refresh = 4;
 	public const int ChangeLoginUser = 5;
 	public const int UpdateSocialData = 6;
 	public const int UpdateGiftData = 7;

@@ -27,7 +27,7 @@ namespace GameScenes
 
         // What buying more after running out gives.
         private const int MORE_MOVES = 5;
-        private const float MORE_TIME = 15f;
+        private const float MORE_TIME = 10f;
         private const int MORE_TIME_BOMB_MOVES = 5;
         private const string WIN = "Win";
         private const int SETTLED_FRAMES = 5;
@@ -76,6 +76,8 @@ namespace GameScenes
         private bool isBonusBombsDone;
         private int lastBossConstraint = -1;
         private int settledFrames;
+        // The start boosters' bombs, set off once the level's goal has been shown.
+        private List<CubeType> startBombs = new List<CubeType>();
 
         public TALRORALevelData CurrentLevelData { get; private set; }
         public bool IsTriggerBonusTime { get; set; }
@@ -202,7 +204,8 @@ namespace GameScenes
 
         /// <summary>
         /// From the board: NoMove (the board reshuffled itself); from the HUD: the no-move notice
-        /// has played; from the popups: Resume, which after running out means more was bought.
+        /// has played; from the popups: Resume, which after running out means more was bought, and
+        /// the level-start popups' close.
         /// </summary>
         public override bool MessageReciever(MessageData data)
         {
@@ -217,9 +220,14 @@ namespace GameScenes
                     addMoreConstraint();
                 Resume();
             }
-            else if (data.EventType == SceneEvent.HidenGUI)
+            else if (data.EventType == (int)SnapScenesConfig.SceneEvent.ORDERING_GUI_ELEMENTS)
             {
-                SetShowGUI(false);
+                // The intro flyer has closed: the goal's brief message follows.
+                PopupInSceneManager.inst.SpawnPopup("BriefMessagePopup");
+            }
+            else if (data.From == (int)MessageData.ENUMSCENE.BriefMessagePopup && data.EventType == (int)MessageData.EVENTTYPE.Closed)
+            {
+                startPlay();
             }
             return true;
         }
@@ -238,12 +246,11 @@ namespace GameScenes
             yield return null;
 
             UserProgressController progress = UserProgressHandler.GetInstance().Controller;
+            // The play was counted where it was started (the brief's Play, Main).
             CurrentHiScore = progress == null ? 0 : progress.GetLevelHighScore(CurrentLevelData.id);
-            if (progress != null)
-                progress.IncreaseLevelPlayCount(CurrentLevelData.id);
 
             // Taken before the board loads: loading resets the boosters' choice.
-            List<CubeType> bombs = startBoosterBombs(BoosterManager.inst.GetStartGameBooster());
+            startBombs = startBoosterBombs(BoosterManager.inst.GetStartGameBooster());
             BoosterManager.inst.ClearCurrentStarGameBoosterStatueToList();
 
             boardManager.ClearAllBoardData();
@@ -260,11 +267,19 @@ namespace GameScenes
             GUIManager.inst.SetupDisplayTargetPanelNumber();
             GUIManager.inst.DisplayMoveCountInGuage1();
 
-            TutorialManager.inst.StartTutorial("Level" + CurrentLevelData.id + "GamePlay");
-            SetShowGUI(true);
+            // The level's goal shows first; play starts when its popups have closed.
+            SetShowGUI(false);
+            isPaused = true;
             phase = Phase.Playing;
-            if (bombs.Count > 0)
-                StartCoroutine(boardManager.CreateBombForStartBooster(bombs));
+            PopupInSceneManager.inst.SpawnPopup("IntroFlyerPopup");
+        }
+
+        private void startPlay()
+        {
+            TutorialManager.inst.StartTutorial("Level" + CurrentLevelData.id + "GamePlay");
+            Resume();
+            if (startBombs.Count > 0)
+                StartCoroutine(boardManager.CreateBombForStartBooster(startBombs));
         }
 
         // Waiting for the player, or, with the objective met, resolving the board until ended.

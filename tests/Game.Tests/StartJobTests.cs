@@ -22,12 +22,13 @@ public class StartJobTests : ServerTestBase
 	{
 		Player.Scenes.Register();
 		Engine.LoadFirstScene(Player.Scenes.First);
-		RunUntil(() => GameSceneManager.IsRunning);
+		startLevel();
 
 		TALRORALevelData level = (TALRORALevelData)LevelDataManager.GetSelectedLevelData();
 		Assert.Equal(1, level.id);
 		Assert.Equal("1-1", level.boardName);
 		Assert.Equal("GameScreen", SceneManager.inst.currentSceneName);
+		Assert.Equal(1, UserProgressHandler.GetInstance().Controller.GetLevelPlayCount(1));
 
 		BoardData board = GameSceneManager.CurrentBoardManager.GetCurrentBoardData();
 		BoardData file = BoardDataFilesUtil.LoadBoardDataFromFile(level.boardName);
@@ -65,7 +66,7 @@ public class StartJobTests : ServerTestBase
 	{
 		Player.Scenes.Register();
 		Engine.LoadFirstScene(Player.Scenes.First);
-		RunUntil(() => GameSceneManager.IsRunning);
+		startLevel();
 		BoardManager board = GameSceneManager.CurrentBoardManager;
 		RunUntil(() => board.GetCurrentGameState() == Match3Flow.GameState.WaitForUserInput);
 		List<List<GenericBoardTileData>> tiles = board.GetCurrentBoardData().TileList;
@@ -86,6 +87,14 @@ public class StartJobTests : ServerTestBase
 		RunUntil(() => board.GetCurrentGameState() == Match3Flow.GameState.WaitForUserInput && tiles.All(row => row.All(rests)));
 		Assert.Equal(19f, board.GameConstraint);
 		Assert.True(board.Score > 0);
+	}
+
+	// The level's goal shows first: a tap dismisses the intro flyer, the brief message closes by itself.
+	static void startLevel()
+	{
+		RunUntil(() => PopupInSceneManager.inst != null && PopupInSceneManager.inst.GetPopupByType("IntroFlyerPopup") != null && !SceneManager.inst.IsFading());
+		Player.Program.Drag(Vector2.zero, Vector2.zero, 0);
+		RunUntil(() => GameSceneManager.IsRunning);
 	}
 
 	static Vector2 screen(GenericBoardTileData tile)
