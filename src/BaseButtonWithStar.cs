@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// A level node on the map: its id comes from its name ("Level12" is node 12); its stars
+/// A level node on the map: its id comes from its name ("Level12" is node 12); its saved stars
 /// ("Anim/Star") can be shown, hidden or played in; disabling it changes its look through
 /// setButtonDisable.
 /// </summary>
@@ -35,12 +35,24 @@ public class BaseButtonWithStar : Button2D
 		updateNodeSprite(NodeId);
 	}
 
+	// Shows the level's saved stars ("Anim/Star/Star1" to "Star3"); a node not won has none.
 	public void SetStar(bool show)
 	{
+		UserProgressController progress = UserProgressHandler.GetInstance().Controller;
+		int stars = show && progress != null ? progress.GetLevelStar(NodeId) : 0;
 		Transform star = transform.FindChild("Anim/Star");
-		if (star != null)
+		if (star == null)
 		{
-			star.gameObject.SetActive(show);
+			return;
+		}
+		star.gameObject.SetActive(stars > 0);
+		for (int i = 1; i <= 3; i++)
+		{
+			Transform one = star.FindChild("Star" + i);
+			if (one != null)
+			{
+				one.gameObject.SetActive(i <= stars);
+			}
 		}
 	}
 

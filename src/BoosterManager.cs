@@ -273,27 +273,19 @@ public class BoosterManager
 	#endregion
 
 	/// <summary>
-	/// Pays for one use of an in-game booster with the player's gold and reports the purchase to
-	/// the SDK. callback(false) when the booster is locked or not on offer, or the gold is short;
-	/// nothing is spent then.
+	/// Pays for one use of an in-game booster with the player's gold, as every purchase does
+	/// (GoldBuyHelper: the gold shop opens when the gold is short). callback(false) when the
+	/// booster is locked or not on offer, or it is not paid for.
 	/// </summary>
 	public void UseBooster(BoosterTypeDef boosterType, Action<bool> callback, Analytics.ScreenType fromScreen)
 	{
 		Booster booster = GetBooster(boosterType);
-		string boosterName;
-		bool isPaid = false;
-		if (booster != null && booster.UnlockBooster && BoosterData.BoosterDict.TryGetValue(boosterType, out boosterName))
+		if (booster == null || !booster.UnlockBooster)
 		{
-			if (CYROTO.GoldStore.SpendGold(booster.Cost))
-			{
-				isPaid = true;
-				if (CYROTO.GoldStore.GoldSyncController != null)
-					CYROTO.GoldStore.GoldSyncController.reportBuyInGameBooster(new string[] { boosterName });
-			}
+			callback(false);
+			return;
 		}
-		Debug.Log("BoosterManager.UseBooster " + boosterType + " from " + fromScreen + ": " + (isPaid ? "paid" : "refused"));
-		if (callback != null)
-			callback(isPaid);
+		GoldBuyHelper.BuyInGameBooster(boosterType, callback, fromScreen);
 	}
 
 	private BoosterStatus toggle(BoosterTypeDef boosterType)

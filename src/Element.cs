@@ -1,14 +1,14 @@
 using UnityEngine;
 
 /// <summary>
-/// A piece of GUI that shows itself when it starts and hides itself when destroyed, through the
-/// Animator of its "Anim" child.
+/// A piece of GUI that its owner shows (Initialize) and hides (Destroy), through the Animator of its
+/// "Anim" child.
 /// </summary>
 public class Element : MonoBehaviour
 {
+	// Not shown on start: owners show it when they mean to (the win popup's badge only above the best).
 	public virtual void Start()
 	{
-		Initialize();
 	}
 
 	public void Initialize()

@@ -31,6 +31,8 @@ public class UserProgressHandler
 		UserProgress progress = new UserProgress();
 		progress.GenerateFromPlayerProgress(saved);
 		Controller = new UserProgressController(progress, adventureData, levelDataPack, saveProgress);
+		// The boosters on offer follow the progress (Main sets them up before it loads).
+		BoosterManager.inst.ReloadAllBoosterStatus();
 		Debug.Log("UserProgressHandler: last unlocked node " + Controller.GetLastUnlockedNodeId());
 	}
 

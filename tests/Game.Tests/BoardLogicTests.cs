@@ -164,14 +164,10 @@ public class BoardLogicTests
     }
 
     [Fact]
-    public void ABoosterIsRefusedWhenThePlayerCannotPay()
+    public void ABoosterNotYetUnlockedIsRefused()
     {
         BoosterManager.inst.Init();
-        CYROTO.GoldStore.SpendGold(CYROTO.GoldStore.GetGoldLeft());
         bool? paid = null;
-        BoosterManager.inst.UseBooster(BoosterTypeDef.FiveMoreMove, delegate (bool result) { paid = result; }, Analytics.ScreenType.GameScreen);
-        Assert.False(paid);
-        // A booster not yet unlocked is refused too.
         BoosterManager.inst.UseBooster(BoosterTypeDef.RemoveColorCube, delegate (bool result) { paid = result; }, Analytics.ScreenType.GameScreen);
         Assert.False(paid);
     }
