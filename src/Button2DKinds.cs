@@ -84,3 +84,33 @@ public class Button2DMessageBar : Button2DCheckbox
 		IsChecked = false;
 	}
 }
+
+/// <summary>
+/// The music or sound switch (the map's, the title's and the in-game options'): a click flips the
+/// setting, saves it and switches the audio.
+/// </summary>
+public class Button2DSettingSwitch : Button2DSwitch
+{
+	public GameSettingSwtichType SwitchType;
+
+	public override void Start()
+	{
+		base.Start();
+		IsOn = GameSetting.GetSwtich(SwitchType);
+	}
+
+	protected override void OnClicked()
+	{
+		bool isOn = !GameSetting.GetSwtich(SwitchType);
+		GameSetting.SetSwitch(SwitchType, isOn);
+		if (SwitchType == GameSettingSwtichType.Music)
+		{
+			AudioManager.inst.SwicthBGM(isOn);
+		}
+		else
+		{
+			AudioManager.inst.SwitchSFX(isOn);
+		}
+		IsOn = isOn;
+	}
+}

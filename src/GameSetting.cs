@@ -32,8 +32,13 @@ public class GameSetting
 		FileManager.SaveJson(inst, SETTING_FILE, false);
 	}
 
+	// The title's debug menu (OnGUI) asks from the first frame, before Main loads the settings.
 	public static bool GetSwtich(GameSettingSwtichType type)
 	{
+		if (inst == null)
+		{
+			LoadGameSetting();
+		}
 		return type == GameSettingSwtichType.Music ? inst.musicOn : inst.soundOn;
 	}
 

@@ -88,6 +88,18 @@ namespace Player
 			AnimatorChain.Add(fail, "FailTutorial", null, "FinishState");
 			// the fail summary's shop button idles in its own way
 			fail.Find("PermanantBoosterShop").gameObject.AddComponent<Button2DMultiIdle>();
+			SettingSwitches(Resources.Load<GameObject>(PopupInSceneManager.PREFAB_FOLDER + PopupType.OptionPopup).transform, "buttonMusic", "buttonSound");
+			Apart(PopupType.GiveupConfirmPopup, "buttonConfirm", "buttonCancel");
+		}
+
+		// The music and sound buttons are the game's setting switches.
+		static Button2D[] SettingSwitches(Transform parent, string music, string sound)
+		{
+			Button2DSettingSwitch musicSwitch = parent.Find(music).gameObject.AddComponent<Button2DSettingSwitch>();
+			musicSwitch.SwitchType = GameSettingSwtichType.Music;
+			Button2DSettingSwitch soundSwitch = parent.Find(sound).gameObject.AddComponent<Button2DSettingSwitch>();
+			soundSwitch.SwitchType = GameSettingSwtichType.Sound;
+			return new Button2D[] { musicSwitch, soundSwitch };
 		}
 
 		// in a row below the popup's middle, 200 apart
@@ -110,6 +122,11 @@ namespace Player
 			title.transform.Find("PlayButton").localPosition = new Vector3(Screen.width / 2f, Screen.height * 0.3f, 0f);
 			title.transform.Find("LoginButton").localPosition = new Vector3(Screen.width / 2f, Screen.height * 0.15f, 0f);
 			title.transform.Find("SettingsButton").localPosition = new Vector3(Screen.width * 0.1f, Screen.height * 0.1f, 0f);
+			// its options: the music and sound switches, in a row right of it
+			Button2D[] options = SettingSwitches(title.transform, "ButtonMusic", "ButtonSound");
+			title.GetComponent<TitleScreen>().OptionButtons = options;
+			for (int i = 0; i < options.Length; i++)
+				options[i].transform.localPosition = new Vector3(Screen.width * (0.25f + 0.15f * i), Screen.height * 0.1f, 0f);
 		}
 
 		// The map of one world: a frame the width of the screen, and a node per level and gate of its chapters
@@ -150,6 +167,7 @@ namespace Player
 
 			GameObject gui = Root("LevelSelectGUI", "LevelSelectGUI");
 			gui.transform.Find("BtnShop").gameObject.AddComponent<Button2DMultiIdle>();
+			SettingSwitches(gui.transform, "BtnMusic", "BtnSound");
 			HeartSlots(gui.transform.Find("HeartBarUI/HeartGroup"));
 			HeartSlots(gui.transform.Find("HeartBarExtraUI/HeartGroup"));
 		}

@@ -115,6 +115,8 @@ namespace Player
 				AudioSource audio = (AudioSource)c;
 				if (audio.clip != null)
 					s.Append(" clip=").Append(audio.clip.name).Append(audio.isPlaying ? " playing" : string.Empty);
+				if (audio.volume != 1f)
+					s.Append(" volume=").Append(audio.volume.ToString(CultureInfo.InvariantCulture));
 			}
 			else if (c is MonoBehaviour && c.GetType().Assembly.GetName().Name == "Game")
 				Labels(c, s);

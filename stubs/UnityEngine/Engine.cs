@@ -111,6 +111,7 @@ namespace UnityEngine
 			RunInvokes();
 			Coroutine.Resume(false);
 			CallAll(live, "LateUpdate");
+			CallAll(live, "OnGUI");
 			Coroutine.Resume(true);
 			EndFrame();
 			if (FrameEnded != null)

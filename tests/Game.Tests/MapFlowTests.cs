@@ -1,0 +1,115 @@
+using System.Collections.Generic;
+using NorneRel;
+using NorneRel.Account;
+using UnityEngine;
+using Xunit;
+
+// The map, the brief and the settings, for a returning player whose saved progress is made before Main
+// starts (the game still holding a new player's, as on a restart): levels 1 to 5 won (1 to 3 stars), gate 10002 holding
+// two of its three map pieces, and a search that has found the third.
+public class MapFlowTests : ServerTestBase
+{
+	public MapFlowTests() : base(false)
+	{
+		Services.SetService<IAccountManager>(null);
+		LevelDataManager.Init(TALRORALevelDataLoaderDelegate.LoadLevelDataPack);
+		UserProgressHandler.GetInstance().Initialize(LevelDataManager.adventureData, LevelDataManager.levelDataPack);
+		PlayerProgress saved = new PlayerProgress();
+		for (int id = 1; id <= 5; id++)
+			saved.Levels.Add(new JungleCubes.UserLevel() { NodeId = id, Star = 1 + id % 3 });
+		saved.Gates.Add(new JungleCubes.UserGate() { NodeId = 10001, BoughtMapPieces = UserProgressController.MAP_PIECES_TO_PASS });
+		saved.Gates.Add(new JungleCubes.UserGate() { NodeId = 10002, BoughtMapPieces = 2 });
+		saved.Lotto = new LottoResult() { Status = LottoResult.LottoStatus.Finished, Result = true };
+		new LocalStorage(LocalStorage.NO_ACCOUNT).SaveUserData(saved, UserProgressHandler.PROGRESS_FILE);
+	}
+
+	static UserProgressController progress
+	{
+		get { return UserProgressHandler.GetInstance().Controller; }
+	}
+
+	static void startToTheTitle()
+	{
+		Player.Scenes.Register();
+		Engine.LoadFirstScene(Player.Scenes.First);
+		RunUntil(() => Main.inst != null && Main.inst.CanShowPlayButton);
+	}
+
+	static void startToTheMap()
+	{
+		startToTheTitle();
+		Main.inst.PlayButtonPressed(true);
+		RunUntil(() => SceneManager.inst.currentSceneName == "LevelSelect1" && SceneManager.inst.state == SceneManager.ScenceState.Normal);
+	}
+
+	static void tap(string path)
+	{
+		Vector3 point = Camera.main.WorldToScreenPoint(GameObject.Find(path).transform.position);
+		Player.Program.Drag(new Vector2(point.x, point.y), new Vector2(point.x, point.y), 0);
+	}
+
+	[Fact]
+	public void TheLastMapPieceFoundOpensTheGateAndTheNextChaptersFirstLevel()
+	{
+		startToTheMap();
+
+		tap("Map/Chapter3/Level10002");
+		RunUntil(() => progress.IsNodeUnlocked(6));
+		Assert.Equal(0, progress.GetMapPieceNeededToPass(10002));
+	}
+
+	[Fact]
+	public void MapNodesShowTheirSavedStarsAndLockedOnesNone()
+	{
+		startToTheMap();
+		Assert.Equal(2, starsShown("Chapter1/Level1"));
+		Assert.Equal(3, starsShown("Chapter1/Level2"));
+		Assert.Equal(0, starsShown("Chapter3/Level6"));
+	}
+
+	static int starsShown(string node)
+	{
+		GameObject stars = GameObject.Find("Map/" + node + "/Anim/Star");
+		int shown = 0;
+		for (int i = 0; stars != null && i < stars.transform.childCount; i++)
+			shown += stars.transform.GetChild(i).gameObject.activeSelf ? 1 : 0;
+		return shown;
+	}
+
+	[Fact]
+	public void AnInGameBoosterWithTooLittleGoldOpensTheGoldShop()
+	{
+		startToTheMap();
+		bool? paid = null;
+		BoosterManager.inst.UseBooster(BoosterTypeDef.ShuffleBoard, delegate (bool result) { paid = result; }, Analytics.ScreenType.GameScreen);
+		Assert.Null(paid);
+		Assert.NotNull(PopupInSceneManager.inst.GetPopupByType(PopupType.GoldShopPopup));
+	}
+
+	[Fact]
+	public void AStartBoosterChosenBeforeARestartIsChosenAgainOnTheBrief()
+	{
+		SelectedBoosterUtil.SaveSelectedBooster(5, new List<BoosterTypeDef> { BoosterTypeDef.Random_Line_Tilebombs });
+		startToTheMap();
+		CYROTO.GoldStore.GiveGold(500);
+
+		LevelDataManager.SelectLevelById(5);
+		PopupInSceneManager.inst.SpawnPopup(PopupType.BriefPopup, "LevelSelectGUI");
+		Engine.Step();
+		Assert.Equal(new List<BoosterTypeDef> { BoosterTypeDef.Random_Line_Tilebombs }, BoosterManager.inst.GetStartGameBooster());
+	}
+
+	[Fact]
+	public void TheTitlesMusicSwitchTurnsTheMusicOffAndKeepsItOff()
+	{
+		startToTheTitle();
+		tap("TitleScreen/SettingsButton");
+		Engine.Step(30);
+		tap("TitleScreen/ButtonMusic");
+
+		Assert.Equal(0f, AudioManager.inst.audioSourceBGM.volume);
+		GameSetting.LoadGameSetting();
+		Assert.False(GameSetting.inst.musicOn);
+		Assert.True(GameSetting.inst.soundOn);
+	}
+}
