@@ -204,8 +204,8 @@ namespace GameScenes
 
         /// <summary>
         /// From the board: NoMove (the board reshuffled itself); from the HUD: the no-move notice
-        /// has played; from the popups: Resume, which after running out means more was bought, and
-        /// the level-start popups' close.
+        /// has played; from the popups: Resume, which after running out means more was bought, a
+        /// popup's Close, and the level-start popups' close.
         /// </summary>
         public override bool MessageReciever(MessageData data)
         {
@@ -218,6 +218,11 @@ namespace GameScenes
             {
                 if (phase == Phase.OfferMore)
                     addMoreConstraint();
+                Resume();
+            }
+            else if (data.From != Scene.GameScene && data.EventType == SceneEvent.Close)
+            {
+                // A popup opened over the paused game (how to play, from the options) has closed.
                 Resume();
             }
             else if (data.EventType == (int)SnapScenesConfig.SceneEvent.ORDERING_GUI_ELEMENTS)
