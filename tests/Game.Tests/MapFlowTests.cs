@@ -105,7 +105,7 @@ public class MapFlowTests : ServerTestBase
 		startToTheTitle();
 		tap("TitleScreen/SettingsButton");
 		Engine.Step(30);
-		tap("TitleScreen/ButtonMusic");
+		tap("TitleScreen/MusicButton");
 
 		Assert.Equal(0f, AudioManager.inst.audioSourceBGM.volume);
 		GameSetting.LoadGameSetting();
