@@ -22,7 +22,13 @@ public class InGameLoaderScreen:BaseScene
 	}
 	
 	public override void Init() {
-		StartCoroutine(loadingDelay());
+		LoaderBarBhv loaderBar = FindObjectOfType<LoaderBarBhv>();
+		loaderBar.StartLoaderProgress();
+		SceneBundleManager.inst.LoadSceneBundles((float progress) => {
+			loaderBar.SetLoaderProgress(progress * 100f);
+		}, (NorneRel.AssetBundle.ILoadResult result) => {
+			StartCoroutine(loadingDelay());
+		});
 	}
 
 	public override bool ProcessInput(bool pressed, bool hold, bool released, Vector2 inputPosition, int fingerId) {

@@ -110,6 +110,21 @@ public partial class SceneManager : MonoBehaviour
 		{
 			sceneName = "LevelSelect" + mapOfLevel();
 		}
+		if (SceneBundleManager.IsBundleScene(sceneName))
+		{
+			// the scene can load only while its bundle is loaded: without the bundle the current scene stays
+			NorneRel.AssetBundle.ILoadResult bundles = null;
+			SceneBundleManager.inst.LoadSceneBundles(null, (NorneRel.AssetBundle.ILoadResult result) => { bundles = result; });
+			while (bundles == null)
+			{
+				yield return null;
+			}
+			if (!bundles.IsSuccess)
+			{
+				state = ScenceState.Normal;
+				yield break;
+			}
+		}
 		BaseScene leaving = Held<BaseScene>(currentScene);
 		if (leaving != null)
 		{

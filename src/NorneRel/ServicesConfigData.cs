@@ -8,7 +8,8 @@ namespace NorneRel
 		public enum Server
 		{
 			Datacubes,
-			Artifact
+			Artifact,
+			AssetBundles
 		}
 
 		public enum Environment

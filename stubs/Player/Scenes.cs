@@ -24,11 +24,8 @@ namespace Player
 			Engine.RegisterScene(First, delegate { Build(First, BuildMain); });
 			Engine.RegisterScene("WelcomeScreen", delegate { Build("WelcomeScreen", BuildTitle); });
 			// the map of a world is "LevelSelect" + its number (the game's SceneManager turns plain "LevelSelect" into one)
-			for (int i = 1; i <= Worlds; i++)
-			{
-				string name = "LevelSelect" + i;
-				Engine.RegisterScene(name, delegate { Build(name, BuildMap); });
-			}
+			Engine.RegisterScene("LevelSelect1", delegate { Build("LevelSelect1", BuildMap); });
+			BundleMaps();
 			Engine.RegisterScene("GameScreen", delegate { Build("GameScreen", BuildGame); });
 			Engine.RegisterScene("AssetBundleLoaderScene", delegate { Build("AssetBundleLoaderScene", BuildLoader); });
 			Engine.RegisterScene("HalloweenAdvent", delegate { Build("HalloweenAdvent", BuildAdvent); });
@@ -123,13 +120,14 @@ namespace Player
 			int nodes = 0;
 			foreach (ChapterData chapter in LevelDataManager.adventureData)
 			{
-				if (chapter.WorldId != world)
+				if (chapter.WorldId != world && !OpensWorld(chapter, world + 1))
 					continue;
 				List<int> ids = new List<int>();
 				if (chapter.GateId != 0)
 					ids.Add(chapter.GateId);
-				ids.AddRange(chapter.LevelIds);
-				if (chapter == LevelDataManager.adventureData[LevelDataManager.adventureData.Count - 1])
+				if (chapter.WorldId == world)
+					ids.AddRange(chapter.LevelIds);
+				if (chapter.WorldId == world && chapter == LevelDataManager.adventureData[LevelDataManager.adventureData.Count - 1])
 					ids.Add(LevelDataManager.ComingSoonNodeId);
 				foreach (int id in ids)
 				{
@@ -152,6 +150,22 @@ namespace Player
 			gui.transform.Find("BtnShop").gameObject.AddComponent<Button2DMultiIdle>();
 			HeartSlots(gui.transform.Find("HeartBarUI/HeartGroup"));
 			HeartSlots(gui.transform.Find("HeartBarExtraUI/HeartGroup"));
+		}
+
+		// The later worlds' maps come in their asset bundles: loadable once a bundle holding one has loaded.
+		static void BundleMaps()
+		{
+			for (int i = 2; i <= Worlds; i++)
+			{
+				string name = "LevelSelect" + i;
+				Engine.RegisterBundleScene(name, delegate { Build(name, BuildMap); });
+			}
+		}
+
+		// The gate into a later world stands at the end of the world before it too: opened there, LevelSelect flies on.
+		static bool OpensWorld(ChapterData chapter, int world)
+		{
+			return world > 1 && chapter == LevelDataManager.adventureData.Find(delegate(ChapterData c) { return c.WorldId == world; });
 		}
 
 		// "LevelSelect3" is world 3
@@ -223,7 +237,14 @@ namespace Player
 			cam.GetComponent<LoaderGameManager>().CubePrefab = Prefabs("LoaderCube", (int)CubeType.StandardCube6);
 			cam.transform.Find("StartPoint").localPosition = new Vector3(0f, Screen.height, 0f);
 			cam.transform.Find("FinishPoint").localPosition = Vector3.zero;
-			Root("LoaderBar", "LoaderBarBhv");
+			LoaderBarText(Root("LoaderBar", "LoaderBarBhv"));
+		}
+
+		// the bar's label, as the scene sets it: the percentage loaded
+		static void LoaderBarText(GameObject bar)
+		{
+			FieldInfo format = typeof(LoaderBarBhv).GetField("textFormat", BindingFlags.Instance | BindingFlags.NonPublic);
+			format.SetValue(bar.GetComponent<LoaderBarBhv>(), "<percent>%");
 		}
 
 		static void BuildAdvent()

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.AssetBundle: a text file ("AssetBundle", then "asset <name>", "scene <name>" and, in a manifest bundle, "manifest <bundle> <hash> <dependencies>" lines); assets load as blank placeholders, scenes become loadable by name.
+// Stand-in for UnityEngine.AssetBundle: a text file ("AssetBundle", then "asset <name>", "scene <name>" and, in a manifest bundle, "manifest <bundle> <hash> <dependencies>" lines); assets load as blank placeholders, scenes are loadable by name while the bundle is loaded.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,8 +15,6 @@ namespace UnityEngine
 		private AssetBundleManifest manifest;
 		private Dictionary<string, Object> loadedAssets = new Dictionary<string, Object>();
 		private bool unloaded;
-		// a bundle's scene is registered the first time a bundle holding it loads
-		private static HashSet<string> registeredScenes = new HashSet<string>();
 
 		private AssetBundle() { }
 
@@ -72,11 +70,7 @@ namespace UnityEngine
 			}
 
 			foreach (string scene in bundle.sceneNames)
-			{
-				string sceneName = scene;
-				if (registeredScenes.Add(sceneName))
-					Engine.RegisterScene(sceneName, delegate { Engine.Placeholder(sceneName); });
-			}
+				Engine.OpenBundleScene(scene);
 			return bundle;
 		}
 
@@ -126,6 +120,11 @@ namespace UnityEngine
 					DestroyImmediate(asset, true);
 			}
 			loadedAssets.Clear();
+			if (!unloaded)
+			{
+				foreach (string scene in sceneNames)
+					Engine.CloseBundleScene(scene);
+			}
 			unloaded = true;
 		}
 	}

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Caching: downloaded bundles kept on disk under the data folder, one file per URL and hash.
+// Stand-in for UnityEngine.Caching: downloaded bundles kept on disk under the data folder, one file per bundle file name and hash.
 using System;
 using System.IO;
 using System.Security.Cryptography;
@@ -13,11 +13,14 @@ namespace UnityEngine
 			get { return Path.Combine(Application.persistentDataPath, "AssetBundleCache"); }
 		}
 
+		// As in Unity, the URL's file name is the key: its host and path are left out.
 		private static string FileFor(string url, Hash128 hash)
 		{
+			string name = url.Split('?')[0];
+			name = name.Substring(name.LastIndexOf('/') + 1);
 			using (SHA1 sha = SHA1.Create())
 			{
-				string key = BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes(url))).Replace("-", string.Empty);
+				string key = BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes(name))).Replace("-", string.Empty);
 				return Path.Combine(Folder, key + "_" + hash.ToString());
 			}
 		}
@@ -41,7 +44,7 @@ namespace UnityEngine
 			return File.Exists(file) ? File.ReadAllBytes(file) : null;
 		}
 
-		// For WWW.LoadFromCacheOrDownload after a download: keeps this version as the only one for the URL.
+		// For WWW.LoadFromCacheOrDownload after a download: keeps this version as the only one of the file name.
 		internal static void Store(string url, Hash128 hash, byte[] data)
 		{
 			string file = FileFor(url, hash);

@@ -22,6 +22,8 @@ namespace UnityEngine
 			public string name;
 			public bool additive;
 			public AsyncOperation operation;
+			// taken when the load is asked for: a bundle let go of as the old scene goes still gives its scene
+			public Action build;
 		}
 
 		// fields filled on placeholders create nested placeholders; this bounds the nesting
@@ -31,6 +33,8 @@ namespace UnityEngine
 		internal static string activeScene;
 		static List<GameObject> objects = new List<GameObject>();
 		static Dictionary<string, Action> scenes = new Dictionary<string, Action>();
+		// the content of scenes that asset bundles hold, loadable only while such a bundle is loaded
+		static Dictionary<string, Action> bundleScenes = new Dictionary<string, Action>();
 		static List<PendingLoad> pendingLoads = new List<PendingLoad>();
 		static List<Object> destroyQueue = new List<Object>();
 		static List<KeyValuePair<Object, float>> timedDestroys = new List<KeyValuePair<Object, float>>();
@@ -73,6 +77,25 @@ namespace UnityEngine
 			scenes[name] = build;
 		}
 
+		public static void RegisterBundleScene(string name, Action build)
+		{
+			bundleScenes[name] = build;
+		}
+
+		// A loaded bundle's scene: the host's content for it, else a placeholder named after it.
+		internal static void OpenBundleScene(string name)
+		{
+			Action build;
+			if (!bundleScenes.TryGetValue(name, out build))
+				build = delegate { Placeholder(name); };
+			scenes[name] = build;
+		}
+
+		internal static void CloseBundleScene(string name)
+		{
+			scenes.Remove(name);
+		}
+
 		// Placeholders leave this serialized field empty instead of filling it.
 		public static void LeaveEmpty(Type type, string field)
 		{
@@ -81,7 +104,8 @@ namespace UnityEngine
 
 		public static void LoadFirstScene(string name)
 		{
-			LoadNow(name, false);
+			if (HasScene(name))
+				LoadNow(name, false, scenes[name]);
 		}
 
 		public static void Step()
@@ -468,7 +492,7 @@ namespace UnityEngine
 			{
 				PendingLoad load = pendingLoads[0];
 				pendingLoads.RemoveAt(0);
-				LoadNow(load.name, load.additive);
+				LoadNow(load.name, load.additive, load.build);
 				if (load.operation != null)
 					load.operation.Complete();
 			}
@@ -491,13 +515,12 @@ namespace UnityEngine
 			load.name = name;
 			load.additive = additive;
 			load.operation = operation;
+			load.build = scenes[name];
 			pendingLoads.Add(load);
 		}
 
-		static void LoadNow(string name, bool additive)
+		static void LoadNow(string name, bool additive, Action build)
 		{
-			if (!HasScene(name))
-				return;
 			if (!additive)
 			{
 				foreach (GameObject go in LiveObjects())
@@ -514,7 +537,7 @@ namespace UnityEngine
 			building = true;
 			try
 			{
-				scenes[name]();
+				build();
 			}
 			catch (Exception e)
 			{

@@ -171,6 +171,12 @@ namespace NorneRel.AssetBundle
 				childProgress[fromProgress].Progress = progress;
 				
 				UpdateParentProgress();
+				
+				// The total moved with the child, so its listeners hear of it as with its own.
+				if (loadAssetBundleProgressEvent != null)
+				{
+					loadAssetBundleProgressEvent(GetTotalProgress());
+				}
 			}
 		}
 		
