@@ -9,7 +9,8 @@ namespace NorneRel
 		{
 			Datacubes,
 			Artifact,
-			AssetBundles
+			AssetBundles,
+			Probe		//!<The connection check's address
 		}
 
 		public enum Environment
