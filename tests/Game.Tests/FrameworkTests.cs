@@ -186,7 +186,7 @@ public class FrameworkTests : ServerTestBase
 		manager.LoadLevel("world2", "LevelSelect2", null, result => { level = result; });
 		RunUntil(() => level != null);
 		Assert.True(level.IsSuccess);
-		Assert.NotNull(GameObject.Find("LevelSelect2"));
+		Assert.Equal("LevelSelect2", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 		if (source == "remote")
 		{
 			Assert.True(manager.CheckIfDownloaded("world2"));
