@@ -474,14 +474,8 @@ namespace Player
 			cam.GetComponent<LoaderGameManager>().CubePrefab = Prefabs("LoaderCube", (int)CubeType.StandardCube6);
 			cam.transform.Find("StartPoint").localPosition = new Vector3(0f, Screen.height, 0f);
 			cam.transform.Find("FinishPoint").localPosition = Vector3.zero;
-			LoaderBarText(Root("LoaderBar", "LoaderBarBhv"));
-		}
-
-		// the bar's label, as the scene sets it: the percentage loaded
-		static void LoaderBarText(GameObject bar)
-		{
-			FieldInfo format = typeof(LoaderBarBhv).GetField("textFormat", BindingFlags.Instance | BindingFlags.NonPublic);
-			format.SetValue(bar.GetComponent<LoaderBarBhv>(), "<percent>%");
+			// the bar's label: the percentage loaded
+			SetField(Root("LoaderBar", "LoaderBarBhv").GetComponent<LoaderBarBhv>(), "textFormat", "<percent>%");
 		}
 
 		static void BuildAdvent()
