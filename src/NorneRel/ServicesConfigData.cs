@@ -9,6 +9,7 @@ namespace NorneRel
 		{
 			Datacubes,
 			Artifact,
+			AssetBundles,
 			Probe		//!<The connection check's address
 		}
 

@@ -28,11 +28,8 @@ namespace Player
 			Engine.RegisterScene(First, delegate { Build(First, BuildMain); });
 			Engine.RegisterScene("WelcomeScreen", delegate { Build("WelcomeScreen", BuildTitle); });
 			// the map of a world is "LevelSelect" + its number (the game's SceneManager turns plain "LevelSelect" into one)
-			for (int i = 1; i <= Worlds; i++)
-			{
-				string name = "LevelSelect" + i;
-				Engine.RegisterScene(name, delegate { Build(name, BuildMap); });
-			}
+			Engine.RegisterScene("LevelSelect1", delegate { Build("LevelSelect1", BuildMap); });
+			BundleMaps();
 			Engine.RegisterScene("GameScreen", delegate { Build("GameScreen", BuildGame); });
 			Engine.RegisterScene("AssetBundleLoaderScene", delegate { Build("AssetBundleLoaderScene", BuildLoader); });
 			Engine.RegisterScene("HalloweenAdvent", delegate { Build("HalloweenAdvent", BuildAdvent); });
@@ -260,13 +257,14 @@ namespace Player
 			List<Vector3> path = new List<Vector3>();
 			foreach (ChapterData chapter in LevelDataManager.adventureData)
 			{
-				if (chapter.WorldId != world)
+				if (chapter.WorldId != world && !OpensWorld(chapter, world + 1))
 					continue;
 				List<int> ids = new List<int>();
 				if (chapter.GateId != 0)
 					ids.Add(chapter.GateId);
-				ids.AddRange(chapter.LevelIds);
-				if (chapter == LevelDataManager.adventureData[LevelDataManager.adventureData.Count - 1])
+				if (chapter.WorldId == world)
+					ids.AddRange(chapter.LevelIds);
+				if (chapter.WorldId == world && chapter == LevelDataManager.adventureData[LevelDataManager.adventureData.Count - 1])
 					ids.Add(LevelDataManager.ComingSoonNodeId);
 				foreach (int id in ids)
 				{
@@ -388,6 +386,22 @@ namespace Player
 			c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(c, value);
 		}
 
+		// The later worlds' maps come in their asset bundles: loadable once a bundle holding one has loaded.
+		static void BundleMaps()
+		{
+			for (int i = 2; i <= Worlds; i++)
+			{
+				string name = "LevelSelect" + i;
+				Engine.RegisterBundleScene(name, delegate { Build(name, BuildMap); });
+			}
+		}
+
+		// The gate into a later world stands at the end of the world before it too: opened there, LevelSelect flies on.
+		static bool OpensWorld(ChapterData chapter, int world)
+		{
+			return world > 1 && chapter == LevelDataManager.adventureData.Find(delegate(ChapterData c) { return c.WorldId == world; });
+		}
+
 		// "LevelSelect3" is world 3
 		static int MapWorld(string scene)
 		{
@@ -471,7 +485,8 @@ namespace Player
 			cam.GetComponent<LoaderGameManager>().CubePrefab = Prefabs("LoaderCube", (int)CubeType.StandardCube6);
 			cam.transform.Find("StartPoint").localPosition = new Vector3(0f, Screen.height, 0f);
 			cam.transform.Find("FinishPoint").localPosition = Vector3.zero;
-			Root("LoaderBar", "LoaderBarBhv");
+			// the bar's label: the percentage loaded
+			SetField(Root("LoaderBar", "LoaderBarBhv").GetComponent<LoaderBarBhv>(), "textFormat", "<percent>%");
 		}
 
 		static void BuildAdvent()
