@@ -28,11 +28,8 @@ namespace Player
 			Engine.RegisterScene(First, delegate { Build(First, BuildMain); });
 			Engine.RegisterScene("WelcomeScreen", delegate { Build("WelcomeScreen", BuildTitle); });
 			// the map of a world is "LevelSelect" + its number (the game's SceneManager turns plain "LevelSelect" into one)
-			for (int i = 1; i <= Worlds; i++)
-			{
-				string name = "LevelSelect" + i;
-				Engine.RegisterScene(name, delegate { Build(name, BuildMap); });
-			}
+			Engine.RegisterScene("LevelSelect1", delegate { Build("LevelSelect1", BuildMap); });
+			BundleMaps();
 			Engine.RegisterScene("GameScreen", delegate { Build("GameScreen", BuildGame); });
 			Engine.RegisterScene("AssetBundleLoaderScene", delegate { Build("AssetBundleLoaderScene", BuildLoader); });
 			Engine.RegisterScene("HalloweenAdvent", delegate { Build("HalloweenAdvent", BuildAdvent); });
@@ -103,6 +100,17 @@ namespace Player
 			AnimatorChain.Add(fail, "FailTutorial", null, "FinishState");
 			// the fail summary's shop button idles in its own way
 			fail.Find("PermanantBoosterShop").gameObject.AddComponent<Button2DMultiIdle>();
+			Apart(PopupType.GiveupConfirmPopup, "buttonConfirm", "buttonCancel");
+		}
+
+		// The music and sound buttons are the game's setting switches.
+		static Button2D[] SettingSwitches(Transform parent, string music, string sound)
+		{
+			Button2DSettingSwitch musicSwitch = parent.Find(music).gameObject.AddComponent<Button2DSettingSwitch>();
+			musicSwitch.SwitchType = GameSettingSwtichType.Music;
+			Button2DSettingSwitch soundSwitch = parent.Find(sound).gameObject.AddComponent<Button2DSettingSwitch>();
+			soundSwitch.SwitchType = GameSettingSwtichType.Sound;
+			return new Button2D[] { musicSwitch, soundSwitch };
 		}
 
 		// in a row below the popup's middle, 200 apart
@@ -207,10 +215,11 @@ namespace Player
 			Transform prefab = Popup(PopupType.OptionPopup);
 			string[] sideBar = { "buttonHow", "buttonMusic", "buttonSound", "buttonQuit" };
 			Grid(prefab, 0f, "buttonClose", "buttonHow", "buttonMusic", "buttonSound", "buttonQuit", "buttonMore", "buttonLanguage", "buttonAds", "buttonDebug");
+			SettingSwitches(prefab, "buttonMusic", "buttonSound");
 			OptionInGamePopup popup = prefab.gameObject.AddComponent<OptionInGamePopup>();
 			popup.sideBarBtns = new List<Button2D>();
 			foreach (string button in sideBar)
-				popup.sideBarBtns.Add(prefab.Find(button).gameObject.AddComponent<Button2D>());
+				popup.sideBarBtns.Add(prefab.Find(button).gameObject.GetComponent<Button2D>());
 			AnimatorChain.Add(prefab, "MainAdsGrp/TransformNode", null, "Open");
 		}
 
@@ -227,13 +236,10 @@ namespace Player
 			title.transform.Find("PlayButton").localPosition = new Vector3(Screen.width / 2f, Screen.height * 0.3f, 0f);
 			title.transform.Find("LoginButton").localPosition = new Vector3(Screen.width / 2f, Screen.height * 0.15f, 0f);
 			title.transform.Find("SettingsButton").localPosition = new Vector3(Screen.width * 0.1f, Screen.height * 0.1f, 0f);
-			Button2D[] buttons = new Button2D[options.Length];
+			// the music and sound switches
+			Button2D[] buttons = SettingSwitches(title.transform, options[0], options[1]);
 			for (int i = 0; i < options.Length; i++)
-			{
-				Transform button = title.transform.Find(options[i]);
-				button.localPosition = new Vector3(Screen.width * 0.1f, Screen.height * (0.2f + 0.1f * i), 0f);
-				buttons[i] = button.gameObject.AddComponent<Button2D>();
-			}
+				buttons[i].transform.localPosition = new Vector3(Screen.width * 0.1f, Screen.height * (0.2f + 0.1f * i), 0f);
 			title.GetComponent<TitleScreen>().OptionButtons = buttons;
 		}
 
@@ -251,13 +257,14 @@ namespace Player
 			List<Vector3> path = new List<Vector3>();
 			foreach (ChapterData chapter in LevelDataManager.adventureData)
 			{
-				if (chapter.WorldId != world)
+				if (chapter.WorldId != world && !OpensWorld(chapter, world + 1))
 					continue;
 				List<int> ids = new List<int>();
 				if (chapter.GateId != 0)
 					ids.Add(chapter.GateId);
-				ids.AddRange(chapter.LevelIds);
-				if (chapter == LevelDataManager.adventureData[LevelDataManager.adventureData.Count - 1])
+				if (chapter.WorldId == world)
+					ids.AddRange(chapter.LevelIds);
+				if (chapter.WorldId == world && chapter == LevelDataManager.adventureData[LevelDataManager.adventureData.Count - 1])
 					ids.Add(LevelDataManager.ComingSoonNodeId);
 				foreach (int id in ids)
 				{
@@ -334,12 +341,14 @@ namespace Player
 			Transform t = gui.transform;
 			t.Find("BtnOption").localPosition = new Vector3(Column, Top, 0f);
 			hud.sideBarBtns = new List<Button2D>();
+			SettingSwitches(t, "BtnMusic", "BtnSound");
 			for (int i = 0; i < sideBar.Length; i++)
 			{
 				Transform button = t.Find(sideBar[i]);
 				button.localPosition = new Vector3(Column, Top - 80f * (i + 1), 0f);
 				button.gameObject.AddComponent<BoxCollider2D>();
-				Button2D kind = sideBar[i] == "BtnFacebook" ? button.gameObject.AddComponent<Button2DSwitch>() : button.gameObject.AddComponent<Button2D>();
+				// (a placeholder's GetComponent grows the button where no switch is)
+				Button2D kind = sideBar[i] == "BtnFacebook" ? button.gameObject.AddComponent<Button2DSwitch>() : button.gameObject.GetComponent<Button2D>();
 				if (i < sideBar.Length - 2)
 					hud.sideBarBtns.Add(kind);
 			}
@@ -375,6 +384,22 @@ namespace Player
 		static void SetField(Component c, string field, object value)
 		{
 			c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(c, value);
+		}
+
+		// The later worlds' maps come in their asset bundles: loadable once a bundle holding one has loaded.
+		static void BundleMaps()
+		{
+			for (int i = 2; i <= Worlds; i++)
+			{
+				string name = "LevelSelect" + i;
+				Engine.RegisterBundleScene(name, delegate { Build(name, BuildMap); });
+			}
+		}
+
+		// The gate into a later world stands at the end of the world before it too: opened there, LevelSelect flies on.
+		static bool OpensWorld(ChapterData chapter, int world)
+		{
+			return world > 1 && chapter == LevelDataManager.adventureData.Find(delegate(ChapterData c) { return c.WorldId == world; });
 		}
 
 		// "LevelSelect3" is world 3
@@ -460,7 +485,8 @@ namespace Player
 			cam.GetComponent<LoaderGameManager>().CubePrefab = Prefabs("LoaderCube", (int)CubeType.StandardCube6);
 			cam.transform.Find("StartPoint").localPosition = new Vector3(0f, Screen.height, 0f);
 			cam.transform.Find("FinishPoint").localPosition = Vector3.zero;
-			Root("LoaderBar", "LoaderBarBhv");
+			// the bar's label: the percentage loaded
+			SetField(Root("LoaderBar", "LoaderBarBhv").GetComponent<LoaderBarBhv>(), "textFormat", "<percent>%");
 		}
 
 		static void BuildAdvent()
