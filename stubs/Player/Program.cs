@@ -34,7 +34,10 @@ namespace Player
 				else if (args[i] == "--script" && i + 1 < args.Length)
 					script = args[++i];
 				else if (args[i] == "--user" && i + 1 < args.Length)
+				{
 					FB.LocalUserId = FB.LocalUserName = args[++i];
+					FB.LocalUserProfile["first_name"] = FB.LocalUserName;
+				}
 				else if (args[i] == "--server" && i + 1 < args.Length)
 					serverDir = Path.GetFullPath(args[++i]);
 				else

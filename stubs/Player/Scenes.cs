@@ -485,6 +485,8 @@ namespace Player
 			cam.GetComponent<LoaderGameManager>().CubePrefab = Prefabs("LoaderCube", (int)CubeType.StandardCube6);
 			cam.transform.Find("StartPoint").localPosition = new Vector3(0f, Screen.height, 0f);
 			cam.transform.Find("FinishPoint").localPosition = Vector3.zero;
+			// Continue at the bottom of the screen, apart from the mini-game's cubes
+			cam.transform.Find("ButtonContinue").localPosition = new Vector3(Screen.width / 2f, Screen.height * 0.1f, 1000f);
 			// the bar's label: the percentage loaded
 			SetField(Root("LoaderBar", "LoaderBarBhv").GetComponent<LoaderBarBhv>(), "textFormat", "<percent>%");
 		}
