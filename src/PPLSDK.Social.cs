@@ -284,7 +284,7 @@ public partial class PPLSDK
 		}
 
 		/// <summary>
-		/// Posts an Open Graph action, e.g. "junglecubes:unlock", with its objects' URLs.
+		/// Posts an Open Graph action, with its objects' URLs.
 		/// </summary>
 		public static void PostActivityFeed(string action, Dictionary<string, string> parameters)
 		{
