@@ -31,11 +31,13 @@ public class UserProgressHandler
 		UserProgress progress = new UserProgress();
 		progress.GenerateFromPlayerProgress(saved);
 		Controller = new UserProgressController(progress, adventureData, levelDataPack, saveProgress);
+		// The boosters on offer follow the progress (Main sets them up before it loads).
+		BoosterManager.inst.ReloadAllBoosterStatus();
 		Debug.Log("UserProgressHandler: last unlocked node " + Controller.GetLastUnlockedNodeId());
 	}
 
 	private static void saveProgress(UserProgress progress)
 	{
-		LocalStorage.ForCurrentAccount().SaveUserData(progress.ConvertToPlayerProgress(), PROGRESS_FILE);
+		PPLSDK.PlayerProgressStore.SaveProgress(progress.ConvertToPlayerProgress(), instance.Controller.GetLastUnlockedNodeId());
 	}
 }

@@ -8,7 +8,9 @@ namespace NorneRel
 		public enum Server
 		{
 			Datacubes,
-			Artifact
+			Artifact,
+			AssetBundles,
+			Probe		//!<The connection check's address
 		}
 
 		public enum Environment

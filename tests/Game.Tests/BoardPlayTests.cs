@@ -19,12 +19,15 @@ public class BoardPlayTests : ServerTestBase
 	{
 		Player.Scenes.Register();
 		Engine.LoadFirstScene(Player.Scenes.First);
-		RunUntil(() => GameSceneManager.IsRunning);
-		// as the map starts a level
-		RunUntil(() => !SceneManager.inst.IsFading());
+		// a new player is taken to level 1; from there, as the map starts a level
+		RunUntil(() => GameSceneManager.inst != null && !SceneManager.inst.IsFading());
 		LevelDataManager.SelectLevelById(id);
 		SceneManager.inst.LoadScene(0f, "GameScreen", false, true);
-		RunUntil(() => GameSceneManager.IsRunning && GameSceneManager.inst.CurrentLevelData.id == id);
+		// the level's goal shows first: a tap dismisses the intro flyer, the brief message closes by itself
+		RunUntil(() => GameSceneManager.inst != null && GameSceneManager.inst.CurrentLevelData != null && GameSceneManager.inst.CurrentLevelData.id == id
+			&& PopupInSceneManager.inst.GetPopupByType("IntroFlyerPopup") != null && !SceneManager.inst.IsFading());
+		Player.Program.Drag(Vector2.zero, Vector2.zero, 0);
+		RunUntil(() => GameSceneManager.IsRunning);
 		BoardManager board = GameSceneManager.CurrentBoardManager;
 		waitForPlayer(board);
 		return board;
