@@ -146,4 +146,20 @@ public class BoardPlayTests : ServerTestBase
 		Assert.NotNull(caged.GetCubeData(TileLayer.Mid));
 		Assert.True(RegrowCageManager.GetInstance().IsRegrowCageIsActive(caged.PositionInBoard));
 	}
+
+	[Fact]
+	public void ACubePickedUpWhileTheBoardStillResolvesIsPutBackWithNothingLeftBehind()
+	{
+		BoardManager board = play(1);
+		List<List<GenericBoardTileData>> tiles = board.GetCurrentBoardData().TileList;
+		// the tutorial's move: three Rubies (goals) fly to the panel, leaving holes in row 3
+		Player.Program.Drag(screen(tiles[3][2]), screen(tiles[3][3]), 10);
+		// the Emerald over a hole pressed while the Rubies still fly, and held for two seconds
+		Player.Program.Drag(screen(tiles[2][1]), screen(tiles[2][1]), 120);
+		waitForPlayer(board);
+		Assert.False(board.IsHoldingCubeExist());
+		foreach (List<GenericBoardTileData> row in tiles)
+			foreach (GenericBoardTileData tile in row)
+				Assert.NotNull(tile.GetCubeData(TileLayer.Mid).SceneObject);
+	}
 }

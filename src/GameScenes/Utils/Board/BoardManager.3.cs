@@ -213,6 +213,10 @@ namespace GameScenes.Utils.Board
 
         private GameFlow.State updateResolveCombinationCallback()
         {
+            // A drag taken while the board resolves (HitTest takes touches here) is played as one
+            // taken while waiting: nothing falls or clears under its ghost cube until the release.
+            if (isReceivingInput)
+                return gameFlow.GetState(Match3Flow.GameState.ProcessInput);
             // Combinability is read before the drop-control data is reset for this move.
             bool isConmbineable = canCheckForCombination();
             DropControlUtil.ResetDataForEachMove();
