@@ -89,6 +89,7 @@ namespace Player
 			Grid(Popup(PopupType.FakeShopPopup), 0f, "BuyFree", "friendPanel/ButtonConnect");
 			Grid(Popup(PopupType.BuyGoldRewardPopup), 0f, "ButtonOK", "ButtonClose");
 			Grid(Popup(PromopackageData.POPUPTYPE_WITHBUTTON), 0f, "buttonAction", "buttonClose");
+			ShopContent();
 			// the end-of-level popups' buttons
 			Apart("FailConfirmPopup", "ButtonAddMore", "ButtonWatchVideo", "ButtonClose");
 			Apart(PopupType.FailPopup, "buttonRetry", "buttonQuit", "PermanantBoosterShop");
@@ -206,6 +207,27 @@ namespace Player
 			Transform prefab = Popup(PopupType.GoldShopPopup);
 			prefab.Find("contentGrp").localPosition = new Vector3(-250f, 300f, 0f);
 			prefab.Find("closeButton").localPosition = new Vector3(250f, 380f, 0f);
+		}
+
+		// The permanent-booster shop: a row per booster BoosterManager offers, in its order (its buy button, price
+		// and owned mark); the buy buttons apart.
+		static void ShopContent()
+		{
+			string[] boosters = { "PlusMaxHeart", "GoldIdol", "DiamondIdol", "FastHeartCooldown" };
+			Transform prefab = Popup(PopupType.ShopPopup);
+			ShopPopup shop = prefab.gameObject.AddComponent<ShopPopup>();
+			shop.BuyButtons = new List<Button2D>();
+			shop.PriceTexts = new List<TextCtrl>();
+			shop.OwnedMarks = new List<Transform>();
+			List<string> controls = new List<string> { "buttonClose" };
+			foreach (string booster in boosters)
+			{
+				shop.BuyButtons.Add(prefab.Find(booster + "/buttonBuy").gameObject.GetComponent<Button2D>());
+				shop.PriceTexts.Add(prefab.Find(booster + "/Price").gameObject.GetComponent<TextCtrl>());
+				shop.OwnedMarks.Add(prefab.Find(booster + "/Owned"));
+				controls.Add(booster + "/buttonBuy");
+			}
+			Grid(prefab, 0f, controls.ToArray());
 		}
 
 		// The in-game options: its side bar buttons slide in, and it takes input once its advert group's

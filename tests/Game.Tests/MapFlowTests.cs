@@ -100,6 +100,32 @@ public class MapFlowTests : ServerTestBase
 	}
 
 	[Fact]
+	public void TheBoosterShopSellsTheHeartBucketOnceAndTheMapShowsItsExtraHearts()
+	{
+		// no search waiting at the gate, so that the map opens on nothing
+		LocalStorage storage = new LocalStorage(LocalStorage.NO_ACCOUNT);
+		PlayerProgress saved = storage.LoadUserData<PlayerProgress>(UserProgressHandler.PROGRESS_FILE, false);
+		saved.Lotto = new LottoResult();
+		storage.SaveUserData(saved, UserProgressHandler.PROGRESS_FILE);
+		startToTheMap();
+		CYROTO.GoldStore.GiveGold(1000);
+		tap("LevelSelectGUI/BtnShop");
+		GameObject buy = GameObject.Find("Main Camera/ShopPopup/PlusMaxHeart/buttonBuy");
+		Vector3 point = Camera.main.WorldToScreenPoint(buy.transform.position);
+
+		tap("Main Camera/ShopPopup/PlusMaxHeart/buttonBuy");
+		Assert.Equal(700, CYROTO.GoldStore.GetGoldLeft());
+		Assert.Contains("PlusMaxHeart", progress.GetPermanentBoosters());
+		// owned: a second tap there buys nothing
+		Player.Program.Drag(new Vector2(point.x, point.y), new Vector2(point.x, point.y), 0);
+		Assert.Equal(700, CYROTO.GoldStore.GetGoldLeft());
+
+		tap("Main Camera/ShopPopup/buttonClose");
+		Assert.True(LevelSelectGUI.GetInstance().ExtraHearBar.gameObject.activeSelf);
+		Assert.False(LevelSelectGUI.GetInstance().NormalHeartBar.gameObject.activeSelf);
+	}
+
+	[Fact]
 	public void TheTitlesMusicSwitchTurnsTheMusicOffAndKeepsItOff()
 	{
 		startToTheTitle();
