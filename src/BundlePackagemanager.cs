@@ -57,12 +57,13 @@ public class BundlePackagemanager
 	}
 
 	/// <summary>
-	/// The started offer of this type that is not done yet, or null.
+	/// The offer of this type unless it is done, or null; the map spawns an offer's popup just before
+	/// it starts it.
 	/// </summary>
 	public static BundleEventData GetExistBundleFromType(BundleEventData.BundleType type)
 	{
 		BundleStatus status = getStatus(type);
-		if (status == null || isDone(status))
+		if (status != null && isDone(status))
 		{
 			return null;
 		}
