@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// A chapter of the map: its levels in play order, and the gate that opens it (the n-th gate is
-/// 10000 + n), 0 for a chapter open from the start.
+/// A chapter of the map: its levels in play order, and the gate at its end that opens the next
+/// chapter (chapter n's is 10000 + n), 0 for none.
 /// </summary>
 public class ChapterData
 {

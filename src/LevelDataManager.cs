@@ -80,7 +80,7 @@ public class LevelDataManager
 	}
 
 	/// <summary>
-	/// The chapter holding a level, or the chapter a gate opens; null for an unknown node.
+	/// The chapter holding a level, or the chapter a gate ends; null for an unknown node.
 	/// </summary>
 	public static ChapterData GetChapterData(int nodeId)
 	{

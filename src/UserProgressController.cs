@@ -4,8 +4,8 @@ using JungleCubes;
 using UnityEngine;
 
 /// <summary>
-/// The rules of the player's way through the map. Nodes go in play order: each chapter's gate (if
-/// it has one) and then its levels. A node is unlocked once it is in the progress list; a gate is
+/// The rules of the player's way through the map. Nodes go in play order: each chapter's levels and
+/// then its gate (if it has one). A node is unlocked once it is in the progress list; a gate is
 /// reached when the level before it is won and passed with MAP_PIECES_TO_PASS pieces. Every change
 /// is saved at once.
 /// </summary>
@@ -26,11 +26,11 @@ public class UserProgressController
 		this.save = save;
 		foreach (ChapterData chapter in adventureData)
 		{
+			nodeOrder.AddRange(chapter.LevelIds);
 			if (chapter.GateId != 0)
 			{
 				nodeOrder.Add(chapter.GateId);
 			}
-			nodeOrder.AddRange(chapter.LevelIds);
 		}
 	}
 

@@ -257,14 +257,12 @@ namespace Player
 			List<Vector3> path = new List<Vector3>();
 			foreach (ChapterData chapter in LevelDataManager.adventureData)
 			{
-				if (chapter.WorldId != world && !OpensWorld(chapter, world + 1))
+				if (chapter.WorldId != world)
 					continue;
-				List<int> ids = new List<int>();
+				List<int> ids = new List<int>(chapter.LevelIds);
 				if (chapter.GateId != 0)
 					ids.Add(chapter.GateId);
-				if (chapter.WorldId == world)
-					ids.AddRange(chapter.LevelIds);
-				if (chapter.WorldId == world && chapter == LevelDataManager.adventureData[LevelDataManager.adventureData.Count - 1])
+				if (chapter == LevelDataManager.adventureData[LevelDataManager.adventureData.Count - 1])
 					ids.Add(LevelDataManager.ComingSoonNodeId);
 				foreach (int id in ids)
 				{
@@ -394,12 +392,6 @@ namespace Player
 				string name = "LevelSelect" + i;
 				Engine.RegisterBundleScene(name, delegate { Build(name, BuildMap); });
 			}
-		}
-
-		// The gate into a later world stands at the end of the world before it too: opened there, LevelSelect flies on.
-		static bool OpensWorld(ChapterData chapter, int world)
-		{
-			return world > 1 && chapter == LevelDataManager.adventureData.Find(delegate(ChapterData c) { return c.WorldId == world; });
 		}
 
 		// "LevelSelect3" is world 3

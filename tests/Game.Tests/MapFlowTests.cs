@@ -53,9 +53,18 @@ public class MapFlowTests : ServerTestBase
 	{
 		startToTheMap();
 
-		tap("Map/Chapter3/Level10002");
-		RunUntil(() => progress.IsNodeUnlocked(6));
+		tap("Map/Chapter2/Level10002");
+		RunUntil(() => PopupInSceneManager.inst.GetPopupByType(PopupType.BriefPopup) != null);
 		Assert.Equal(0, progress.GetMapPieceNeededToPass(10002));
+		Assert.Equal(6, LevelDataManager.GetSelectedLevelData().id);
+
+		// the map built again stands the avatar on level 6, the furthest node, not on the passed gate
+		LevelSelect map = LevelSelect.GetInstance();
+		SceneManager.inst.LoadScene("LevelSelect", false, true);
+		RunUntil(() => LevelSelect.GetInstance() != map && SceneManager.inst.state == SceneManager.ScenceState.Normal);
+		Vector3 avatar = GameObject.Find("Map/UserIndPrefab(Clone)").transform.position;
+		Vector3 level6 = GameObject.Find("Map/Chapter3/Level6").transform.position;
+		Assert.Equal(new Vector2(level6.x, level6.y), new Vector2(avatar.x, avatar.y));
 	}
 
 	[Fact]

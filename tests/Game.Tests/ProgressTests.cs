@@ -62,9 +62,9 @@ public class ProgressTests : IDisposable
 		}
 
 		Assert.Equal(13, LevelDataManager.ComingSoonNodeId);
-		Assert.Equal(3, LevelDataManager.GetChapterNo(10002));
-		Assert.Equal(new[] { 10001, 10002, 10003, 10004, 10005 }, LevelDataManager.GetGateIdsByWorldId(1));
-		Assert.Equal(2, LevelDataManager.GetWorldIdByLevelId(10006));
+		Assert.Equal(2, LevelDataManager.GetChapterNo(10002));
+		Assert.Equal(new[] { 10001, 10002, 10003, 10004, 10005, 10006 }, LevelDataManager.GetGateIdsByWorldId(1));
+		Assert.Equal(1, LevelDataManager.GetWorldIdByLevelId(10006));
 	}
 
 	[Fact]
