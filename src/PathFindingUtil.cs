@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using GameScenes;
 using GameScenes.Data.Board;
 using GameScenes.Utils.Board;
 using GameScenes.Utils.Board.MoveRangeCalculation;
@@ -6,8 +7,8 @@ using UnityEngine;
 
 /// <summary>
 /// Routes for the held cube: when the finger jumps past the path's end, the shortest walk from the
-/// path's last tile to where the finger is, one side-by-side step at a time, over tiles a drag may
-/// enter and never through a closed wall or back over the path.
+/// path's last tile to where the finger is, one side-by-side step at a time, over tiles of the board's
+/// current move range and never through a closed wall or back over the path.
 /// </summary>
 public static class PathFindingUtil
 {
@@ -35,7 +36,7 @@ public static class PathFindingUtil
 				break;
 			foreach (GenericBoardTileData next in neighbours(current, boardData))
 			{
-				if (cameFrom.ContainsKey(next) || pathList.Contains(next) || MoveRangeCalculationUtil.IsObstacle(next))
+				if (cameFrom.ContainsKey(next) || pathList.Contains(next) || MoveRangeCalculationUtil.IsObstacle(next) || !GameSceneManager.CurrentBoardManager.CurrentMoveRange.IsTileExistinAvaliableMoveList(next))
 					continue;
 				if (MoveRangeCalculationUtil.IsBlockedByWall(current.PositionInBoard, next.PositionInBoard))
 					continue;
