@@ -1,5 +1,6 @@
 // Stand-in for the Unity player: starts the server stand-in, loads the first scene, steps frames and takes typed commands.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Net;
@@ -132,8 +133,14 @@ namespace Player
 				Tap(new Vector2(x, y));
 			else if (command == "tap" && count >= 1)
 				TapObject(rest);
-			else if (command == "drag" && (count == 4 || count == 5))
-				Drag(new Vector2(Number(words[1]), Number(words[2])), new Vector2(Number(words[3]), Number(words[4])), count == 5 ? (int)Number(words[5]) : DragFrames);
+			else if (command == "drag" && count >= 4)
+			{
+				// an odd count ends with the frames a leg
+				List<Vector2> points = new List<Vector2>();
+				for (int i = 1; i < count; i += 2)
+					points.Add(new Vector2(Number(words[i]), Number(words[i + 1])));
+				Drag(points[0], points[1], count % 2 == 1 ? (int)Number(words[count]) : DragFrames, points.GetRange(2, points.Count - 2).ToArray());
+			}
 			else if (command == "key" && count == 1)
 				Key(words[1]);
 			else if (command == "pause" && count == 0)
@@ -145,7 +152,7 @@ namespace Player
 			else if (command == "tree")
 				Tree.Print(count == 0 ? null : rest);
 			else
-				Console.WriteLine("[Player] unknown command: " + string.Join(" ", words) + " (wait S, frames N, tap X Y, tap PATH, drag X1 Y1 X2 Y2 [FRAMES], key NAME, pause, resume, tree [PATH], quit)");
+				Console.WriteLine("[Player] unknown command: " + string.Join(" ", words) + " (wait S, frames N, tap X Y, tap PATH, drag X1 Y1 X2 Y2 [X3 Y3 ...] [FRAMES], key NAME, pause, resume, tree [PATH], quit)");
 		}
 
 		static float Number(string word)
@@ -203,17 +210,24 @@ namespace Player
 			}
 		}
 
-		public static void Drag(Vector2 from, Vector2 to, int frames)
+		// pressed at from, carried to to and on through any further points, frames a leg; released at the last
+		public static void Drag(Vector2 from, Vector2 to, int frames, params Vector2[] further)
 		{
+			List<Vector2> points = new List<Vector2>(further);
+			points.Insert(0, to);
 			SetTouch(from, TouchPhase.Began);
 			Frames(1);
-			for (int i = 1; i <= frames; i++)
+			foreach (Vector2 point in points)
 			{
-				float t = (float)i / frames;
-				SetTouch(new Vector2(from.x + (to.x - from.x) * t, from.y + (to.y - from.y) * t), TouchPhase.Moved);
-				Frames(1);
+				for (int i = 1; i <= frames; i++)
+				{
+					float t = (float)i / frames;
+					SetTouch(new Vector2(from.x + (point.x - from.x) * t, from.y + (point.y - from.y) * t), TouchPhase.Moved);
+					Frames(1);
+				}
+				from = point;
 			}
-			SetTouch(to, TouchPhase.Ended);
+			SetTouch(from, TouchPhase.Ended);
 			Frames(1);
 		}
 
