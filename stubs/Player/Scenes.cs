@@ -498,6 +498,31 @@ namespace Player
 			cam.transform.Find("ButtonContinue").localPosition = new Vector3(Screen.width / 2f, Screen.height * 0.1f, 1000f);
 			// the bar's label: the percentage loaded
 			SetField(Root("LoaderBar", "LoaderBarBhv").GetComponent<LoaderBarBhv>(), "textFormat", "<percent>%");
+			LoaderTriggers();
+		}
+
+		// The mini-game's scenery (SceneObjectConlider), triggers the falling cubes pass: a tree on either side, which
+		// shakes and drops leaves, and a band just above FinishPoint (below Continue) that a missed cube leaves; the band
+		// reaches past the screen's sides, as far as a cube drifts (100).
+		static void LoaderTriggers()
+		{
+			LoaderTrigger("TreeLeft", true, new Vector3(100f, 500f, 0f), new Vector2(200f, 300f));
+			LoaderTrigger("TreeRight", true, new Vector3(Screen.width - 100f, 650f, 0f), new Vector2(200f, 300f));
+			LoaderTrigger("BottomTrigger", false, new Vector3(Screen.width / 2f, 40f, 0f), new Vector2(Screen.width + 200f, 50f));
+		}
+
+		static void LoaderTrigger(string name, bool tree, Vector3 position, Vector2 size)
+		{
+			GameObject go = Root(name, "SceneObjectConlider");
+			go.transform.position = position;
+			BoxCollider2D box = go.AddComponent<BoxCollider2D>();
+			box.size = size;
+			box.isTrigger = true;
+			SceneObjectConlider scenery = go.GetComponent<SceneObjectConlider>();
+			scenery.IsTreeObject = tree;
+			// its one clip, which a hit plays
+			scenery.Animation = go.AddComponent<Animation>();
+			scenery.Animation.Play(name);
 		}
 
 		static void BuildAdvent()
@@ -587,7 +612,8 @@ namespace Player
 			return false;
 		}
 
-		// AudioManager indexes its music by BGM and its effects by their enums: a blank clip for each value.
+		// AudioManager indexes its music by BGM and its effects by their enums: a blank clip for each value, and for each
+		// other id the code plays (SoundIds), in the list of its thousands (the first list's enum counts from 1000 and so on).
 		static void BlankSounds(GameObject holder)
 		{
 			Type managerType = GameType("AudioManager");
@@ -596,6 +622,7 @@ namespace Player
 			if (manager == null)
 				return;
 			HashSet<int> used = new HashSet<int>();
+			int list = 0;
 			foreach (FieldInfo f in managerType.GetFields(BindingFlags.Instance | BindingFlags.Public))
 			{
 				if (!f.FieldType.IsArray)
@@ -618,8 +645,17 @@ namespace Player
 				FieldInfo key = item.GetField("SFXEnum");
 				if (key == null || !key.FieldType.IsEnum)
 					continue;
-				List<object> sounds = new List<object>();
+				List<object> values = new List<object>();
 				foreach (object value in Enum.GetValues(key.FieldType))
+					values.Add(value);
+				list++;
+				foreach (int id in SoundIds.Played(managerType))
+				{
+					if (id / 1000 == list)
+						values.Add(Enum.ToObject(key.FieldType, id));
+				}
+				List<object> sounds = new List<object>();
+				foreach (object value in values)
 				{
 					// all effect enums share one key space in AudioManager
 					if (!used.Add(Convert.ToInt32(value)))

@@ -131,6 +131,7 @@ namespace UnityEngine
 						((MonoBehaviour)c).StartCoroutine(routine);
 				}
 			}
+			Physics2D.Step();
 			CallAll(live, "Update");
 			RunInvokes();
 			Coroutine.Resume(false);
