@@ -613,7 +613,7 @@ namespace Player
 		}
 
 		// AudioManager indexes its music by BGM and its effects by their enums: a blank clip for each value, and for each
-		// other id the code plays (SoundIds), in the list of its thousands (the first list's enum counts from 1000 and so on).
+		// other id the code plays (SoundIds), in the list of its thousands (CommonSounds 1000s, AdventureSounds 2000s...).
 		static void BlankSounds(GameObject holder)
 		{
 			Type managerType = GameType("AudioManager");
