@@ -612,8 +612,14 @@ namespace Player
 			return false;
 		}
 
+		// The effects the code plays by number, not by the lists' enums: the title's intro (1001), the gold popups (1005,
+		// 1010), the board (3005, 3024, 3039, 3041, 4011-4014), the fail popup (3037), a tapped loader cube (3042-3046),
+		// falling leaves (3047-3050), and the board's AudioEnum, AudioLibrary and GameSoundList (5001-5202).
+		static readonly int[] NumberedSounds = { 1001, 1005, 1010, 3005, 3024, 3037, 3039, 3041, 3042, 3043, 3044, 3045, 3046,
+			3047, 3048, 3049, 3050, 4011, 4012, 4013, 4014, 5001, 5002, 5003, 5004, 5005, 5006, 5101, 5102, 5201, 5202 };
+
 		// AudioManager indexes its music by BGM and its effects by their enums: a blank clip for each value, and for each
-		// other id the code plays (SoundIds), in the list of its thousands (CommonSounds 1000s, AdventureSounds 2000s...).
+		// numbered one, in the list of its thousands (CommonSounds 1000s, AdventureSounds 2000s...).
 		static void BlankSounds(GameObject holder)
 		{
 			Type managerType = GameType("AudioManager");
@@ -649,7 +655,7 @@ namespace Player
 				foreach (object value in Enum.GetValues(key.FieldType))
 					values.Add(value);
 				list++;
-				foreach (int id in SoundIds.Played(managerType))
+				foreach (int id in NumberedSounds)
 				{
 					if (id / 1000 == list)
 						values.Add(Enum.ToObject(key.FieldType, id));
