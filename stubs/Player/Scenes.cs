@@ -512,6 +512,31 @@ namespace Player
 			cam.transform.Find("ButtonContinue").localPosition = new Vector3(Screen.width / 2f, Screen.height * 0.1f, 1000f);
 			// the bar's label: the percentage loaded
 			SetField(Root("LoaderBar", "LoaderBarBhv").GetComponent<LoaderBarBhv>(), "textFormat", "<percent>%");
+			LoaderTriggers();
+		}
+
+		// The mini-game's scenery (SceneObjectConlider), triggers the falling cubes pass: a tree on either side, which
+		// shakes and drops leaves, and a band just above FinishPoint (below Continue) that a missed cube leaves; the band
+		// reaches past the screen's sides, as far as a cube drifts (100).
+		static void LoaderTriggers()
+		{
+			LoaderTrigger("TreeLeft", true, new Vector3(100f, 500f, 0f), new Vector2(200f, 300f));
+			LoaderTrigger("TreeRight", true, new Vector3(Screen.width - 100f, 650f, 0f), new Vector2(200f, 300f));
+			LoaderTrigger("BottomTrigger", false, new Vector3(Screen.width / 2f, 40f, 0f), new Vector2(Screen.width + 200f, 50f));
+		}
+
+		static void LoaderTrigger(string name, bool tree, Vector3 position, Vector2 size)
+		{
+			GameObject go = Root(name, "SceneObjectConlider");
+			go.transform.position = position;
+			BoxCollider2D box = go.AddComponent<BoxCollider2D>();
+			box.size = size;
+			box.isTrigger = true;
+			SceneObjectConlider scenery = go.GetComponent<SceneObjectConlider>();
+			scenery.IsTreeObject = tree;
+			// its one clip, which a hit plays
+			scenery.Animation = go.AddComponent<Animation>();
+			scenery.Animation.Play(name);
 		}
 
 		static void BuildAdvent()
@@ -601,7 +626,14 @@ namespace Player
 			return false;
 		}
 
-		// AudioManager indexes its music by BGM and its effects by their enums: a blank clip for each value.
+		// The effects the code plays by number, not by the lists' enums: the title's intro (1001), the gold popups (1005,
+		// 1010), the board (3005, 3024, 3039, 3041, 4011-4014), the fail popup (3037), a tapped loader cube (3042-3046),
+		// falling leaves (3047-3050), and the board's AudioEnum, AudioLibrary and GameSoundList (5001-5202).
+		static readonly int[] NumberedSounds = { 1001, 1005, 1010, 3005, 3024, 3037, 3039, 3041, 3042, 3043, 3044, 3045, 3046,
+			3047, 3048, 3049, 3050, 4011, 4012, 4013, 4014, 5001, 5002, 5003, 5004, 5005, 5006, 5101, 5102, 5201, 5202 };
+
+		// AudioManager indexes its music by BGM and its effects by their enums: a blank clip for each value, and for each
+		// numbered one, in the list of its thousands (CommonSounds 1000s, AdventureSounds 2000s...).
 		static void BlankSounds(GameObject holder)
 		{
 			Type managerType = GameType("AudioManager");
@@ -610,6 +642,7 @@ namespace Player
 			if (manager == null)
 				return;
 			HashSet<int> used = new HashSet<int>();
+			int list = 0;
 			foreach (FieldInfo f in managerType.GetFields(BindingFlags.Instance | BindingFlags.Public))
 			{
 				if (!f.FieldType.IsArray)
@@ -632,8 +665,17 @@ namespace Player
 				FieldInfo key = item.GetField("SFXEnum");
 				if (key == null || !key.FieldType.IsEnum)
 					continue;
-				List<object> sounds = new List<object>();
+				List<object> values = new List<object>();
 				foreach (object value in Enum.GetValues(key.FieldType))
+					values.Add(value);
+				list++;
+				foreach (int id in NumberedSounds)
+				{
+					if (id / 1000 == list)
+						values.Add(Enum.ToObject(key.FieldType, id));
+				}
+				List<object> sounds = new List<object>();
+				foreach (object value in values)
 				{
 					// all effect enums share one key space in AudioManager
 					if (!used.Add(Convert.ToInt32(value)))
