@@ -177,7 +177,7 @@ namespace Player
 			}
 		}
 
-		static void SetTouch(Vector2 position, TouchPhase phase)
+		public static void SetTouch(Vector2 position, TouchPhase phase)
 		{
 			Touch touch = new Touch();
 			touch.fingerId = 0;

@@ -82,19 +82,14 @@ public class BoardPlayTests : ServerTestBase
 		// six cells along row 1, still held: the cube is carried the limit's four, the finger runs on
 		Vector2 from = screen(tiles[1][0]);
 		Vector2 to = screen(tiles[1][6]);
-		touch(from, TouchPhase.Began);
-		for (int i = 1; i <= 12; i++)
-			touch(from + (to - from) * (i / 12f), TouchPhase.Moved);
-		Assert.Equal(5, board.PathList.Count);
-	}
-
-	static void touch(Vector2 at, TouchPhase phase)
-	{
-		Touch finger = new Touch();
-		finger.position = at;
-		finger.phase = phase;
-		Input.SetTouches(new Touch[] { finger });
+		Player.Program.SetTouch(from, TouchPhase.Began);
 		Engine.Step();
+		for (int i = 1; i <= 12; i++)
+		{
+			Player.Program.SetTouch(from + (to - from) * (i / 12f), TouchPhase.Moved);
+			Engine.Step();
+		}
+		Assert.Equal(5, board.PathList.Count);
 	}
 
 	[Fact]

@@ -168,6 +168,13 @@ namespace UnityEngine
 
 		public void SendMessage(string methodName, object value)
 		{
+			if (!Receive(methodName, value))
+				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+		}
+
+		// Calls the method on each component that declares it; false when none does.
+		internal bool Receive(string methodName, object value)
+		{
 			bool received = false;
 			foreach (Component c in components.ToArray())
 			{
@@ -179,8 +186,7 @@ namespace UnityEngine
 				received = true;
 				Engine.Call(c, m, m.GetParameters().Length == 1 ? new object[] { value } : null);
 			}
-			if (!received)
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+			return received;
 		}
 
 		public static GameObject Find(string name)

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Physics2D: point queries against the 2D colliders of active objects, and the trigger events of their overlaps.
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -67,18 +66,8 @@ namespace UnityEngine
 
 		static void Send(KeyValuePair<Collider2D, Collider2D> pair, string message)
 		{
-			Send(pair.Key, pair.Value, message);
-			Send(pair.Value, pair.Key, message);
-		}
-
-		static void Send(Collider2D to, Collider2D other, string message)
-		{
-			foreach (Component c in to.gameObject.components.ToArray())
-			{
-				MethodInfo m = c.awoken && !c.destroyed ? Engine.FindMethod(c.GetType(), message, 1) : null;
-				if (m != null)
-					Engine.Call(c, m, new object[] { other });
-			}
+			pair.Key.gameObject.Receive(message, pair.Value);
+			pair.Value.gameObject.Receive(message, pair.Key);
 		}
 	}
 }
