@@ -36,10 +36,8 @@ public class TALRORALevelData : LevelData
 		public const CONSTRAINT Move = CONSTRAINT.Move;
 	}
 
-	// MoveLimitation (0) is a plain path, with no limit beyond moveLimitationConfig tiles.
 	public enum LIMITATION_CONSTRAINT
 	{
-		MoveLimitation,
 		TileLimitation,
 		AreaLimitation,
 		TimeLimitation

@@ -286,6 +286,11 @@ namespace Player
 					ids.Add(chapter.GateId);
 				if (chapter == LevelDataManager.adventureData[LevelDataManager.adventureData.Count - 1])
 					ids.Add(LevelDataManager.ComingSoonNodeId);
+				// the chapter's cloud stands amid its nodes: LevelSelect clears its Anim and pans to Anim/Focus
+				Transform cloud = map.transform.Find("Map Obj/Chapter" + chapter.ChapterId + " Cloud");
+				cloud.localPosition = new Vector3(Screen.width / 2f, NodeSpacing * (nodes + (ids.Count + 1) / 2f), 0f);
+				cloud.Find("Anim").gameObject.AddComponent<Animator>();
+				cloud.Find("Anim/Focus");
 				foreach (int id in ids)
 				{
 					Transform node = map.transform.Find("Chapter" + chapter.ChapterId + "/Level" + id);
@@ -505,9 +510,15 @@ namespace Player
 			GameObject pools = Root("Pools");
 			Pool(pools.transform, "CubePool");
 			GameObject cam = SceneCamera("InGameLoaderScreen", "LoaderGameManager");
-			cam.GetComponent<LoaderGameManager>().CubePrefab = Prefabs("LoaderCube", (int)CubeType.StandardCube6);
+			// a tap hits a cube in its box: the cube art's 128 square, at the cubes' scale of 1
+			const float CubeSize = 128f;
+			Transform[] cubes = Prefabs("LoaderCube", (int)CubeType.StandardCube6, typeof(BoxCollider2D));
+			foreach (Transform cube in cubes)
+				cube.GetComponent<BoxCollider2D>().size = new Vector2(CubeSize, CubeSize);
+			cam.GetComponent<LoaderGameManager>().CubePrefab = cubes;
 			cam.transform.Find("StartPoint").localPosition = new Vector3(0f, Screen.height, 0f);
-			cam.transform.Find("FinishPoint").localPosition = Vector3.zero;
+			// a cube falls until its box is below the screen, and so leaves the bottom trigger
+			cam.transform.Find("FinishPoint").localPosition = new Vector3(0f, -CubeSize, 0f);
 			// Continue at the bottom of the screen, apart from the mini-game's cubes
 			cam.transform.Find("ButtonContinue").localPosition = new Vector3(Screen.width / 2f, Screen.height * 0.1f, 1000f);
 			// the bar's label: the percentage loaded
@@ -516,7 +527,7 @@ namespace Player
 		}
 
 		// The mini-game's scenery (SceneObjectConlider), triggers the falling cubes pass: a tree on either side, which
-		// shakes and drops leaves, and a band just above FinishPoint (below Continue) that a missed cube leaves; the band
+		// shakes and drops leaves, and a band at the screen's bottom (below Continue) that a missed cube leaves; the band
 		// reaches past the screen's sides, as far as a cube drifts (100).
 		static void LoaderTriggers()
 		{

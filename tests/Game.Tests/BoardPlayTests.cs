@@ -79,14 +79,13 @@ public class BoardPlayTests : ServerTestBase
 	{
 		BoardManager board = play(2);
 		List<List<GenericBoardTileData>> tiles = board.GetCurrentBoardData().TileList;
-		// six cells along row 1, still held: the cube is carried the limit's four, the finger runs on
-		Vector2 from = screen(tiles[1][0]);
-		Vector2 to = screen(tiles[1][6]);
-		Player.Program.SetTouch(from, TouchPhase.Began);
+		// a U along row 1 and back under it, a frame a leg, still held: the jumps go by the auto path,
+		// which carries the cube only the limit's four
+		Player.Program.SetTouch(screen(tiles[1][0]), TouchPhase.Began);
 		Engine.Step();
-		for (int i = 1; i <= 12; i++)
+		foreach (GenericBoardTileData tile in new[] { tiles[1][1], tiles[1][3], tiles[2][1] })
 		{
-			Player.Program.SetTouch(from + (to - from) * (i / 12f), TouchPhase.Moved);
+			Player.Program.SetTouch(screen(tile), TouchPhase.Moved);
 			Engine.Step();
 		}
 		Assert.Equal(5, board.PathList.Count);

@@ -31,8 +31,8 @@ public class LoaderGameTests : ServerTestBase
 			Transform cube = null;
 			RunUntil(() => (cube = fallingCube(pool)) != null);
 			RunUntil(() => !cube.gameObject.activeSelf);
-			// despawned as it left the trigger, before it reached FinishPoint at the bottom
-			Assert.True(cube.position.y > 0f);
+			// despawned as it left the trigger, before it reached FinishPoint below the screen
+			Assert.True(cube.position.y > GameObject.Find("Main Camera/FinishPoint").transform.position.y);
 		}
 		Assert.Equal(2f, spawnTime(game), 3);
 	}

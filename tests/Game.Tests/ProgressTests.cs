@@ -49,9 +49,8 @@ public class ProgressTests : IDisposable
 		// Drop4Puzzle is left out: no rule of the board wins it (ObjectiveCleared has none).
 		foreach (TALRORALevelData.OBJECTIVE objective in Enum.GetValues(typeof(TALRORALevelData.OBJECTIVE)))
 			Assert.Equal(objective != TALRORALevelData.OBJECTIVE.Drop4Puzzle, levels.Any(l => l.objective == objective));
-		// MoveLimitation is left out: the board's drag (CheckMovementLimitation) takes no tile under it.
 		foreach (TALRORALevelData.LIMITATION_CONSTRAINT limit in Enum.GetValues(typeof(TALRORALevelData.LIMITATION_CONSTRAINT)))
-			Assert.Equal(limit != TALRORALevelData.LIMITATION_CONSTRAINT.MoveLimitation, levels.Any(l => l.moveLimitation == limit));
+			Assert.Contains(levels, l => l.moveLimitation == limit);
 		Assert.Contains(levels, l => l.constraint == TALRORALevelData.CONSTRAINT.TimeAttack);
 		Assert.Contains(levels, l => l.constraint == TALRORALevelData.CONSTRAINT.Move);
 		foreach (TALRORALevelData l in levels)

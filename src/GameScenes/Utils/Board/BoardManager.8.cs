@@ -660,7 +660,7 @@ namespace GameScenes.Utils.Board
 			        MoveSwapTileForReverse(currentTileData, nextTileData);
 
 			        if (GameSceneManager.inst.CurrentLevelData.moveLimitation ==
-			            TALRORALevelData.LIMITATION_CONSTRAINT.MoveLimitation)
+			            TALRORALevelData.LIMITATION_CONSTRAINT.TileLimitation)
 			    	{
 			            if (currentMoveLimitation < PathList.Count)
 			            {
