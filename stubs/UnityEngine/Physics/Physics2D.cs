@@ -12,16 +12,10 @@ namespace UnityEngine
 		public static Collider2D OverlapPoint(Vector2 point)
 		{
 			Collider2D best = null;
-			foreach (GameObject go in Engine.LiveObjects())
+			foreach (Collider2D col in Colliders())
 			{
-				foreach (Component c in go.components)
-				{
-					Collider2D col = c as Collider2D;
-					if (col == null || !col.OverlapPoint(point))
-						continue;
-					if (best == null || col.transform.position.z <= best.transform.position.z)
-						best = col;
-				}
+				if (col.OverlapPoint(point) && (best == null || col.transform.position.z <= best.transform.position.z))
+					best = col;
 			}
 			return best;
 		}
@@ -31,16 +25,7 @@ namespace UnityEngine
 		// is disabled, deactivated or destroyed leaves its pairs without an exit.
 		internal static void Step()
 		{
-			List<Collider2D> colliders = new List<Collider2D>();
-			foreach (GameObject go in Engine.LiveObjects())
-			{
-				foreach (Component c in go.components)
-				{
-					Collider2D col = c as Collider2D;
-					if (col != null && col.TakesPart())
-						colliders.Add(col);
-				}
-			}
+			List<Collider2D> colliders = Colliders();
 			List<KeyValuePair<Collider2D, Collider2D>> now = new List<KeyValuePair<Collider2D, Collider2D>>();
 			for (int i = 0; i < colliders.Count; i++)
 			{
@@ -62,6 +47,22 @@ namespace UnityEngine
 				if (!now.Contains(pair) && pair.Key.TakesPart() && pair.Value.TakesPart())
 					Send(pair, "OnTriggerExit2D");
 			}
+		}
+
+		// the 2D colliders that take part, in the order their objects were registered
+		static List<Collider2D> Colliders()
+		{
+			List<Collider2D> colliders = new List<Collider2D>();
+			foreach (GameObject go in Engine.LiveObjects())
+			{
+				foreach (Component c in go.components)
+				{
+					Collider2D col = c as Collider2D;
+					if (col != null && col.TakesPart())
+						colliders.Add(col);
+				}
+			}
+			return colliders;
 		}
 
 		static void Send(KeyValuePair<Collider2D, Collider2D> pair, string message)
