@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using GameScenes;
 using GameScenes.Data.Board;
 using GameScenes.Data.Board.Interface;
+using GameScenes.Data.GameObject.Cubes;
 using GameScenes.Utils.Board;
 using UnityEngine;
 using Xunit;
@@ -80,7 +81,8 @@ public class BoardPlayTests : ServerTestBase
 		BoardManager board = play(2);
 		List<List<GenericBoardTileData>> tiles = board.GetCurrentBoardData().TileList;
 		// a U along row 1 and back under it, a frame a leg, still held: the jumps go by the auto path,
-		// which carries the cube only the limit's four
+		// which carries the cube only the limit's four, and the step it refuses moves nothing
+		GenericCube refused = tiles[2][2].GetCubeData(TileLayer.Mid);
 		Player.Program.SetTouch(screen(tiles[1][0]), TouchPhase.Began);
 		Engine.Step();
 		foreach (GenericBoardTileData tile in new[] { tiles[1][1], tiles[1][3], tiles[2][1] })
@@ -89,6 +91,7 @@ public class BoardPlayTests : ServerTestBase
 			Engine.Step();
 		}
 		Assert.Equal(5, board.PathList.Count);
+		Assert.Same(refused, tiles[2][2].GetCubeData(TileLayer.Mid));
 	}
 
 	[Fact]

@@ -657,8 +657,6 @@ namespace GameScenes.Utils.Board
 
 			    if (wallData == null)
 			    {
-			        MoveSwapTileForReverse(currentTileData, nextTileData);
-
 			        if (GameSceneManager.inst.CurrentLevelData.moveLimitation ==
 			            TALRORALevelData.LIMITATION_CONSTRAINT.TileLimitation)
 			    	{
@@ -672,6 +670,8 @@ namespace GameScenes.Utils.Board
 			    	{
 			            PathList.Add(nextTileData);
 			    	}
+
+			        MoveSwapTileForReverse(currentTileData, nextTileData);
 
 			        _previousSwaptileData = _currentHoldTileData;
 
