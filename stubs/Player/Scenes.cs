@@ -286,11 +286,10 @@ namespace Player
 					ids.Add(chapter.GateId);
 				if (chapter == LevelDataManager.adventureData[LevelDataManager.adventureData.Count - 1])
 					ids.Add(LevelDataManager.ComingSoonNodeId);
-				// the chapter's cloud stands amid its nodes: LevelSelect clears its Anim and pans to Anim/Focus
+				// the chapter's cloud stands amid its nodes: LevelSelect clears its Anim and pans to Anim/Focus (a placeholder)
 				Transform cloud = map.transform.Find("Map Obj/Chapter" + chapter.ChapterId + " Cloud");
 				cloud.localPosition = new Vector3(Screen.width / 2f, NodeSpacing * (nodes + (ids.Count + 1) / 2f), 0f);
 				cloud.Find("Anim").gameObject.AddComponent<Animator>();
-				cloud.Find("Anim/Focus");
 				foreach (int id in ids)
 				{
 					Transform node = map.transform.Find("Chapter" + chapter.ChapterId + "/Level" + id);
