@@ -169,7 +169,7 @@ public class AdsPromoManager
     /// </summary>
     public TimeSpan GetTimeDifferentFromStartTime(string promoName)
     {
-        if (startTimeDic.ContainsKey(promoName))
+        if (startTimeDic.ContainsKey(promoName) && startTimeDic[promoName].StartTime != -1 && startTimeDic[promoName].EndTime != -1)
         {
             DateTime module = new DateTime(startTimeDic[promoName].StartTime, DateTimeKind.Utc);
             DateTime endTime = new DateTime(startTimeDic[promoName].EndTime, DateTimeKind.Utc);
@@ -181,7 +181,7 @@ public class AdsPromoManager
 
     public void CheckTimeAndUpdateStatus(string promoName,bool isSetLastVisitStatus)
     {
-        if (startTimeDic.ContainsKey(promoName))
+        if (startTimeDic.ContainsKey(promoName) && IsPromoAlreadyActivate(promoName))
         {
             // Remaining time of zero or less marks the event finished. The last-visit flag is set
             // only when the caller asks for it.
