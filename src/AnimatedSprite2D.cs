@@ -92,7 +92,7 @@ public class AnimatedSprite2D : MonoBehaviour {
 	}
 	
 	public virtual void Stop() {
-		if(sprite != null)
+		if(sprite != null && sprite.GetComponent<Animation>() != null)
 		 sprite.GetComponent<Animation>().Stop();
 	}
 	
