@@ -140,7 +140,7 @@ public class ButtonWithStar : BaseButtonWithStar
 	public void PlayNodeRevealAnimation(Transform ps)
 	{
 		// The id check comes first so non-puzzle nodes never reach the level data lookup.
-		if (NodeId < 10000 && ((TALRORALevelData)LevelDataManager.GetLevelDataById(NodeId)).objective == TALRORALevelData.OBJECTIVE.DefeatBoss)
+		if (NodeId < 10000 && NodeId < LevelDataManager.ComingSoonNodeId && ((TALRORALevelData)LevelDataManager.GetLevelDataById(NodeId)).objective == TALRORALevelData.OBJECTIVE.DefeatBoss)
         {
             transform.FindChild("Anim").GetComponent<Animator>().Play("BossNodeReveal");
         }
@@ -158,7 +158,7 @@ public class ButtonWithStar : BaseButtonWithStar
 
     public bool IsBossLevelNode()
     {
-        if (NodeId >= 10000)
+        if (NodeId >= 10000 || NodeId >= LevelDataManager.ComingSoonNodeId)
         {
             return false;
         }
