@@ -299,8 +299,9 @@ public class ChapterGatePopup : SnapCenterPopup
 
         if (ButtonWatchVideo != null && ButtonWatchVideo.gameObject.activeInHierarchy && ButtonWatchVideo.ProcessInput(pressed, hold, released, ray))
         {
-            // The listener is removed again in OnReceivedVideoReward; pressing again before a
-            // reward adds it twice.
+            // The listener is removed again in OnReceivedVideoReward or when the popup closes;
+            // pressing again before a reward keeps a single registration.
+            VideoAdsController.GetInstance().OnRecieveReward.RemoveListener(OnReceivedVideoReward);
             VideoAdsController.GetInstance().OnRecieveReward.AddListener(OnReceivedVideoReward);
             var result = VideoAdsController.GetInstance().TriggerVideoAds(nameof(Analytics.ScreenType.NewChapterGatePopup), gateId.ToString());
         }
@@ -384,6 +385,7 @@ public class ChapterGatePopup : SnapCenterPopup
             TutorialContent.transform.FindChild("Anim").GetComponent<Animator>().SetTrigger("ToHiding");
         }
 
+        VideoAdsController.GetInstance().OnRecieveReward.RemoveListener(OnReceivedVideoReward);
         PopupInSceneManager.inst.DespawnPopup(this);
     }
 
@@ -418,6 +420,7 @@ public class ChapterGatePopup : SnapCenterPopup
 
         TutorialContent.Destroy();
         yield return new WaitForSeconds(1.0f);
+        VideoAdsController.GetInstance().OnRecieveReward.RemoveListener(OnReceivedVideoReward);
         PopupInSceneManager.inst.DespawnPopup(this);
         PopupInSceneManager.inst.SpawnPopup(PopupType.FakeShopPopup);
     }
