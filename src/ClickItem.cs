@@ -98,7 +98,7 @@ public class ClickItem : AnimatedSprite
 		{
 			_isIntersectRay = sprite.GetComponent<Collider>().bounds.IntersectRay(ray);
 			
-			if (_isIntersectRay)
+			if (_isIntersectRay && state != CLICK_STATE.DISABLED)
 			{
 				if ( state != CLICK_STATE.DOWN)
 				{
