@@ -57,7 +57,7 @@ public class ClickItem2D : AnimatedSprite2D
 
 	public bool IntersectRay(Ray ray)
 	{
-		return sprite.GetComponent<Collider2D>().GetComponent<Collider>().bounds.IntersectRay (ray);
+		return sprite.GetComponent<Collider2D>().bounds.IntersectRay (ray);
 	}
 	
 	public virtual bool ProcessInput(bool pressed, bool hold, bool released, Ray ray)
@@ -101,7 +101,7 @@ public class ClickItem2D : AnimatedSprite2D
 			{
 				if ( state != CLICK_STATE.DOWN)
 				{
-					if (pressed || holdTouch)
+					if ((pressed || holdTouch) && state != CLICK_STATE.DISABLED)
 					{
 						touch = true;
 						state = CLICK_STATE.DOWN;
