@@ -37,9 +37,9 @@ public class ComingSoonPopup : SnapCenterPopup
 
                 // If control returns within a second of opening the page id, the URL is opened
                 // too.
-                float timer = Time.timeSinceLevelLoad;
+                float timer = Time.realtimeSinceStartup;
                 ApplicationHelper.OpenURL(GameConfig.inst.FacebookID,true); 
-                if (Time.timeSinceLevelLoad - timer <= 1){ ApplicationHelper.OpenURL(GameConfig.inst.FacebookUrl, true); }
+                if (Time.realtimeSinceStartup - timer <= 1){ ApplicationHelper.OpenURL(GameConfig.inst.FacebookUrl, true); }
         }
 
         return false;
