@@ -166,6 +166,8 @@ public class DropControlUtil {
             currentCubeFromPool[i] = (CubeType) controlCubeKey;
             addControlCubePosition (posX);
             AddSpawnControlCube (currentCubeFromPool[i], posX);
+          } else if (IsControlCube (currentCubeFromPool[i])) {
+            currentCubeFromPool[i] = getRandomCubeDropType ();
           }
         } else {
           if (IsControlCube (currentCubeFromPool[i])) {
