@@ -25,11 +25,11 @@ public class ErrorCenterPopup : SnapCenterPopup
 		}
 		if (buttonConnect != null && buttonConnect.ProcessInput(pressed, hold, released, ray))
 		{
-			// Opening the app link either leaves the game (the level clock jumps) or does nothing;
+			// Opening the app link either leaves the game (the real-time clock jumps) or does nothing;
 			// if under a second passed, nothing opened, so the web page is tried instead.
-			float timeSinceLevelLoad = Time.timeSinceLevelLoad;
+			float timeSinceLevelLoad = Time.realtimeSinceStartup;
 			ApplicationHelper.OpenURL(GameConfig.inst.FacebookID);
-			if (Time.timeSinceLevelLoad - timeSinceLevelLoad <= 1f)
+			if (Time.realtimeSinceStartup - timeSinceLevelLoad <= 1f)
 			{
 				ApplicationHelper.OpenURL(GameConfig.inst.FacebookUrl);
 			}
