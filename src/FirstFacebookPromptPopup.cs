@@ -82,8 +82,12 @@ public class FirstFacebookPromptPopup : SnapSidePopup
 							closeCurrentPopupAndOpenBrieftScene();
 						}
 						StandardEventWrapper.GetInstance().LoginEvent();
-						LevelSelectGUI.GetInstance().UpdateMaxHeartNumber();
-						LevelSelectGUI.GetInstance().UpdateSwitchHeartBar();
+						LevelSelectGUI currentLevelSelectGUI = LevelSelectGUI.GetInstance();
+						if (currentLevelSelectGUI != null)
+						{
+							currentLevelSelectGUI.UpdateMaxHeartNumber();
+							currentLevelSelectGUI.UpdateSwitchHeartBar();
+						}
 					}
 					else
 					{
