@@ -213,16 +213,17 @@ public class FriendSlot : Button2D
 	{
 		WWW www = new WWW(url);
 		yield return www;
-		if (www.texture != null)
+		Texture2D texture = www.texture;
+		if (texture != null)
 		{
 			GameObject image = new GameObject("image");
 			SpriteRenderer sp = image.AddComponent<SpriteRenderer>();
-			sp.sprite = Sprite.Create(www.texture, new Rect(0f, 0f, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
+			sp.sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 			sp.sprite.name = "image";
 			image.transform.parent = target;
 			// Scales the picture to one unit tall at any resolution, e.g. a 50px-high image gets
 			// scale 2.
-			image.transform.localScale = Vector3.one * 100f / (float)www.texture.height;
+			image.transform.localScale = Vector3.one * 100f / (float)texture.height;
 			image.transform.localPosition = Vector3.zero;
 			image.transform.localRotation = Quaternion.identity;
 			// Same layer as the holder so the camera that draws the slot also draws the picture.
