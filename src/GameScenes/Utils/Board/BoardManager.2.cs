@@ -290,7 +290,7 @@ namespace GameScenes.Utils.Board
 							{
 								// Objective cubes are protected, so destroying one tile is refused
 								// on them.
-								if (!CubeManager.IsObjectiveCube(tile.GetCubeData(TileLayer.Mid).Type))
+								if (tile.GetCubeData(TileLayer.Mid) == null || !CubeManager.IsObjectiveCube(tile.GetCubeData(TileLayer.Mid).Type))
 								{
 									BoosterManager.inst.UseBooster(BoosterManager.inst.CurrentActiveIngameBooster.BoosterType, (purchaseSuccessful) =>
 									{
@@ -320,8 +320,8 @@ namespace GameScenes.Utils.Board
 							{
 								// Immovable cubes, blast blockers and objective cubes cannot be
 								// picked as the colour to clear.
-								if ((tile.GetCubeData(TileLayer.Mid) != null &&
-								     !CubeManager.inst.cubeConfigList[(tile.GetCubeData(TileLayer.Mid).Type)].IsMovable) ||
+								if (tile.GetCubeData(TileLayer.Mid) == null ||
+								    !CubeManager.inst.cubeConfigList[(tile.GetCubeData(TileLayer.Mid).Type)].IsMovable ||
 								    tile.GetCubeData(TileLayer.Mid).Type == CubeType.BlastBlocker ||
 								    CubeManager.IsObjectiveCube(tile.GetCubeData(TileLayer.Mid).Type))
 								{
@@ -714,12 +714,12 @@ namespace GameScenes.Utils.Board
 
 			if(boosterDestroyCubeOnBoard)
 			{
-				// On clear-board levels, bonus time starts only once no TargetTile1 remains. On
+				// On clear-board levels, bonus time starts only once no target tile remains. On
 				// other levels any destruction by the booster starts it.
 				if (GameSceneManager.inst.CurrentLevelData.objective == TALRORALevelData.OBJECTIVE.ClearBoard)
 				{
 					int targetOnBoard = boardData.CountTotalCubeTypeInboard(CubeType.TargetTile1);
-					int targetUnderCage = boardData.CountTotalCubeTypeInboard(CubeType.TargetTile1);
+					int targetUnderCage = boardData.CountTotalCubeTypeInboard(CubeType.TargetTile2);
 					if (targetOnBoard + targetUnderCage == 0)
 					{
 						GameSceneManager.inst.IsTriggerBonusTime = true;
