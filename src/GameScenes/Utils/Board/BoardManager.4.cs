@@ -304,7 +304,11 @@ namespace GameScenes.Utils.Board
                 }
 
                 newBoardTile.SetCubeData(TileLayer.Mid, _currentGhostCubeData);
-                _currentGhostCubeData.ResetGameObjectStateToIdle();
+
+                if (_currentGhostCubeData != null)
+                {
+                    _currentGhostCubeData.ResetGameObjectStateToIdle();
+                }
             }
             else
             {
@@ -663,8 +667,8 @@ namespace GameScenes.Utils.Board
 
                         if (i != 0)
                         {
-                            Vector2 previousTilePosition = bombNoneSequence.TileList[i - 1].PositionInBoard;
-                            Vector2 currentTilePosition = bombNoneSequence.TileList[i].PositionInBoard;
+                            Vector2 previousTilePosition = data.TileList[i - 1].PositionInBoard;
+                            Vector2 currentTilePosition = data.TileList[i].PositionInBoard;
                             GenericWall currentWall = Wall.WallManager.GetWallInBetweenPosition(previousTilePosition, currentTilePosition);
 
                             bombNoneSequence.WallList.Add(new List<GenericWall> { currentWall });
