@@ -868,7 +868,7 @@ namespace GameScenes.Utils.Board
                             }
                         }
 
-                        if (rotX == 0f || rotX == 90f || rotX == 180f || rotX == 360f || rotX == 270f)
+                        if (rotX == 0f || rotX == 90f || rotX == 180f || rotX == 360f || rotX == 270f || rotX == 45f || rotX == 135f || rotX == 225f || rotX == 315f)
                             _pathLine.Rotate(new Vector3(0f, 0f, rotX));
 
                         PathList[i].LineConnectObject = _pathLine;
