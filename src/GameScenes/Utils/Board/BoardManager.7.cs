@@ -410,6 +410,10 @@ namespace GameScenes.Utils.Board
 				return;
 
 			GenericBoardTileData replaceTile = new EmptyBlockBoardTile();	// dummy tile
+
+			// Nothing is placed when none of the columns 0 to 5 has a drop point with a free top layer.
+			if (!Enumerable.Range(0, 6).Any(c => cubeDropPointDictionary.ContainsKey(c) && cubeDropPointDictionary[c] != -1 && boardData.TileList[cubeDropPointDictionary[c]][c].GetCubeData(TileLayer.Top) == null))
+				return;
 			
 			while(true) {
 				// The random value is used as a column key in cubeDropPointDictionary, and only 0
