@@ -38,7 +38,10 @@ public class GhostEffect : MonoBehaviour
 
         // Listeners accumulate on the event; calling Play twice on one instance would fire both
         // callbacks.
-        OnReachTargetCallback.AddListener(callback);
+        if (callback != null)
+        {
+            OnReachTargetCallback.AddListener(callback);
+        }
         SetupCurve(_startCube.position + EffectOffset, _endCube.position + EffectOffset);
         StartCoroutine(Move(UnityEngine.Random.Range(moveDuration.x, moveDuration.y)));
     }
