@@ -28,7 +28,7 @@ public class GoldBuyHelper
 
     /// <summary>
     /// When gold is short and the gold market is active, this opens the gold shop. The callback
-    /// then waits for OnGoldAdded. If the market is inactive, the callback is never called.
+    /// then waits for OnGoldAdded. If the market is inactive, the callback is called with false.
     /// </summary>
     public static void spendGold(int amount, Action<bool> callback, Analytics.ScreenType fromScreen)
     {
@@ -56,6 +56,10 @@ public class GoldBuyHelper
             GoldStoreManager.Instance.OnGoldAdded.AddListener(onPurchaseSuccessCallback);
             PopupInSceneManager.inst.SpawnPopup(PopupType.GoldShopPopup, string.Empty, (Action<string>)null);
             AnalyticsHelper.getInstance().ViewScreen(Analytics.ScreenType.GoldScreen,fromScreen);
+        }
+        else
+        {
+            callback(false);
         }
     }
 
