@@ -55,9 +55,9 @@ public class HowToPlayPopup : SnapSidePopup
 
 		if (ButtonOk != null) {
 			if (ButtonOk.ProcessInput (pressed, hold, released, ray)) {
+				SceneStateManager.SwitchToPreviousScene ();
 				PopupInSceneManager.inst.DespawnPopup (this, false, false);
-				// Tells level select this popup closed, matching what closePopup sends, without
-				// switching scene state.
+				// Tells level select this popup closed, matching what closePopup sends.
 				MessageData msg = new MessageData (){To = (int)SceneManager.SceneName.LevelSelect, From = (int)SceneManager.SceneName.HowToPlayPopup, EventType = (int)SnapScenesConfig.SceneEvent.Close};
 				SceneManager.inst.PushMessageData (msg);
 				return true;
