@@ -348,7 +348,10 @@ public class LevelSelect : BaseScene
 					if( UserProgress.IsGateLevel( currentNodeId ) )
 					{
 						ButtonWithStar node = this.findNodeButton( currentNodeId );
-						this.OnClickLevelNode( node );
+						if ( node != null )
+						{
+							this.OnClickLevelNode( node );
+						}
 					}
 					else
 					{
@@ -794,7 +797,7 @@ public class LevelSelect : BaseScene
 		// For a drag, press and release are cleared so the buttons below see only the hold.
 		if (!this.validClick)
 		{
-			this.pressed = false;
+			pressed = false;
 			released = false;
 		}
 		

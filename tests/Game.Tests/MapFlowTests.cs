@@ -42,6 +42,15 @@ public class MapFlowTests : ServerTestBase
 		RunUntil(() => SceneManager.inst.currentSceneName == "LevelSelect1" && SceneManager.inst.state == SceneManager.ScenceState.Normal);
 	}
 
+	// no search waiting at the gate, so that the map opens on nothing
+	static void noSearchAtTheGate()
+	{
+		LocalStorage storage = new LocalStorage(LocalStorage.NO_ACCOUNT);
+		PlayerProgress saved = storage.LoadUserData<PlayerProgress>(UserProgressHandler.PROGRESS_FILE, false);
+		saved.Lotto = new LottoResult();
+		storage.SaveUserData(saved, UserProgressHandler.PROGRESS_FILE);
+	}
+
 	static void tap(string path)
 	{
 		Vector3 point = Camera.main.WorldToScreenPoint(GameObject.Find(path).transform.position);
@@ -111,11 +120,7 @@ public class MapFlowTests : ServerTestBase
 	[Fact]
 	public void TheBoosterShopSellsTheHeartBucketOnceAndTheMapShowsItsExtraHearts()
 	{
-		// no search waiting at the gate, so that the map opens on nothing
-		LocalStorage storage = new LocalStorage(LocalStorage.NO_ACCOUNT);
-		PlayerProgress saved = storage.LoadUserData<PlayerProgress>(UserProgressHandler.PROGRESS_FILE, false);
-		saved.Lotto = new LottoResult();
-		storage.SaveUserData(saved, UserProgressHandler.PROGRESS_FILE);
+		noSearchAtTheGate();
 		startToTheMap();
 		CYROTO.GoldStore.GiveGold(1000);
 		tap("LevelSelectGUI/BtnShop");
@@ -132,6 +137,27 @@ public class MapFlowTests : ServerTestBase
 		tap("Main Camera/ShopPopup/buttonClose");
 		Assert.True(LevelSelectGUI.GetInstance().ExtraHearBar.gameObject.activeSelf);
 		Assert.False(LevelSelectGUI.GetInstance().NormalHeartBar.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void AFastMapDragMovesTheCameraWithTheFingerWhileItIsHeld()
+	{
+		noSearchAtTheGate();
+		startToTheMap();
+		Engine.Step(60);
+		float start = Camera.main.transform.position.y;
+		// 40 px a frame down, a drag and not a tap: the camera goes up as far, and no slide adds to it
+		Player.Program.SetTouch(new Vector2(384, 700), TouchPhase.Began);
+		Engine.Step();
+		for (int i = 1; i <= 5; i++)
+		{
+			Player.Program.SetTouch(new Vector2(384, 700 - 40 * i), TouchPhase.Moved);
+			Engine.Step();
+		}
+		float held = Camera.main.transform.position.y;
+		Player.Program.SetTouch(new Vector2(384, 500), TouchPhase.Ended);
+		Engine.Step();
+		Assert.Equal(start + 200, held, 0.01);
 	}
 
 	[Fact]
