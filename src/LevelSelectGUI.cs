@@ -958,8 +958,8 @@ public class LevelSelectGUI : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// A new bundle takes the slot after the current bundles. This assumes those bundles sit in
-	/// slots 1 to N with no gaps.
+	/// A new bundle takes the slot after the current bundles and promos. This assumes those icons
+	/// sit in slots 1 to N with no gaps.
 	/// </summary>
 	public void ActivateNewBundleIcon(BundleEventData.BundleType type) {
 		if (bundleIconMap == null) {
@@ -971,7 +971,7 @@ public class LevelSelectGUI : MonoBehaviour {
 			
 			Transform _tempTransform = initialBundleIcon(type);
 
-			Transform bundleParent = LeftPanel.FindChild("Anim/Package_"+(bundleIconMap.Keys.Count+1).ToString());
+			Transform bundleParent = LeftPanel.FindChild("Anim/Package_"+(bundleIconMap.Keys.Count+promoIconMap.Keys.Count+1).ToString());
 			if (bundleParent != null && _tempTransform != null) {
 				_tempTransform.parent = bundleParent;
 				_tempTransform.localPosition = new Vector3(StarterBundleIconPos.x, StarterBundleIconPos.y, StarterBundleIconPos.z);
