@@ -56,7 +56,10 @@ public class LoginHelper : MonoBehaviour
             }
         }
         // Called on failure too; cleared afterward so IsLoggingIn turns false.
-        loginCallback(success);
+        if(loginCallback != null)
+        {
+            loginCallback(success);
+        }
         loginCallback = null;
     }
 
