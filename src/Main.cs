@@ -132,7 +132,7 @@ public class Main : MonoBehaviour {
 			UpdateLayout();
 		}
 		
-		if (Input.GetKeyDown(KeyCode.G))
+		if (Debug.isDebugBuild && Input.GetKeyDown(KeyCode.G))
 	    {
 	        CYROTO.GoldStore.GiveGold(500);
 	    }
