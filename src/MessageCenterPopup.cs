@@ -39,6 +39,7 @@ public class MessageCenterPopup : SnapSidePopup
         PPLSDK.SocialHelper.LoadProfilePicture(PPLSDK.SocialUserId, UserPicHolder);
         // The fetch is asynchronous; the bars only appear once setupMessage is called back, and
         // the hourglass is shown until then.
+        HourGlass.gameObject.SetActive(true);
         PPLSDK.RequestCenter.GetMessage(setupMessage);
         // A gate level is remembered so that, after accepting, the popup can close itself once
         // that gate can be passed.
@@ -232,7 +233,7 @@ public class MessageCenterPopup : SnapSidePopup
     {
         AnalyticsHelper.getInstance().ViewMessage();
 
-        HourGlass.Destroy();
+        HourGlass.gameObject.SetActive(false);
         foreach (var request in requestList)
         {
             var bar = ((Transform)Instantiate(MessageBarPerfab, Vector3.zero, Quaternion.identity)).GetComponent<Button2DMessageBar>();
