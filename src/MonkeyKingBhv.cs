@@ -67,6 +67,7 @@ public class MonkeyKingBhv : BossBhv
             && !animator.IsInTransition(0) && timeSinceLostMask > 0.5f)
         {
             isLoosingMask = false;
+            animator.SetBool("IsWearMask", false);
         }
         
         // The mask flag drops after 1 s whether or not the animation has ended.
