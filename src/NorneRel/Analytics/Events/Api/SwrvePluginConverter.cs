@@ -53,7 +53,7 @@ namespace NorneRel.Analytics.Events.Api {
 		// Send a custom event (converting nested messages into underscore names)
 		public override void SendCustomEvent(CustomEventData eventData) {
 			// Event payloads are never prefixed; only user data uses the special keys.
-			swrveWrapper.NamedEvents(eventData.eventName, ConvertToString(eventData.eventPayload));
+			swrveWrapper.NamedEvents(eventData.eventName, ConvertToString(eventData.eventPayload ?? new Dictionary<string, object>()));
 		}
 		
 		// Update user data (converting nested messages into underscore names)
