@@ -335,8 +335,8 @@ namespace NorneRel.Analytics.Events.Impl {
 		// Send a Marketing Ad Presented Event
 		public virtual void CompleteMarketingAdEvent(string networkId) {
 			// If no ad was started or the last one was already completed, networkId is null and
-			// this throws; a mismatched network sends nothing.
-			if (this.networkId.Equals(networkId)) {
+			// nothing is sent; a mismatched network sends nothing either.
+			if (this.networkId != null && this.networkId.Equals(networkId)) {
 				Dictionary<string,object> eventPayload = new Dictionary<string, object> {
 					{ "network_id", this.networkId },
 					{ "total_sec", Math.Ceiling(DateTime.Now.Subtract(this.startViewAdTime).TotalSeconds) },
