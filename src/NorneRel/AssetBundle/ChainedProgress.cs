@@ -83,8 +83,7 @@ namespace NorneRel.AssetBundle
 			
 			completeProgressCount++;
 			// A failed result completes at once, without waiting for children. Completions that
-			// arrive later still add to the count, and can raise the event again once the count
-			// passes the child count.
+			// arrive later still add to the count, but do not raise the event again.
 			if (completeProgressCount > childProgress.Count || !result.IsSuccess)
 			{
 				if (loadAssetBundleCompleteEvent != null)
@@ -193,7 +192,7 @@ namespace NorneRel.AssetBundle
 				
 				// Child completions share the counter with this node's own completion. So the
 				// event fires only after all children and this node have finished, in any order.
-				if (completeProgressCount > childProgress.Count)
+				if (completeProgressCount > childProgress.Count && result.IsSuccess)
 				{
 					if (loadAssetBundleCompleteEvent != null)
 					{
