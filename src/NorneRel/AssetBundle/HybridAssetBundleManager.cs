@@ -77,9 +77,8 @@ namespace NorneRel.AssetBundle {
             
             string url = string.Format("{0}/{1}", remoteUrl, assetBundleVariantName);
 
-            // The hash is looked up under the name as passed, while the URL uses the
-            // variant-resolved name.
-            return Caching.IsVersionCached(url, assetBundleManifest.GetAssetBundleHash(assetBundleName));
+            // The hash and the URL both use the variant-resolved name.
+            return Caching.IsVersionCached(url, assetBundleManifest.GetAssetBundleHash(assetBundleVariantName));
         }
 
         /// <summary>
@@ -100,17 +99,17 @@ namespace NorneRel.AssetBundle {
             // Get the asset bundle name, taking into account of which variant as well
             string assetBundleVariantName = AssetBundleUtility.GetActiveVariantName(assetBundleManifest, variants, assetBundleName);
             
-            // Joining a pending load adds no reference count; the count for the bundle is set to 1
-            // when the load ends.
+            // Joining a pending load adds one reference once that load succeeds.
             if (loadAssetCallbacks.ContainsKey(assetBundleVariantName)) {
+                AddReferenceOnLoad(assetBundleVariantName);
                 loadAssetCallbacks[assetBundleVariantName].loadAssetBundleProgressEvent += progressCallback;
                 loadAssetCallbacks[assetBundleVariantName].loadAssetBundleCompleteEvent += completeCallback;
                 return;
             }
             
-            // An already loaded bundle is reported as successful but its reference count is not
-            // raised.
+            // An already loaded bundle gains a reference and is reported as successful.
             if(loadedAssetBundles.ContainsKey(assetBundleVariantName)) {
+                 loadedAssetBundles[assetBundleVariantName].referenceCount++;
                  if (completeCallback != null) {
                     completeCallback(new AssetBundleManagerLoadResult() {
                         IsSuccess = true,
@@ -122,6 +121,14 @@ namespace NorneRel.AssetBundle {
             
             // Not having load callback for the bundle means we need to load right away
             LoadAssetInternal(assetBundleVariantName, progressCallback, completeCallback, null);
+        }
+
+        private void AddReferenceOnLoad(string assetBundleName) {
+            loadAssetCallbacks[assetBundleName].loadAssetBundleCompleteEvent += (ILoadResult result) => {
+                if (result.IsSuccess && loadedAssetBundles.ContainsKey(assetBundleName)) {
+                    loadedAssetBundles[assetBundleName].referenceCount++;
+                }
+            };
         }
         
         public void LoadAsset<T>(string assetBundleName, string assetName, LoadAssetProgressDelegate progressCallback, LoadAssetCompleteDelegate<T> completeCallback) where T : Object {
@@ -287,6 +294,7 @@ namespace NorneRel.AssetBundle {
             if (loadAssetCallbacks.ContainsKey(assetBundleName) == true && chainedProgress != null) 
             {
                 chainedProgress.AddChild(loadAssetCallbacks[assetBundleName]);
+                AddReferenceOnLoad(assetBundleName);
                 return;
             }
 
