@@ -59,14 +59,20 @@ namespace NorneRel.AssetBundle {
             string assetBundleVariantName = AssetBundleUtility.GetActiveVariantName(assetBundleManifest, variants, assetBundleName);
             
             if (loadAssetCallbacks.ContainsKey(assetBundleVariantName)) {
+                loadAssetCallbacks[assetBundleVariantName].loadAssetBundleCompleteEvent += (ILoadResult r) => {
+                    if (r.IsSuccess && loadedAssetBundles.ContainsKey(assetBundleVariantName)) {
+                        loadedAssetBundles[assetBundleVariantName].referenceCount++;
+                    }
+                };
                 loadAssetCallbacks[assetBundleVariantName].loadAssetBundleProgressEvent += progressCallback;
                 loadAssetCallbacks[assetBundleVariantName].loadAssetBundleCompleteEvent += completeCallback;
                 return;
             }
             
-            // An already loaded bundle is reported as successful but its reference count is not
+            // An already loaded bundle is reported as successful and its reference count is
             // raised.
             if(loadedAssetBundles.ContainsKey(assetBundleVariantName)) {
+                loadedAssetBundles[assetBundleVariantName].referenceCount++;
                  if (completeCallback != null) {
                     completeCallback(new AssetBundleManagerLoadResult() {
                         IsSuccess = true,
@@ -207,6 +213,25 @@ namespace NorneRel.AssetBundle {
             if (loadedAssetBundles.ContainsKey(assetBundleName)) {
                 loadedAssetBundles[assetBundleName].referenceCount++;
                 
+                return;
+            }
+            
+            if (loadAssetCallbacks.ContainsKey(assetBundleName)) {
+                ChainedProgress pendingProgress = loadAssetCallbacks[assetBundleName];
+                pendingProgress.loadAssetBundleCompleteEvent += (ILoadResult r) => {
+                    if (r.IsSuccess && loadedAssetBundles.ContainsKey(assetBundleName)) {
+                        loadedAssetBundles[assetBundleName].referenceCount++;
+                    }
+                };
+                if (completeCallback != null) {
+                    pendingProgress.loadAssetBundleCompleteEvent += completeCallback;
+                }
+                if (progressCallback != null) {
+                    pendingProgress.loadAssetBundleProgressEvent += progressCallback;
+                }
+                if (chainedProgress != null) {
+                    chainedProgress.AddChild(pendingProgress);
+                }
                 return;
             }
             
