@@ -76,7 +76,7 @@ namespace NorneRel.AssetBundle
 			
 			// This is true only when the cache holds this URL with the manifest's current hash, so
 			// an older cached copy gives false.
-			return Caching.IsVersionCached(url, assetBundleManifest.GetAssetBundleHash(assetBundleName));
+			return Caching.IsVersionCached(url, assetBundleManifest.GetAssetBundleHash(variantName));
 		}
 		
 		public void LoadAssetBundle(string assetBundleName, LoadAssetBundleProgressDelegate progressCallback, LoadAssetBundleCompleteDelegate completeCallback)
@@ -91,11 +91,13 @@ namespace NorneRel.AssetBundle
 			
 			if (loadAssetCallbacks.ContainsKey(variantName))
 			{
+				loadAssetCallbacks[variantName].loadAssetBundleCompleteEvent += delegate (ILoadResult result) { if (result.IsSuccess) { loadedAssetBundles[variantName].referenceCount++; } };
 				loadAssetCallbacks[variantName].loadAssetBundleProgressEvent += progressCallback;
 				loadAssetCallbacks[variantName].loadAssetBundleCompleteEvent += completeCallback;
 			}else
 			if (loadedAssetBundles.ContainsKey(variantName))
 			{
+				loadedAssetBundles[variantName].referenceCount++;
 				if (progressCallback != null)	{ progressCallback(1.0f); }
 				if (completeCallback != null)	{ completeCallback(new AssetBundleManagerLoadResult {IsSuccess = true, ErrorMessage = "Already loaded"}); }
 			}else
@@ -282,6 +284,7 @@ namespace NorneRel.AssetBundle
 				// The parent's progress waits on the download that is already running instead of
 				// starting a second one.
 				chainedProgress.AddChild(loadAssetCallbacks[assetBundleName]);
+				loadAssetCallbacks[assetBundleName].loadAssetBundleCompleteEvent += delegate (ILoadResult result) { if (result.IsSuccess) { loadedAssetBundles[assetBundleName].referenceCount++; } };
 				return;
 			}
 			
