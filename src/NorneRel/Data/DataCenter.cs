@@ -607,8 +607,10 @@ namespace NorneRel.Data {
 				failedPushAttempts = 0;//Make sure to reset the failed attempts.
 				//Pull all the requests used, so it doesn't internally queue up
 				batchProcessor.RemoveLastBatch();
-				revision = serverResponse.revision;
-				UpdateKVCoreRevision(revision);
+				if (serverResponse != null) {
+					revision = serverResponse.revision;
+					UpdateKVCoreRevision(revision);
+				}
 				
 			}
 			
