@@ -33,7 +33,7 @@ namespace NorneRel.Data{
 		public DataConverter( string rootName ) {
 			Type type = typeof( T );
 			this.rootName = rootName;
-			fieldArr = type.GetFields();
+			fieldArr = type.GetFields( BindingFlags.Public | BindingFlags.Instance );
 			// The root type's DataScope, or PRIVATE when it has none, is the scope for fields
 			// without their own.
 			defaultScope = ConverterUtility.GetScope( type, Scope.PRIVATE);
@@ -53,6 +53,7 @@ namespace NorneRel.Data{
 
 			if( data == null ) {
 				Debug.LogWarning( string.Format("DataConverter<{0}> | data to flatten is null.", typeof( T ).ToString() ) );				
+				return;
 			}
 
 			foreach ( FieldInfo field in fieldArr){
@@ -70,7 +71,7 @@ namespace NorneRel.Data{
 			   foreach (var item in (member as IEnumerable))
 			   {
 			   	string stringified;
-			   	if (!ConverterUtility.IsPrimitive(item.GetType()))
+			   	if (item == null || !ConverterUtility.IsPrimitive(item.GetType()))
 			   	{
 			   		stringified = serializer.Serialize(item);		   		
 			   	}				   
@@ -137,7 +138,7 @@ namespace NorneRel.Data{
 					{
 						Type refinedType = type;
 						var objectScope = ConverterUtility.GetScope( refinedType, defaultScope );
-						FieldInfo[] refinedTypeFieldArray = refinedType.GetFields();
+						FieldInfo[] refinedTypeFieldArray = refinedType.GetFields( BindingFlags.Public | BindingFlags.Instance );
 						foreach ( FieldInfo refinedField in refinedTypeFieldArray){
 							var key = ConverterUtility.CreateKey( valueKey, refinedField.Name );
 							var refinedMemberValue = field.GetValue( member );
@@ -331,7 +332,7 @@ namespace NorneRel.Data{
 			else 
 			{			
 				Type refinedType = type;
-				FieldInfo[] refinedTypeFieldArray = refinedType.GetFields();
+				FieldInfo[] refinedTypeFieldArray = refinedType.GetFields( BindingFlags.Public | BindingFlags.Instance );
 				var nestedObject = field.GetValue(localData);
 				if (nestedObject == null) {
 					// The nested object is set on the parent only if one of its members was read.
