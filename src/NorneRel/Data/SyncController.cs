@@ -100,6 +100,10 @@ namespace NorneRel.Data
 
                                     kvSyncRequest.Sync();
                                 }
+                                else
+                                {
+                                    module.OnSaveComplete(false);
+                                }
                             })
                             .Build();
             }
