@@ -83,10 +83,11 @@ public class StarterPackagePopup : SnapCenterPopup {
 
     private void closePopup() {
         SceneStateManager.SwitchToPreviousScene();
-        // closePopup reads bundleData without a check, so it needs Init to have found an existing
-        // bundle.
-        TimeSpan ts = BundlePackagemanager.GetTimeDifferentFromStartTime(bundleData.BundlePackageType);
-        StandardEventWrapper.GetInstance().SpecialOfferDecline("hard.currency.starter", (int)ts.TotalSeconds);
+        // The decline is reported only when Init found an existing bundle.
+        if(bundleData != null) {
+            TimeSpan ts = BundlePackagemanager.GetTimeDifferentFromStartTime(bundleData.BundlePackageType);
+            StandardEventWrapper.GetInstance().SpecialOfferDecline("hard.currency.starter", (int)ts.TotalSeconds);
+        }
         BundlePackagemanager.SaveStatusDataWhenQuit();
         PopupInSceneManager.inst.DespawnPopup(this);
     }
