@@ -187,7 +187,7 @@ public class TitleScreen : MonoBehaviour
     private IEnumerator internetConnectionChecker()
     {
         checkingConnection = true;
-        while (ConnectionChecker.ConnectivityStatus != InternetStatus.Connected)
+        do
         {
             ConnectionChecker.CheckInternet();
             yield return new WaitForSeconds(1.5f);
@@ -206,7 +206,7 @@ public class TitleScreen : MonoBehaviour
             {
                 Main.inst.PlayButtonPressed(false);
             }
-        }
+        } while (ConnectionChecker.ConnectivityStatus != InternetStatus.Connected);
     }
 
 	void OnGUI()
