@@ -238,12 +238,12 @@ public class Transition : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Adds 10 s per step and runs Update until isActive turns false; a node that never finishes
-	/// keeps this looping.
+	/// Adds 10 s per step and runs Update until isActive turns false or no nodes remain; a node
+	/// that never finishes keeps this looping.
 	/// </summary>
 	public void JumpToFinish()
 	{
-		while (isActive)
+		while (isActive && nodes != null && nodes.Count > 0)
 		{
 			timer += 10;
 			Update();
