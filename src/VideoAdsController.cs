@@ -43,9 +43,9 @@ public class VideoAdsController : MonoBehaviour
         {
             adStatusData = XML.DeserializeObject<VideoAdOverallStatus>(statusData);
         }
-        // Status entries are only generated when the list is completely empty. An ad added to the
-        // config later gets no entry, and isVideoAdsReady then always rejects it.
-        if(adStatusData.AdStatusList.Count==0)
+        // Status entries are generated for any configured ad that does not have one yet, including
+        // ads added to the config after the status file was saved.
+        if(controllerData.VideoAdDataList.Any(x => getVideoStatus(x.Name) == null))
         {
             generateDefaultStatusData();
         }
@@ -184,13 +184,17 @@ public class VideoAdsController : MonoBehaviour
 
     #region Self Function
     /// <summary>
-    /// Each configured ad gets a fresh entry with no cooldown (-1) and an empty value list, and the
-    /// result is saved at once.
+    /// Each configured ad without an entry gets a fresh one with no cooldown (-1) and an empty value
+    /// list, and the result is saved at once.
     /// </summary>
     private void generateDefaultStatusData()
     {
         foreach (VideoAdData data in controllerData.VideoAdDataList)
         {
+            if (getVideoStatus(data.Name) != null)
+            {
+                continue;
+            }
             VideoAdStatus status = new VideoAdStatus();
             status.AdName = data.Name;
             status.CurrentAdsTriggerTime = 0;
