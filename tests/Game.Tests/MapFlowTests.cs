@@ -161,6 +161,18 @@ public class MapFlowTests : ServerTestBase
 	}
 
 	[Fact]
+	public void HowToPlaysOkGivesTheBackKeyBackToTheMap()
+	{
+		noSearchAtTheGate();
+		startToTheMap();
+		tap("LevelSelectGUI/BtnOption");
+		tap("LevelSelectGUI/BtnHow");
+		Engine.Step(60);
+		tap("Main Camera/HowToPlayPopup/ButtonOk");
+		Assert.Equal(SceneStateManager.SceneStateType.AdventureScene, SceneStateManager.CurrentScene);
+	}
+
+	[Fact]
 	public void TheTitlesMusicSwitchTurnsTheMusicOffAndKeepsItOff()
 	{
 		startToTheTitle();
