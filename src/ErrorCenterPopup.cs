@@ -27,9 +27,9 @@ public class ErrorCenterPopup : SnapCenterPopup
 		{
 			// Opening the app link either leaves the game (the real-time clock jumps) or does nothing;
 			// if under a second passed, nothing opened, so the web page is tried instead.
-			float timeSinceLevelLoad = Time.realtimeSinceStartup;
+			float timer = Time.realtimeSinceStartup;
 			ApplicationHelper.OpenURL(GameConfig.inst.FacebookID);
-			if (Time.realtimeSinceStartup - timeSinceLevelLoad <= 1f)
+			if (Time.realtimeSinceStartup - timer <= 1f)
 			{
 				ApplicationHelper.OpenURL(GameConfig.inst.FacebookUrl);
 			}
