@@ -119,9 +119,9 @@ namespace NorneRel.Data{
 				case ConverterUtility.ConvertType.DICTIONARY:
 				{
 					var value = field.GetValue( member );
-					var lala =  ObjectToString(value);
+					var stringValue =  ObjectToString(value);
 					var scope = ConverterUtility.GetScope( field, defaultScope );
-					callback( valueKey, lala, scope );
+					callback( valueKey, stringValue, scope );
 					break;
 				}
 				case ConverterUtility.ConvertType.OBJECT:
@@ -129,9 +129,9 @@ namespace NorneRel.Data{
 					//Overriding this behavior by force parsing the object and its member into a string
 					if( forceParse ) {
 						var scope = ConverterUtility.GetScope( field, defaultScope );
-						var leValue = field.GetValue( member );
+						var fieldValue = field.GetValue( member );
 						
-						var value = ObjectToString(leValue);
+						var value = ObjectToString(fieldValue);
 						callback( valueKey, value, scope );
 					} 
 					else 
@@ -293,24 +293,24 @@ namespace NorneRel.Data{
 			}
 			if ( convertType != ConverterUtility.ConvertType.OBJECT || forceParse)
 			{
-				var leValue = kvCallback( key );
-				if( leValue != null ) {
+				var storedValue = kvCallback( key );
+				if( storedValue != null ) {
 					switch( convertType ) {
 						case ConverterUtility.ConvertType.PRIMITIVE:
 							// An empty string leaves a primitive at its default, but the key still
 							// counts as read.
-							if(!string.IsNullOrEmpty( leValue ))
+							if(!string.IsNullOrEmpty( storedValue ))
 							{
-								ParseField( key, field, localData, leValue);
+								ParseField( key, field, localData, storedValue);
 							}
 							break;
 
 						case ConverterUtility.ConvertType.ARRAY:
-							ParseArrayField(key, field, localData, leValue);
+							ParseArrayField(key, field, localData, storedValue);
 							break;
 						
 						case ConverterUtility.ConvertType.LIST:
-							ParseListField(key, field, localData, leValue);
+							ParseListField(key, field, localData, storedValue);
 							break;
 						
 						case ConverterUtility.ConvertType.OBJECT:
@@ -318,7 +318,7 @@ namespace NorneRel.Data{
 						default:
 							// Dictionaries and force-parsed objects come back from the serializer
 							// as whole values.
-							ParseObjectField( key, field, localData, leValue);
+							ParseObjectField( key, field, localData, storedValue);
 							break;
 					}
 					return true;
@@ -416,7 +416,7 @@ namespace NorneRel.Data{
 			}
 			
 			//we're dealing with an object array, split it by matching curly brackets
-			var kurush = new List<string>();			
+			var elements = new List<string>();			
 			char curChar = refinedValue[0];
 			int startIndex = 0;
 			// Counts brace depth so nested braces inside an element do not end it. An element ends
@@ -435,7 +435,7 @@ namespace NorneRel.Data{
 					if (numOpenCurlyBracket <= 0)
 					{
 						var substring = refinedValue.Substring(startIndex, (i - startIndex) + 1);  
-						kurush.Add(substring);
+						elements.Add(substring);
 
 						// Expects exactly one character, the comma, between elements, as in "},{".
 						// Anything else, such as "}, {", stops after the current element.
@@ -453,7 +453,7 @@ namespace NorneRel.Data{
 				}				
 			}
 
-			return kurush.ToArray();
+			return elements.ToArray();
 		}
 
 		//Splits a string that is delimitered by '|' into an array
