@@ -47,29 +47,29 @@ public class FriendSlot : Button2D
 		FriendData friendDataBySocialId = PPLSDK.FriendStore.GetFriendDataBySocialId(socialId);
 		NameText.Text = friendDataBySocialId.Name;
 		PPLSDK.SocialHelper.LoadProfilePicture(socialId, ProfilePicHolder);
-		bool flag = true;
+		bool canSendHeart = true;
 		// Holds the local time a heart was last sent to this friend; within the cooldown no
 		// further heart can be sent.
-		string @string = PersistentStorage.GetString("SendHeart:" + socialId);
-		if (!string.IsNullOrEmpty(@string))
+		string lastSent = PersistentStorage.GetString("SendHeart:" + socialId);
+		if (!string.IsNullOrEmpty(lastSent))
 		{
 			try
 			{
-				DateTime dateTime = DateTime.Parse(@string);
+				DateTime dateTime = DateTime.Parse(lastSent);
 				// Debug builds use a five-minute cooldown so it can be tested quickly.
-				int num = (Debug.isDebugBuild ? 5 : GameConfig.inst.SentHeartToFriendCountDown);
-				if ((DateTime.Now - dateTime).TotalMinutes < (double)num)
+				int cooldownMinutes = (Debug.isDebugBuild ? 5 : GameConfig.inst.SentHeartToFriendCountDown);
+				if ((DateTime.Now - dateTime).TotalMinutes < cooldownMinutes)
 				{
-					flag = false;
+					canSendHeart = false;
 				}
 			}
 			catch (Exception)
 			{
-				Debug.LogError("Cannot Parse String [" + @string + "] To DateTime");
-				flag = false;
+				Debug.LogError("Cannot Parse String [" + lastSent + "] To DateTime");
+				canSendHeart = false;
 			}
 		}
-		setSentHeartButton(flag);
+		setSentHeartButton(canSendHeart);
 		NameText.SetColor(new Color(0f, 0f, 0f));
 		NameText.SetDropShadowColor(new Color(0.77f, 0.8f, 0.97f));
 		this.socialId = socialId;
@@ -87,25 +87,25 @@ public class FriendSlot : Button2D
 		{
 			NameText.Text = "You";
 		}
-		((Component)ToggleMail).gameObject.SetActive(false);
+		ToggleMail.gameObject.SetActive(false);
 		NameText.SetColor(new Color(0.65f, 0.93f, 0.97f));
 		NameText.SetDropShadowColor(new Color(0.13f, 0.47f, 0.51f));
 	}
 
 	public void SetupFriendInviteAll()
 	{
-		((Component)ToggleInvite).gameObject.SetActive(true);
-		((Component)ToggleFriendText).gameObject.SetActive(true);
-		((Component)ToggleFriendGem).gameObject.SetActive(true);
+		ToggleInvite.gameObject.SetActive(true);
+		ToggleFriendText.gameObject.SetActive(true);
+		ToggleFriendGem.gameObject.SetActive(true);
 		clickType = FriendSlotClickType.InviteAll;
 	}
 
 	public void SetupFriendInvite(InvitableFriendData friendData, List<int> randomFriendToBeInvitedList)
 	{
-		((Component)ToggleInvite).gameObject.SetActive(true);
-		((Component)ToggleFriendText).gameObject.SetActive(false);
-		((Component)ToggleFriendGem).gameObject.SetActive(false);
-		((Component)NameText).gameObject.SetActive(true);
+		ToggleInvite.gameObject.SetActive(true);
+		ToggleFriendText.gameObject.SetActive(false);
+		ToggleFriendGem.gameObject.SetActive(false);
+		NameText.gameObject.SetActive(true);
 		StartCoroutine(loadProfilePic(ProfilePicHolder, friendData.ProfilePictureUrl));
 		NameText.Text = friendData.Name;
 		NameText.SetColor(new Color(0f, 0f, 0f));
@@ -117,10 +117,10 @@ public class FriendSlot : Button2D
 
 	private void setupBasicScore(int score, int rank)
 	{
-		((Component)ToggleInvite).gameObject.SetActive(false);
-		((Component)NameText).gameObject.SetActive(true);
-		((Component)ToggleRegular).gameObject.SetActive(true);
-		((Component)ToggleCrown).gameObject.SetActive(rank == 1);
+		ToggleInvite.gameObject.SetActive(false);
+		NameText.gameObject.SetActive(true);
+		ToggleRegular.gameObject.SetActive(true);
+		ToggleCrown.gameObject.SetActive(rank == 1);
 		RankText.text = rank.ToString();
 		RankText.Commit();
 		ScoreText.Text = score.ToString("N0");
@@ -166,11 +166,11 @@ public class FriendSlot : Button2D
 		{
 			return;
 		}
-		int num = randomFriendToBeInvitedList.First();
-		randomFriendToBeInvitedList.Remove(num);
+		int friendIndex = randomFriendToBeInvitedList.First();
+		randomFriendToBeInvitedList.Remove(friendIndex);
 		// The list holds indexes into the invitable friend list, so that list must keep its order
 		// between calls.
-		InvitableFriendData socialData = PPLSDK.FriendStore.GetInvitableFriendList().ElementAt(num);
+		InvitableFriendData socialData = PPLSDK.FriendStore.GetInvitableFriendList().ElementAt(friendIndex);
 		SetupFriendInvite(socialData, randomFriendToBeInvitedList);
 	}
 
@@ -184,7 +184,7 @@ public class FriendSlot : Button2D
 		{
 			clickType = FriendSlotClickType.None;
 		}
-		((Component)ToggleMail).gameObject.SetActive(enabled);
+		ToggleMail.gameObject.SetActive(enabled);
 	}
 
 	private void sendHeartToFriendCallback(bool success, string[] messageIdList)
@@ -223,7 +223,7 @@ public class FriendSlot : Button2D
 			image.transform.parent = target;
 			// Scales the picture to one unit tall at any resolution, e.g. a 50px-high image gets
 			// scale 2.
-			image.transform.localScale = Vector3.one * 100f / (float)texture.height;
+			image.transform.localScale = Vector3.one * 100f / texture.height;
 			image.transform.localPosition = Vector3.zero;
 			image.transform.localRotation = Quaternion.identity;
 			// Same layer as the holder so the camera that draws the slot also draws the picture.
