@@ -33,10 +33,8 @@ public class GoldBuyHelper
     public static void spendGold(int amount, Action<bool> callback, Analytics.ScreenType fromScreen)
     {
         isSpawnGoldShop = false;
-        spendGoldCallback = null;
         spendGoldCallback = callback;
         spendGoldFromScreen = fromScreen;
-        spendCost = 0;
         spendCost = amount;
 
         Debug.LogWarning("GoldBuyHelper.spendGold Cost: " + amount + " SpendGoldFromScreen: " + fromScreen);
@@ -94,10 +92,8 @@ public class GoldBuyHelper
 
     public static void BuyHeart(int hearts, Action<bool> callback, Analytics.ScreenType fromScreen)
     {
-        purchaseHeart = 0;
         purchaseHeart = hearts;
 
-        buyHeartCallback = null;
         buyHeartCallback = callback;
         // If payment went through the gold shop, success means gold was added. The heart report is
         // then delayed until OnVerifySuccess, where spendCost is spent again.
@@ -162,9 +158,7 @@ public class GoldBuyHelper
     /// </summary>
     public static void BuyUnlockGate(int gateId, int moreMapPieceNeeded, Action<bool> callback, Analytics.ScreenType fromScreen)
     {
-        buyUnlockGateCallback = null;
         buyUnlockGateCallback = callback;
-        purchaseGateID = 0;
         purchaseGateID = gateId;
         
         spendGold(GameConfig.inst.GetMapPiecePrice(moreMapPieceNeeded), (bool success) =>
@@ -229,8 +223,6 @@ public class GoldBuyHelper
         if(cost > 0)
         {
             isSpawnGoldShop = false;
-            boosterName = string.Empty;
-            ingameBoosterCallback = null;
             boosterName = boosterTypes[0].ToString();
             ingameBoosterCallback = callback;
             purchaseBoosterList = new List<string>();
@@ -341,7 +333,6 @@ public class GoldBuyHelper
 
         reportPermanantBoosterCallback = null;
         isSpawnGoldShop = false;
-        permanentBoosterCallback = null;
         permanentBoosterCallback = callback;
         spendGold(cost, (bool success) =>
             {
