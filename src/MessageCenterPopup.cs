@@ -73,9 +73,9 @@ public class MessageCenterPopup : SnapSidePopup
         NoMessageText.gameObject.SetActive(false);
 
         //Lower Paper's position to fit the screen
-        var elemute = transform.FindChild("Anim/Paper/PaperGrp/Paper");
+        var paper = transform.FindChild("Anim/Paper/PaperGrp/Paper");
         // Aligns the paper vertically with the close button so it stays on screen.
-        elemute.position = new Vector3(elemute.position.x, buttonClose.transform.position.y, elemute.position.z);
+        paper.position = new Vector3(paper.position.x, buttonClose.transform.position.y, paper.position.z);
 
         // oldTotalFriendMsg is only stored in setupMessage, after this call, so the first layout
         // with messages still sees a changed count.
@@ -369,8 +369,6 @@ public class MessageCenterPopup : SnapSidePopup
 
             // Any message aimed at this popup closes it; the content of the message is not read.
             for(int i=0;i< msgList.Count;i++){
-                MessageData msg = msgList[i];
-
                 closePopup();
             }
 
