@@ -171,10 +171,8 @@ public class AdsPromoManager
     {
         if (startTimeDic.ContainsKey(promoName) && startTimeDic[promoName].StartTime != -1 && startTimeDic[promoName].EndTime != -1)
         {
-            DateTime module = new DateTime(startTimeDic[promoName].StartTime, DateTimeKind.Utc);
             DateTime endTime = new DateTime(startTimeDic[promoName].EndTime, DateTimeKind.Utc);
-            TimeSpan diffFromeEnd = endTime.Subtract(DateTime.UtcNow);
-            return diffFromeEnd;
+            return endTime.Subtract(DateTime.UtcNow);
         }
         return new TimeSpan(0, 0, 0);
     }
@@ -204,11 +202,10 @@ public class AdsPromoManager
 
     public List<string> GetAllFinishPromotionWithoutLastVisit()
     {
-        List<string> data = new List<string>();
         List<PromoPackageStatusData> datas = startTimeDic.Values.ToList();
         // These are started, expired, force-open promotions whose final popup has not yet been
         // shown.
-        data = datas.Where(b => b.StartTime != -1 && !b.IsLastVisitDone && b.IsForceOpen && b.IsEventFinish).Select(s => s.PromotionName).ToList();
+        List<string> data = datas.Where(b => b.StartTime != -1 && !b.IsLastVisitDone && b.IsForceOpen && b.IsEventFinish).Select(s => s.PromotionName).ToList();
         return data;
     }
 
@@ -363,7 +360,6 @@ public class AdsPromoManager
         data2.ButtonText = "Purchase2";
         data2.EnableBlackOverlay = true;
 
-        List<PromopackageData> datas = new List<PromopackageData>();
         PromotionData.PromoDataList.Add(data1);
         PromotionData.PromoDataList.Add(data2);
         clientdata.PromotionPackageData = PromotionData;
