@@ -976,7 +976,6 @@ public class LevelSelectGUI : MonoBehaviour {
 				_tempTransform.parent = bundleParent;
 				_tempTransform.localPosition = new Vector3(StarterBundleIconPos.x, StarterBundleIconPos.y, StarterBundleIconPos.z);
 				_tempTransform.localScale = Vector3.one;
-				Button2D _tempbtn = _tempTransform.GetComponent<Button2D>();
 
 				bundleIconMap.Add(type, _tempTransform.GetComponent<Button2D>());
 				ShowBundleIcon(type, true);
@@ -1007,7 +1006,6 @@ public class LevelSelectGUI : MonoBehaviour {
 				_tempTransform.parent = promoParent;
 				_tempTransform.localPosition = new Vector3(StarterBundleIconPos.x, StarterBundleIconPos.y, StarterBundleIconPos.z);
 				_tempTransform.localScale = Vector3.one;
-				Button2D _tempbtn = _tempTransform.GetComponent<Button2D>();
 				
 				promoIconMap.Add(promoName, _tempTransform.GetComponent<Button2D>());
 				ShowPromoIcon(promoName, true);

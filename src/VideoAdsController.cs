@@ -31,10 +31,8 @@ public class VideoAdsController : MonoBehaviour
     #region Init
     public void InitData()
     {
-        controllerData = new VideoAdControllerData();
         adStatusData = new VideoAdOverallStatus();
-        // This replaces the empty object created above. controllerData is the shop config's own
-        // instance.
+        // controllerData is the shop config's own instance.
         controllerData = ShopConfigManager.GetInstance().LoadedData.VideoAdControlData;
         string statusData = FileManager.LoadUserFile("VideoAdStatus.xml");
         // A missing save file comes back as an empty string. In that case the fresh default status
