@@ -82,18 +82,17 @@ public class GhostEffect : MonoBehaviour
         {
             p = MathUtils.EaseOutSine(0, 1, t);
             ghostObj.position = curve.GetPointFromPercentage(p, true);
-            ghostObj.localEulerAngles = new Vector3(0, 0, GetZRotFromDirection((Vector2)curve.GetDirection(curve.GetProgressFromLengthPercentage(p))));
+            ghostObj.localEulerAngles = new Vector3(0, 0, GetZRotFromDirection(curve.GetDirection(curve.GetProgressFromLengthPercentage(p))));
             // t advances as a fraction of duration, so a 2 second duration at 0.02 s per frame
             // adds 0.01 each frame.
-            t += (Time.deltaTime / (float)duration);
+            t += (Time.deltaTime / duration);
             yield return null;
         }
         // The loop stops once t reaches 1 without drawing that frame, so the exact end point and
         // heading are set here.
-        t = 1;
         p = 1;
         ghostObj.position = curve.GetPointFromPercentage(p, true);
-        ghostObj.localEulerAngles = new Vector3(0, 0, GetZRotFromDirection((Vector2)curve.GetDirection(curve.GetProgressFromLengthPercentage(p))));
+        ghostObj.localEulerAngles = new Vector3(0, 0, GetZRotFromDirection(curve.GetDirection(curve.GetProgressFromLengthPercentage(p))));
        
         // The target is marked possessed before listeners run, so callbacks see the final animator
         // state.
@@ -112,9 +111,7 @@ public class GhostEffect : MonoBehaviour
     {
         float val = Mathf.Atan2(direction.y, direction.x);
         // Converts atan2 radians to degrees, e.g. direction (0,1) gives 90.
-        float res =  (val / Mathf.PI) * 180;
-
-        return res;
+        return (val / Mathf.PI) * 180;
     }
 
     Vector2[] GetPossibleMinMaxPos(Vector3 start, Vector3 end,  float radius )
@@ -137,8 +134,6 @@ public class GhostEffect : MonoBehaviour
             minMaxY = new Vector2(end.y - radius, start.y + radius);
         }
 
-        Vector2[] result = new Vector2[2] { minMaxX, minMaxY };
-
-        return result;
+        return new Vector2[2] { minMaxX, minMaxY };
     }
 }
