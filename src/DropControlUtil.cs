@@ -28,7 +28,6 @@ public class DropControlUtil {
   /// </summary>
   public static void Init (List<CubeType> targetCubeType, int dropPercentage, int maxCubeInBoard, List<int> controlCubeTarget, List<int> dropCubeTypes) {
 
-    controlType = new List<CubeType> ();
     controlType = targetCubeType;
     
     // The whole condition is true whenever the list is non-null, so any non-null list, empty
@@ -238,7 +237,7 @@ public class DropControlUtil {
     foreach (var item in types) {
       CubeType currentCubeType = (CubeType) item;
       if (!excludeTypes.Contains (currentCubeType)) {
-        resultList.Add ((CubeType) item);
+        resultList.Add (currentCubeType);
       }
     }
 

@@ -36,7 +36,7 @@ public class FirstFacebookPromptPopup : SnapSidePopup
 	public override void Start()
 	{
 		base.Start();
-		((Component)HourGlass).transform.localPosition = new Vector3((540f + base.transform.FindChild("Anim/Paper").localPosition.x) * 0.5f, (float)Screen.height * 0.5f / Main.APP_SCALE, ((Component)HourGlass).transform.localPosition.z);
+		HourGlass.transform.localPosition = new Vector3((540f + base.transform.FindChild("Anim/Paper").localPosition.x) * 0.5f, Screen.height * 0.5f / Main.APP_SCALE, HourGlass.transform.localPosition.z);
 		SceneStateManager.SetCurrentSceneState(SceneStateManager.SceneStateType.FirstFacebookPrompPopup);
 	}
 
@@ -55,7 +55,7 @@ public class FirstFacebookPromptPopup : SnapSidePopup
 			}
 			else
 			{
-				((Component)contentGrp).gameObject.SetActive(false);
+				contentGrp.gameObject.SetActive(false);
 				HourGlass.Initialize();
 				LevelSelectGUI levelSelectGUI = LevelSelectGUI.GetInstance();
 				if (levelSelectGUI != null)
@@ -91,7 +91,7 @@ public class FirstFacebookPromptPopup : SnapSidePopup
 					}
 					else
 					{
-						((Component)contentGrp).gameObject.SetActive(true);
+						contentGrp.gameObject.SetActive(true);
 						ButtonConnect.Initialize();
 					}
 				});

@@ -164,7 +164,7 @@ public class StarterPackagePopup : SnapCenterPopup {
         AnalyticsHelper.getInstance().GetGold(bundleData.ProductId, AnalyticsHelper.FromScreen.StarterPackPopup);
         // The token lookup runs only for paid purchases; a zero price skips it.
         if(price > 0)
-            AdsEventCenter.GetInstance().Purchase((string)extraData["token"], productId, price);
+            AdsEventCenter.GetInstance().Purchase(extraData["token"], productId, price);
     }
 
     void goldPurchaseSuccessful(PurchaseResult result) {
