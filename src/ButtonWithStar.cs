@@ -97,7 +97,7 @@ public class ButtonWithStar : BaseButtonWithStar
 		if(isDisabled)
         {
             // Ids of 10000 and above are not puzzle levels and take the compass sprite.
-            if (NodeId < 10000)//is puzzle level
+            if (NodeId < UserProgress.GATE_ID_BASE)//is puzzle level
             {
                 //unplayed disabled
                 if (NodeId > LevelDataManager.ComingSoonNodeId)
@@ -140,7 +140,7 @@ public class ButtonWithStar : BaseButtonWithStar
 	public void PlayNodeRevealAnimation(Transform ps)
 	{
 		// The id check comes first so non-puzzle nodes never reach the level data lookup.
-		if (NodeId < 10000 && NodeId < LevelDataManager.ComingSoonNodeId && ((TALRORALevelData)LevelDataManager.GetLevelDataById(NodeId)).objective == TALRORALevelData.OBJECTIVE.DefeatBoss)
+		if (NodeId < UserProgress.GATE_ID_BASE && NodeId < LevelDataManager.ComingSoonNodeId && ((TALRORALevelData)LevelDataManager.GetLevelDataById(NodeId)).objective == TALRORALevelData.OBJECTIVE.DefeatBoss)
         {
             transform.FindChild("Anim").GetComponent<Animator>().Play("BossNodeReveal");
         }
@@ -158,7 +158,7 @@ public class ButtonWithStar : BaseButtonWithStar
 
     public bool IsBossLevelNode()
     {
-        if (NodeId >= 10000 || NodeId >= LevelDataManager.ComingSoonNodeId)
+        if (NodeId >= UserProgress.GATE_ID_BASE || NodeId >= LevelDataManager.ComingSoonNodeId)
         {
             return false;
         }

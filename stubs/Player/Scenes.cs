@@ -298,7 +298,7 @@ namespace Player
 					node.localPosition = new Vector3(nodes % 2 == 0 ? 484f : 284f, NodeSpacing * nodes, 0f);
 					path.Add(node.localPosition);
 					// a level node shows its number
-					if (id < 10000 && id != LevelDataManager.ComingSoonNodeId)
+					if (id < UserProgress.GATE_ID_BASE && id != LevelDataManager.ComingSoonNodeId)
 						node.Find("Anim/Sprite/Text").gameObject.AddComponent<TextMesh>().text = id.ToString();
 				}
 			}

@@ -253,7 +253,7 @@ namespace GameScenes.Utils.Board
             }
 
             //Skip destruction
-            if (!sequenced && tile.GetCubeData(TileLayer.Mid) != null && (int)tile.GetCubeData(TileLayer.Mid).Type >= 24 && (int)tile.GetCubeData(TileLayer.Mid).Type <= 25)
+            if (!sequenced && tile.GetCubeData(TileLayer.Mid) != null && tile.GetCubeData(TileLayer.Mid).Type >= CubeType.StandardBlocker4 && tile.GetCubeData(TileLayer.Mid).Type <= CubeType.StandardBlocker5)
             {
                 return true;
             }

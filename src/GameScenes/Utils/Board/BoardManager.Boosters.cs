@@ -739,8 +739,8 @@ namespace GameScenes.Utils.Board
 		private void transitionToWaitForUserInputCallback(GameFlow.State fromState)
 		{
 			// Per-move board updates (toggle traps, regrowth cages, bomb text, ghosts) run only
-			// when a move was spent and play comes back from state 5.
-			if (justSpentMove && fromState.Id == 5)
+			// when a move was spent and play comes back from ResolveCombination's state id.
+			if (justSpentMove && fromState.Id == (int)Data.Board.Interface.Match3Flow.GameState.ResolveCombination)
 			{
 				WallManager.UpdateToggleTraps();
 				

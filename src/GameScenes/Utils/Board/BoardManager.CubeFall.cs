@@ -521,8 +521,8 @@ namespace GameScenes.Utils.Board
 
 			foreach (MessageData messageData in messages)
 			{
-				// Only event type 0 is handled. data[1] holds the portal pair id.
-				if (messageData.EventType != 0)
+				// Only move messages are handled. data[1] holds the portal pair id.
+				if (messageData.EventType != MessageEventType.Move)
 					continue;
 				
 				List<object> data = messageData.Data;
@@ -699,7 +699,7 @@ namespace GameScenes.Utils.Board
 				position = new Vector3(tile.PositionInScene.x, tile.PositionInScene.y, -75f);
 				// Every tile, including empty blocks, gets a hidden mask object at z -75. Only
 				// normal tiles are counted as cube slots and get visible art.
-				instance = tilePool.Spawn(TilePrefab[2], position, Quaternion.identity);
+				instance = tilePool.Spawn(TilePrefab[(int)TilePrefabIndex.BlackMask], position, Quaternion.identity);
 				instance.localPosition = position;
 				instance.localScale = new Vector3(localScale.x, localScale.y, 1);
 				instance.GetComponent<Renderer>().enabled = false;
@@ -715,7 +715,7 @@ namespace GameScenes.Utils.Board
                 position = new Vector3(tile.PositionInScene.x, tile.PositionInScene.y, 0f);
 				
 				if(tile is ObjectiveBoardTile) {
-					instance = tilePool.Spawn(TilePrefab[1], position, Quaternion.identity);
+					instance = tilePool.Spawn(TilePrefab[(int)TilePrefabIndex.Objective], position, Quaternion.identity);
 					instance.localScale = localScale;
                     position = new Vector3(tile.PositionInScene.x, tile.PositionInScene.y, 20f);
 					instance.localPosition = position;
@@ -728,7 +728,7 @@ namespace GameScenes.Utils.Board
 						instance.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 0.5f);
 				}
 				else {
-					instance = tilePool.Spawn(TilePrefab[0], position, Quaternion.identity);
+					instance = tilePool.Spawn(TilePrefab[(int)TilePrefabIndex.Normal], position, Quaternion.identity);
 					instance.localScale = localScale;
                     position = new Vector3(tile.PositionInScene.x, tile.PositionInScene.y, 20f);
 					instance.localPosition = position;
@@ -746,10 +746,10 @@ namespace GameScenes.Utils.Board
 
                 position = new Vector3(tile.PositionInScene.x, tile.PositionInScene.y, -55f);
 				if(tile.PortalData is PortalIn) {
-                    instance = tilePool.Spawn(PortalPrefab[0], position, Quaternion.identity);
+                    instance = tilePool.Spawn(PortalPrefab[(int)PortalPrefabIndex.PortalIn], position, Quaternion.identity);
 				}
 				else {
-                    instance = tilePool.Spawn(PortalPrefab[1], position, Quaternion.identity);
+                    instance = tilePool.Spawn(PortalPrefab[(int)PortalPrefabIndex.PortalOut], position, Quaternion.identity);
                 }
 					
 				instance.localScale = localScale;

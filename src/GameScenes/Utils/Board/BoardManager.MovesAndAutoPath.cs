@@ -895,7 +895,7 @@ namespace GameScenes.Utils.Board
 
 							// On jelly levels the reminder is not shown while 10 or more mud and
 							// tar tiles remain.
-							if (mudTarInBoardData.RemainTarget >= 10)
+							if (mudTarInBoardData.RemainTarget >= MINIMUM_MUD_TOSHOW_GOALREMINDER)
 							{
 							    morethan10GoalLeft = false;
 							}

@@ -602,9 +602,9 @@ namespace GameScenes.Utils.Board
 
                                 if (cubeDataMid != null || cubeDataTop != null)
                                 {
-                                    // For the obstacle booster, a Mid cube with a type value from
-                                    // 20 to 25, or any Top cube, is added as a target.
-                                    if ((cubeDataMid != null && (int)(cubeDataMid.Type) >= 20 && (int)(cubeDataMid.Type) <= 25) || cubeDataTop != null)
+                                    // For the obstacle booster, a Mid cube from StandardBlocker0 to
+                                    // StandardBlocker5, or any Top cube, is added as a target.
+                                    if ((cubeDataMid != null && cubeDataMid.Type >= CubeType.StandardBlocker0 && cubeDataMid.Type <= CubeType.StandardBlocker5) || cubeDataTop != null)
                                     {
                                         PathList.Add(bTileData);
                                         lastPathtilePosition = bTileData.PositionInBoard;
