@@ -374,9 +374,9 @@ public class ChapterGatePopup : SnapCenterPopup
         SceneStateManager.SwitchToPreviousScene();
 
         MessageData msg = new MessageData();
-        msg.To = 5;
+        msg.To = (int)SceneManager.Scene.LevelSelectScene;
         msg.From = 6;
-        msg.EventType = 3;
+        msg.EventType = SceneEvent.LoadLevel;
 
         SceneManager.inst.PushMessageData(msg);
 

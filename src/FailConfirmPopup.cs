@@ -156,11 +156,11 @@ public class FailConfirmPopup : FoldingPopup
 					PopupInSceneManager.inst.DespawnPopup(this);
 					MessageData messageData = new MessageData
 					{
-						To = 4,
+						To = (int)SceneManager.Scene.GameScene,
 						From = 6,
-						EventType = 9
+						EventType = SceneEvent.Resume
 					};
-					// Event 9 resumes the level with the bought moves or time; event 0 in
+					// Resume restarts the level with the bought moves or time; event 0 in
 					// AfterFinishEvent is sent on any close.
 					SceneManager.inst.PushMessageData(messageData);
 					AudioManager.inst.PlaySound(3037);
@@ -190,7 +190,7 @@ public class FailConfirmPopup : FoldingPopup
 	{
 		MessageData messageData = new MessageData
 		{
-			To = 4,
+			To = (int)SceneManager.Scene.GameScene,
 			From = 6,
 			EventType = 0
 		};
@@ -221,9 +221,9 @@ public class FailConfirmPopup : FoldingPopup
 			PopupInSceneManager.inst.DespawnPopup(this);
 			MessageData messageData = new MessageData
 			{
-				To = 4,
+				To = (int)SceneManager.Scene.GameScene,
 				From = 6,
-				EventType = 9
+				EventType = SceneEvent.Resume
 			};
 			SceneManager.inst.PushMessageData(messageData);
 			AudioManager.inst.PlaySound(3037);

@@ -120,9 +120,9 @@ public class FirstFacebookPromptPopup : SnapSidePopup
 		PopupInSceneManager.inst.DespawnPopup(this);
 		MessageData messageData = new MessageData
 		{
-			To = 4,
+			To = (int)SceneManager.Scene.GameScene,
 			From = 6,
-			EventType = 1
+			EventType = SceneEvent.Close
 		};
 		SceneManager.inst.PushMessageData(messageData);
 	}
@@ -150,22 +150,22 @@ public class FirstFacebookPromptPopup : SnapSidePopup
 
 	private void CheckSceneStateMessage()
 	{
-		// Messages addressed to destination 41 are read every frame and then cleared so each is
-		// handled once.
-		List<MessageData> messageDataListFromDestination = SceneStateManager.GetMessageDataListFromDestination(41);
+		// Messages addressed to this popup's scene state are read every frame and then cleared so
+		// each is handled once.
+		List<MessageData> messageDataListFromDestination = SceneStateManager.GetMessageDataListFromDestination(SceneStateManager.SceneStateType.FirstFacebookPrompPopup);
 		if (messageDataListFromDestination != null && messageDataListFromDestination.Count > 0)
 		{
 			Utils.LogWarning("FirstFacebookPromptPopup.CheckSceneStateMessage() MSG.Count: " + messageDataListFromDestination.Count);
 			foreach (MessageData item in messageDataListFromDestination)
 			{
-				// Event 1 is a close request from elsewhere.
-				if (item.EventType == 1)
+				// A close request from elsewhere.
+				if (item.EventType == SceneStateManager.SceneEvent.Close)
 				{
 					Utils.LogWarning("FirstFacebookPromptPopup.CheckSceneStateMessage() msg.EventType: SceneEvent.Close");
 					closePopup();
 				}
 			}
-			SceneStateManager.ClearMessageDataFromDestination(41);
+			SceneStateManager.ClearMessageDataFromDestination(SceneStateManager.SceneStateType.FirstFacebookPrompPopup);
 		}
 	}
 }

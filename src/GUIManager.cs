@@ -432,8 +432,8 @@ public class GUIManager : MonoBehaviour
 		{
 			MessageData p_data = new MessageData
 			{
-				To = 4,
-				From = 4,
+				To = (int)SceneManager.Scene.GameScene,
+				From = (int)SceneManager.Scene.GameScene,
 				EventType = 1
 			};
 			SceneManager.inst.PushMessageData(p_data);
