@@ -160,7 +160,7 @@ public class FailConfirmPopup : FoldingPopup
 						From = 6,
 						EventType = SceneEvent.Resume
 					};
-					// Resume restarts the level with the bought moves or time; event 0 in
+					// Resume continues the level with the bought moves or time; event 0 in
 					// AfterFinishEvent is sent on any close.
 					SceneManager.inst.PushMessageData(messageData);
 					AudioManager.inst.PlaySound(3037);
