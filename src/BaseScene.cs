@@ -148,7 +148,7 @@ public class BaseScene : MessageHandler
 		return true;
 	}
 
-	// Added to check if its in transition, then only set the state
+	// Sets the state only when it is not in transition
 	// Update The State after 1 Update Loop
 	/// <summary>
 	/// Checks the transition is avaliable for main state.

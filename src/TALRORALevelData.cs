@@ -30,7 +30,7 @@ public class TALRORALevelData : LevelData
 		MOVES = Move
 	}
 
-	// The older name of the move constraint, kept for the board code that still compares with it.
+	// Another name of the move constraint, the one the board code compares with.
 	public static class LEVEL_CONSTRAINT
 	{
 		public const CONSTRAINT Move = CONSTRAINT.Move;

@@ -466,7 +466,7 @@ namespace NorneRel.Data {
 		
 		public void Transfer (string fromId) {
 			//This is to allow users to transfer their data into the game.
-			dataTransfer.TriggerTransfer (fromId);	//Moved transfer here since data that came from Tfer needs to trigger save and modulation
+			dataTransfer.TriggerTransfer (fromId);	//Runs here because transferred data needs to trigger save and modulation
 
 			//Some offline data might have been generated because of the transfer
 			CheckTransferOffline ();
