@@ -376,10 +376,10 @@ namespace GameScenes.Utils.Board
             // TileList is indexed [row][column]. When the span is odd, for example columns 0 to 7,
             // the centre is 3.5, so tiles 3 and 4 are averaged. When the span is even, both
             // lookups hit the same tile. Both diagonal cells must exist in TileList.
-            Vector3 xa1 = boardData.TileList[Mathf.FloorToInt(actualY)][Mathf.FloorToInt(actualX)].GlobalPositionInScene;
-            Vector3 xa2 = boardData.TileList[Mathf.CeilToInt(actualY)][Mathf.CeilToInt(actualX)].GlobalPositionInScene;
+            Vector3 floorTilePosition = boardData.TileList[Mathf.FloorToInt(actualY)][Mathf.FloorToInt(actualX)].GlobalPositionInScene;
+            Vector3 ceilTilePosition = boardData.TileList[Mathf.CeilToInt(actualY)][Mathf.CeilToInt(actualX)].GlobalPositionInScene;
             
-            Vector3 centre = (xa1 + xa2) / 2f;
+            Vector3 centre = (floorTilePosition + ceilTilePosition) / 2f;
             
             return centre;
         }
