@@ -59,11 +59,7 @@ namespace NorneRel.AssetBundle {
             string assetBundleVariantName = AssetBundleUtility.GetActiveVariantName(assetBundleManifest, variants, assetBundleName);
             
             if (loadAssetCallbacks.ContainsKey(assetBundleVariantName)) {
-                loadAssetCallbacks[assetBundleVariantName].loadAssetBundleCompleteEvent += (ILoadResult r) => {
-                    if (r.IsSuccess && loadedAssetBundles.ContainsKey(assetBundleVariantName)) {
-                        loadedAssetBundles[assetBundleVariantName].referenceCount++;
-                    }
-                };
+                AddReferenceOnLoad(assetBundleVariantName);
                 loadAssetCallbacks[assetBundleVariantName].loadAssetBundleProgressEvent += progressCallback;
                 loadAssetCallbacks[assetBundleVariantName].loadAssetBundleCompleteEvent += completeCallback;
                 return;
@@ -84,6 +80,15 @@ namespace NorneRel.AssetBundle {
             
             // Not having load callback for the bundle means we need to load right away
             LoadAssetInternal(assetBundleVariantName, progressCallback, completeCallback, null);
+        }
+        
+        // A caller joining a pending load gains its reference once that load succeeds.
+        private void AddReferenceOnLoad(string assetBundleName) {
+            loadAssetCallbacks[assetBundleName].loadAssetBundleCompleteEvent += (ILoadResult result) => {
+                if (result.IsSuccess && loadedAssetBundles.ContainsKey(assetBundleName)) {
+                    loadedAssetBundles[assetBundleName].referenceCount++;
+                }
+            };
         }
         
         public void LoadAsset<T>(string assetBundleName, string assetName, LoadAssetProgressDelegate progressCallback, LoadAssetCompleteDelegate<T> completeCallback) where T : Object {
@@ -218,11 +223,7 @@ namespace NorneRel.AssetBundle {
             
             if (loadAssetCallbacks.ContainsKey(assetBundleName)) {
                 ChainedProgress pendingProgress = loadAssetCallbacks[assetBundleName];
-                pendingProgress.loadAssetBundleCompleteEvent += (ILoadResult r) => {
-                    if (r.IsSuccess && loadedAssetBundles.ContainsKey(assetBundleName)) {
-                        loadedAssetBundles[assetBundleName].referenceCount++;
-                    }
-                };
+                AddReferenceOnLoad(assetBundleName);
                 if (completeCallback != null) {
                     pendingProgress.loadAssetBundleCompleteEvent += completeCallback;
                 }
