@@ -237,6 +237,7 @@ namespace GameScenes.Utils.Board
 					var position = (Vector2) message.Data[0];
                     var nextTileData = (Data.Board.NormalBoardTile) boardData.TileList[(int) position.y][(int) position.x];
                     CubeManager.inst.SpawnCubeInTile((CubeType) (int) message.Data[1], nextTileData);
+                    removeMessageList.Add(message);
 		        }
 
                 if (message.From == MessageFrom.Portal && message.EventType == MessageEventType.Move)
