@@ -191,12 +191,6 @@ namespace NorneRel
                 {
                     serviceResults.Success = true;
                     serviceResults.Body = www.Text;
-                    // RequestStopped fires only on success. Failures and timeouts raise no stop
-                    // notification.
-                    if(RequestStopped!=null)
-					{
-						RequestStopped(www.Url, www.HTTPMethod);						
-					}
                 }
                 else
                 {
@@ -218,6 +212,13 @@ namespace NorneRel
 				// The result carries status 408 and no body.
 				serviceResults.StatusCode = HttpStatusCode.RequestTimeout;
 				serviceResults.Success = false;
+			}
+
+			// RequestStopped fires for every request that RequestStarted announced: success,
+			// failure and timeout alike.
+			if(RequestStopped!=null)
+			{
+				RequestStopped(www.Url, www.HTTPMethod);
 			}
 
 			if(callback!=null) callback(serviceResults);

@@ -42,11 +42,15 @@ public class DataFrameworkTests : ServerTestBase
 		public ProgressModule Module;
 		public bool? Pulled;
 		public bool? Pushed;
+		// Requests started and not yet stopped.
+		public int Busy;
 
 		public Device(string account, SyncMode mode, bool online)
 		{
 			BackendHandler backend = new BackendHandler();
 			backend.Init(new GameObject("engine " + account).AddComponent<MonoUtility>(), "game", "token", "1.0", account);
+			backend.RequestStarted += (url, method) => { Busy++; };
+			backend.RequestStopped += (url, method) => { Busy--; };
 			Center.Initialize().WithSyncController(new SyncController(new DataStorage(account), backend));
 			Center.OnPullFinishEvent += success => { Pulled = success; };
 			Center.OnPushFinishEvent += success => { Pushed = success; };
@@ -139,6 +143,7 @@ public class DataFrameworkTests : ServerTestBase
 		tablet.Module.Data.Name = "Tab";
 		tablet.Module.Save();
 		Assert.False(tablet.Push());
+		Assert.Equal(0, tablet.Busy);
 		Assert.Equal(2, tablet.Center.GetRevision());
 		Assert.Equal(5, tablet.Module.Data.Level);
 		Assert.Equal("Tab", tablet.Module.Data.Name);
