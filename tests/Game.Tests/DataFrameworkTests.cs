@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using NorneRel;
 using NorneRel.Data;
 using NorneRel.Utilities.Mono;
@@ -13,6 +15,8 @@ public class DataFrameworkTests : ServerTestBase
 	{
 		public int Level;
 		public string Name;
+		public List<string> Tags;
+		public List<float> Speeds;
 	}
 
 	class ProgressModel : DataModelAbstract<Progress>
@@ -124,6 +128,29 @@ public class DataFrameworkTests : ServerTestBase
 		Device offline = new Device("p1", SyncMode.ONLINE, false);
 		Assert.Equal(1, offline.Center.GetRevision());
 		Assert.Equal(7, offline.Module.Data.Level);
+	}
+
+	[Fact]
+	public void ListsOfStringsWithCommasAndOfFloatsUnderADecimalCommaArePulledWhole()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			Device phone = new Device("p1", SyncMode.ONLINE, true);
+			phone.Module.Data.Tags = new List<string> { "red, blue", "green" };
+			phone.Module.Data.Speeds = new List<float> { 1.5f, 2f };
+			phone.Module.Save();
+			Assert.True(phone.Push());
+
+			Device tablet = new Device("p1", SyncMode.ONLINE, true);
+			Assert.Equal(new List<string> { "red, blue", "green" }, tablet.Module.Data.Tags);
+			Assert.Equal(new List<float> { 1.5f, 2f }, tablet.Module.Data.Speeds);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	[Fact]

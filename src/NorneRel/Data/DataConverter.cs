@@ -3,6 +3,7 @@ using System.Reflection;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Collections;
+using System.Globalization;
 using UnityEngine;
 
 namespace NorneRel.Data{
@@ -66,18 +67,20 @@ namespace NorneRel.Data{
 		}
 		private string ArrayToString(System.Object member) {
 			var members = new List<string>();			   
-			   // Primitive items use ToString and others go through the serializer. The results
-			   // are joined with commas inside brackets, so 1, 2, 3 gives "[1,2,3]".
+			   // Strings and other non-primitive items go through the serializer, so a string is
+			   // quoted and its commas stay inside it. Other primitives use the invariant culture,
+			   // so 1.5 stays "1.5". The results are joined with commas inside brackets, so 1, 2, 3
+			   // gives "[1,2,3]".
 			   foreach (var item in (member as IEnumerable))
 			   {
 			   	string stringified;
-			   	if (item == null || !ConverterUtility.IsPrimitive(item.GetType()))
+			   	if (item == null || item is string || !ConverterUtility.IsPrimitive(item.GetType()))
 			   	{
 			   		stringified = serializer.Serialize(item);		   		
 			   	}				   
 			   	else
 			   	{
-			   		stringified = item.ToString();
+			   		stringified = System.Convert.ToString(item, CultureInfo.InvariantCulture);
 			   	}
 			   	members.Add(stringified);
 			   }			   
@@ -195,9 +198,9 @@ namespace NorneRel.Data{
 			field.SetValue(localData, field_value);
 		}
 		private void ParseArrayField( string key, FieldInfo field, object localData, string value ) {
-			//Split, will create an array of objects
-            string[] array = ConverterUtility.Split(value);
 			var elementType = field.FieldType.GetElementType();
+			//Split, will create an array of objects; quoted strings are read whole by the serializer
+            string[] array = IsQuotedStringArray(elementType, value) ? (string[]) serializer.Deserialize(value, typeof(string[])) : ConverterUtility.Split(value);
 			var isObjectFlag = !ConverterUtility.IsPrimitive( elementType );
 
 			//parent type is the array
@@ -225,7 +228,7 @@ namespace NorneRel.Data{
 				}
 			}
 			else {
-				final_value = System.Convert.ChangeType(rawString, elementType);
+				final_value = System.Convert.ChangeType(rawString, elementType, CultureInfo.InvariantCulture);
 
 			}			
 			return final_value;
@@ -240,6 +243,11 @@ namespace NorneRel.Data{
 			{
 				list_of_elements = ConverterUtility.Split(value);								
 			} 
+			else if (IsQuotedStringArray(elementType, value))
+			{
+				// Quoted strings are read whole by the serializer, so their commas stay inside them.
+				list_of_elements = (string[]) serializer.Deserialize(value, typeof(string[]));
+			}
 			else
 			{
 				//DB serialize numbers into JSON array, let's not split them by "|"
@@ -268,6 +276,11 @@ namespace NorneRel.Data{
 				}
 			}			
 			field.SetValue(localData, typed_list);
+		}
+
+		// ArrayToString quotes every string, so a bracketed string list with a quote in it is JSON.
+		private static bool IsQuotedStringArray(Type elementType, string value) {
+			return elementType == typeof(string) && value.StartsWith("[") && value.Contains("\"");
 		}
 
 		private void ParseObjectField( string key, FieldInfo field, object localData, string value) {
