@@ -114,20 +114,24 @@ public class StandardEventWrapper
             {
                 Debug.LogWarning("StandardEventWrapper:fbPropertiesResult Key[" + data.Key + "] : " + data.Value);
             }
-            // This expects a "birthday" key in "yyyy-MM-dd" form. A missing key or any other
-            // format throws before identity, gender, age or the login event are sent.
-            string birthDateString = fbProperties.GetUserPropertiesData()["birthday"].ToString();
-            DateTime dateTime = DateTime.ParseExact(birthDateString, "yyyy-MM-dd", CultureInfo.InvariantCulture);
-            Debug.LogWarning("StandardEventWrapper:fbPropertiesResult Birth Date (d/m/y) :" + dateTime.ToString("dd/MM//yyyy"));
-            Debug.LogWarning("StandardEventWrapper:fbPropertiesResult Current Year :" + DateTime.Now.Year);
-            TimeSpan timeSpan = DateTime.Now.Subtract(dateTime);
-            // Age is whole years, using 365.25-day years. For example, 12,000 days / 365.25 =
-            // 32.85, which floors to 32.
-            double age = System.Math.Floor(timeSpan.TotalDays / 365.25);
-            Debug.LogWarning("StandardEventWrapper:fbPropertiesResult Age :" + age);
+            // The age is sent only for a "birthday" key in "yyyy-MM-dd" form. Without one,
+            // identity, gender and the login event are still sent.
+            object birthday;
+            DateTime dateTime;
+            if (fbProperties.GetUserPropertiesData().TryGetValue("birthday", out birthday)
+                && DateTime.TryParseExact(birthday.ToString(), "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out dateTime))
+            {
+                Debug.LogWarning("StandardEventWrapper:fbPropertiesResult Birth Date (d/m/y) :" + dateTime.ToString("dd/MM//yyyy"));
+                Debug.LogWarning("StandardEventWrapper:fbPropertiesResult Current Year :" + DateTime.Now.Year);
+                TimeSpan timeSpan = DateTime.Now.Subtract(dateTime);
+                // Age is whole years, using 365.25-day years. For example, 12,000 days / 365.25 =
+                // 32.85, which floors to 32.
+                double age = System.Math.Floor(timeSpan.TotalDays / 365.25);
+                Debug.LogWarning("StandardEventWrapper:fbPropertiesResult Age :" + age);
+                NorneRel.Analytics.Events.Impl.AnalyticsGenericEventHelper.GetInstance().UserData.SetUserAge((int)age);
+            }
             NorneRel.Analytics.Events.Impl.AnalyticsGenericEventHelper.GetInstance().UserData.SetUserDataIdentity(this.identifierData);
             NorneRel.Analytics.Events.Impl.AnalyticsGenericEventHelper.GetInstance().UserData.SetUserGender(fbProperties.GetGender());
-            NorneRel.Analytics.Events.Impl.AnalyticsGenericEventHelper.GetInstance().UserData.SetUserAge((int)age);
             // The login event is sent only here, after the profile has loaded, so LoginEvent
             // itself sends nothing directly.
             NorneRel.Analytics.Events.Impl.AnalyticsGenericEventHelper.GetInstance().Social.SendSocialLoginEvent(this.SceneID);

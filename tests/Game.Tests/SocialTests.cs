@@ -122,6 +122,38 @@ public class SocialTests : ServerTestBase
 		Assert.Equal(120, GoldStore.GetGoldLeft());
 	}
 
+	// Without a full birthday (none, or the Graph API's month and day alone) the login event,
+	// identity and gender are still sent, with no age.
+	[Theory]
+	[InlineData(null)]
+	[InlineData("04/12")]
+	public void SignInWithoutAFullBirthdaySendsTheLoginEventWithNoAge(string birthday)
+	{
+		SignIn("ann");
+		new StandardEventWrapper();
+		SwrvePluginHelper swrve = SwrvePluginHelper.GetInstance();
+		swrve.Events.Clear();
+		swrve.UserAttributes.Clear();
+		object fullBirthday = FB.LocalUserProfile["birthday"];
+		FB.LocalUserProfile.Remove("birthday");
+		if (birthday != null)
+		{
+			FB.LocalUserProfile["birthday"] = birthday;
+		}
+		try
+		{
+			StandardEventWrapper.GetInstance().LoginEvent();
+			RunUntil(() => swrve.Events.Exists(e => e.Key == "pl.social.facebook.login"));
+		}
+		finally
+		{
+			FB.LocalUserProfile["birthday"] = fullBirthday;
+		}
+		Assert.Equal("ann", swrve.UserAttributes["identifiers.facebook_id"]);
+		Assert.Equal("female", swrve.UserAttributes["gender"]);
+		Assert.False(swrve.UserAttributes.ContainsKey("age"));
+	}
+
 	[Fact]
 	public void InviteGoesToTheFriendsWhoDoNotPlayYet()
 	{

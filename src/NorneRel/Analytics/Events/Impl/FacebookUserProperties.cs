@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using NorneRel.Analytics.Events.Api;
 using JsonFx.Json;
 
@@ -22,9 +23,10 @@ namespace NorneRel.Analytics.Events.Impl {
 			foreach (KeyValuePair<string, object> graphAttribute in graphResult) {
 				if (graphAttribute.Key.Equals("birthday")) {
 					DateTime dateValue = new DateTime();
-					// Birthdays are normalised to yyyy-MM-dd; a value that is neither parseable
-					// text nor a DateTime is dropped.
-					if ((graphAttribute.Value is string) && DateTime.TryParse(graphAttribute.Value as string, out dateValue)) {
+					// Birthdays are normalised to yyyy-MM-dd. Text must be the Graph API's full
+					// MM/dd/yyyy, so a year or a month and day alone is dropped, as is a value that
+					// is neither text nor a DateTime.
+					if ((graphAttribute.Value is string) && DateTime.TryParseExact(graphAttribute.Value as string, "MM/dd/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out dateValue)) {
 						this.AppendToData(graphAttribute.Key, dateValue.ToString("yyyy-MM-dd"));
 					} else if (graphAttribute.Value is DateTime) {
 						this.AppendToData(graphAttribute.Key, ((DateTime)graphAttribute.Value).ToString("yyyy-MM-dd"));
