@@ -17,6 +17,7 @@ public class DataFrameworkTests : ServerTestBase
 		public string Name;
 		public List<string> Tags;
 		public List<float> Speeds;
+		public string[] Colours;
 	}
 
 	class ProgressModel : DataModelAbstract<Progress>
@@ -131,7 +132,7 @@ public class DataFrameworkTests : ServerTestBase
 	}
 
 	[Fact]
-	public void ListsOfStringsWithCommasAndOfFloatsUnderADecimalCommaArePulledWhole()
+	public void ListsAndArraysOfStringsWithCommasAndOfFloatsUnderADecimalCommaArePulledWhole()
 	{
 		CultureInfo culture = CultureInfo.CurrentCulture;
 		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
@@ -140,12 +141,14 @@ public class DataFrameworkTests : ServerTestBase
 			Device phone = new Device("p1", SyncMode.ONLINE, true);
 			phone.Module.Data.Tags = new List<string> { "red, blue", "green" };
 			phone.Module.Data.Speeds = new List<float> { 1.5f, 2f };
+			phone.Module.Data.Colours = new[] { "red, blue" };
 			phone.Module.Save();
 			Assert.True(phone.Push());
 
 			Device tablet = new Device("p1", SyncMode.ONLINE, true);
 			Assert.Equal(new List<string> { "red, blue", "green" }, tablet.Module.Data.Tags);
 			Assert.Equal(new List<float> { 1.5f, 2f }, tablet.Module.Data.Speeds);
+			Assert.Equal(new[] { "red, blue" }, tablet.Module.Data.Colours);
 		}
 		finally
 		{
